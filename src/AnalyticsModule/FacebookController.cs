@@ -1,0 +1,143 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace AnalyticsModule
+{
+/// <summary>
+/// Builds Facebook event parameters for the calls made by DevToDevController. Where both exist, the
+/// keys match the devtodev ones.
+/// </summary>
+public class FacebookController : MonoBehaviour
+{
+    public SocialShare share;
+
+    /// <summary>
+    /// The member name becomes the Type value through ToString, so renaming a member changes the
+    /// data.
+    /// </summary>
+    public enum DoublePointsType
+    {
+        DailyQuests,
+        Achievements,
+        Battle,
+        Roulette
+    }
+
+    private void Awake()
+    {
+    }
+
+    public void LogAchivedLevel(string level)
+    {
+        var param = new Dictionary<string, object>();
+        param["fb_level"] = level;
+    }
+    public void LogCustomEvent(int value, string name)
+    {
+        var param = new Dictionary<string, object>();
+        param["value"] = value;
+        param["name"] = name;
+    }
+    public void LogPurchaseCharacter(string character)
+    {
+        var param = new Dictionary<string, object>();
+        param["Character"] = character;
+    }
+
+    internal void LogIAP(string purchaseId, decimal price, string currency, string type)
+    {
+        var param = new Dictionary<string, object>();
+        param.Add("type", type);
+        param.Add("purchaseID", purchaseId);
+    }
+
+    internal void LogCompletedTutorialEvent(int step)
+    {
+        Debug.Log("Facebook INDEX is " + step);
+        var param = new Dictionary<string, object>();
+        param["fb_content_id"] = step;
+        param["fb_success"] = 1;
+    }
+
+    public void LogSpentCreditsEvent(string type, int totalValue)
+    {
+        var param = new Dictionary<string, object>();
+        param["fb_content_type"] = type;
+    }
+    public void LogUnlockedAchievementEvent(int id, int tier)
+    {
+        var param = new Dictionary<string, object>();
+        param["fb_description"] = id;
+        param["fb_level"] = tier;
+    }
+    /// <summary>
+    /// The rating value is the button name as a string, not a number.
+    /// </summary>
+    public void LogRatedEvent(DevToDevController.RateButtonType rate)
+    {
+        var param = new Dictionary<string, object>();
+        param["fb_max_rating_value"] = rate.ToString();
+    }
+
+    internal void LogShare()
+    {
+        var param = new Dictionary<string, object>();
+        param["Shared"] = "true";
+    }
+    internal void LogEnterShop()
+    {
+        var param = new Dictionary<string, object>();
+    }
+    internal void LogDailyQuestTaken()
+    {
+        var param = new Dictionary<string, object>();
+    }
+    /// <summary>
+    /// level is the active scene build index passed in from LogDrop.
+    /// </summary>
+    internal void LogDrop(string type, int level)
+    {
+        var param = new Dictionary<string, object>();
+        param["Mode"] = type;
+        param["Level_ID"] = level;
+    }
+    internal void LogUpgrade(string upgradeName, int coinsLeft, int soulsLeft, int currentTier)
+    {
+        var param = new Dictionary<string, object>();
+        param["ItemID"] = upgradeName;
+        param["coin_left"] = coinsLeft;
+        param["souls_left"] = soulsLeft;
+        param["tier after buy"] = currentTier;
+    }
+    internal void LogDailyReward()
+    {
+        var param = new Dictionary<string, object>();
+    }
+    internal void LogDoublePoints(DoublePointsType type)
+    {
+        var param = new Dictionary<string, object>();
+        param["Type"] = type.ToString();
+    }
+    /// <summary>
+    /// isLose true maps to "Lose" and false to "Win".
+    /// </summary>
+    internal void LogPvP(bool isLose)
+    {
+        var param = new Dictionary<string, object>();
+
+        if (isLose)
+            param["Result"] = "Lose";
+        else
+            param["Result"] = "Win";
+    }
+    internal void LogPvE(bool isLose)
+    {
+        var param = new Dictionary<string, object>();
+
+        if (isLose)
+            param["Result"] = "Lose";
+        else
+            param["Result"] = "Win";
+    }
+}
+}

@@ -1,0 +1,44 @@
+using UnityEngine;
+namespace ArtificialIntelligence.Path
+{
+    /// <summary>
+    /// Marks its bound node unwalkable while solid colliders on triggerLayers enter it.
+    /// </summary>
+    internal class NodeTrigger : MonoBehaviour
+    {
+        [SerializeField]
+        internal Node node;
+        [SerializeField]
+        internal Grid grid;
+
+        /// <summary>
+        /// The layer bit must already be in triggerLayers; layer 8 is bit 256. It also requires a
+        /// bound node.
+        /// </summary>
+        bool IsLayerEnter(Collider2D other) => grid.triggerLayers == (grid.triggerLayers | (1 << other.gameObject.layer)) && node != null;
+
+        void OnTriggerEnter2D(Collider2D other)
+        {
+            if (IsLayerEnter(other))
+            {
+                // Trigger and effector colliders never change walkability.
+                if(!other.isTrigger && !other.usedByEffector)
+                {
+                    node.walkable = false;
+                }
+            }
+        }
+
+        void OnTriggerExit2D(Collider2D other)
+        {
+            if (IsLayerEnter(other))
+            {
+                if (!other.isTrigger && !other.usedByEffector)
+                {
+                    // Any matching exit marks the node walkable.
+                    node.walkable = true;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Stored as an integer, so add new control schemes only at the end.
+/// </summary>
+public enum InputType
+{
+    fixedJoysticks,
+    floatJoysticks,
+    moveAndShoot,
+    joyAndButs
+}

@@ -1,0 +1,82 @@
+using UnityEngine;
+
+public class LightsRotation : MonoBehaviour
+{
+
+    public AnimationCurve rotCurve;
+    public float timeMod;
+    public float curveMod;
+    public float delay;
+    public float horCurveMod;
+    public float verSpeed, maxY;
+
+    private Vector2 startPoint;
+    private float posX, startPosX;
+    private float startDelay;
+    private SpriteRenderer rend;
+
+    // Use this for initialization
+    void Start()
+    {
+        startPoint = transform.position;
+        posX = transform.position.x;
+        startDelay = delay;
+        startPosX = posX;
+        rend = GetComponent<SpriteRenderer>();
+
+        ChangeScale();
+        ChangePos();
+        ChangeDelay();
+        ChangeColor();
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        float tempTime = Time.time - delay;
+        if (tempTime >= 0)
+        {
+            float rotAngle = rotCurve.Evaluate(tempTime * timeMod) * curveMod;
+            transform.rotation = Quaternion.Euler(0, 0, rotAngle);
+            Vector2 newPos = transform.position;
+            newPos.x = posX + rotCurve.Evaluate(tempTime * timeMod) * horCurveMod;
+
+            transform.position = newPos;
+
+            transform.Translate(Vector2.up * verSpeed * Time.deltaTime);
+
+            if (transform.position.y > maxY)
+            {
+                transform.position = startPoint;
+                ChangeScale();
+                ChangePos();
+                ChangeDelay();
+                tempTime = 0;
+            }
+        }
+    }
+
+    void ChangeScale()
+    {
+        float temp = Random.Range(0.5f, 1f);
+        transform.localScale = Vector3.one * temp;
+    }
+
+    void ChangePos()
+    {
+        float temp = Random.Range(-2f, 2f);
+        posX = startPosX + temp;
+    }
+
+    void ChangeDelay()
+    {
+        float temp = Random.Range(0f, 1f);
+        delay = startDelay + temp;
+    }
+
+    void ChangeColor()
+    {
+        float temp = Random.Range(0.3f, 0.8f);
+        rend.color = new Color(1f, 1f, 1f, temp);
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Ragdoll.Cheats
+{
+    internal class EditorCheatList
+    {
+    }
+
+}

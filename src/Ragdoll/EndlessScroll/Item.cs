@@ -1,0 +1,17 @@
+using UnityEngine;
+
+namespace Ragdoll.EndlessScroll
+{
+    public class Item : MonoBehaviour
+    {
+        void Start()
+        {
+
+        }
+
+        void Update()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using Photon.Pun;
+using UnityEngine;
+
+namespace Ragdoll.EndlessScroll
+{
+    internal class ItemMover : MonoBehaviour
+    {
+
+    }
+}

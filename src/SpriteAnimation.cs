@@ -1,0 +1,38 @@
+using UnityEngine;
+using System.Collections;
+
+public class SpriteAnimation : MonoBehaviour
+{
+    public Sprite[] sprites;
+    public float frameTime;
+    SpriteRenderer rend;
+    void Awake()
+    {
+        rend = GetComponent<SpriteRenderer>();
+
+    }
+
+    void OnEnable()
+    {
+        StartCoroutine(Animation());
+    }
+
+    void OnDisable()
+    {
+        StopAllCoroutines();
+    }
+
+    IEnumerator Animation()
+    {
+        for (int i = 0; i < sprites.Length; i++)
+        {
+            if (rend.enabled)
+                rend.sprite = sprites[i];
+
+            yield return new WaitForSeconds(frameTime);
+        }
+
+        if (rend.enabled)
+            yield return StartCoroutine(Animation());
+    }
+}
