@@ -38,6 +38,7 @@ public enum DailyStatName
     postAchiev,     //post achiev
     getRank,        //get the rank
     getRankLevel,   //get the rank - level
-    winMulti        //win pvp
+    winMulti,       //win pvp
+    scene           //played level (build index)
 
 }

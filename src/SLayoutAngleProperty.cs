@@ -7,7 +7,7 @@ public class SLayoutAngleProperty : SLayoutProperty<float>
 {
     public override float Lerp(float v0, float v1, float t)
     {
-        // Color.Lerp clamps t to 0..1, blending each channel separately.
+        // LerpAngle clamps t to 0..1.
         return Mathf.LerpAngle(v0, v1, t);
     }
 }

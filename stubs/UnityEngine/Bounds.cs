@@ -1,0 +1,57 @@
+// Stand-in for UnityEngine's Bounds (engine maths); written for this project's scripts.
+using System;
+using Newtonsoft.Json;
+
+namespace UnityEngine
+{
+    public struct Bounds : IEquatable<Bounds>
+    {
+        public Vector3 center;
+        public Vector3 extents;
+
+        public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5F; }
+
+        [JsonIgnore] public Vector3 size { get => extents * 2F; set => extents = value * 0.5F; }
+        [JsonIgnore] public Vector3 min { get => center - extents; set => SetMinMax(value, max); }
+        [JsonIgnore] public Vector3 max { get => center + extents; set => SetMinMax(min, value); }
+
+        public void SetMinMax(Vector3 min, Vector3 max)
+        {
+            extents = (max - min) * 0.5F;
+            center = min + extents;
+        }
+
+        public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
+        public void Encapsulate(Bounds bounds) { Encapsulate(bounds.center - bounds.extents); Encapsulate(bounds.center + bounds.extents); }
+        public void Expand(float amount) { amount *= 0.5F; extents += new Vector3(amount, amount, amount); }
+        public void Expand(Vector3 amount) { extents += amount * 0.5F; }
+
+        public bool Contains(Vector3 point)
+        {
+            Vector3 mn = min, mx = max;
+            return point.x >= mn.x && point.x <= mx.x && point.y >= mn.y && point.y <= mx.y && point.z >= mn.z && point.z <= mx.z;
+        }
+
+        public bool Intersects(Bounds bounds)
+        {
+            Vector3 amin = min, amax = max, bmin = bounds.min, bmax = bounds.max;
+            return amin.x <= bmax.x && amax.x >= bmin.x && amin.y <= bmax.y && amax.y >= bmin.y && amin.z <= bmax.z && amax.z >= bmin.z;
+        }
+
+        public Vector3 ClosestPoint(Vector3 point)
+        {
+            Vector3 mn = min, mx = max;
+            return new Vector3(Mathf.Clamp(point.x, mn.x, mx.x), Mathf.Clamp(point.y, mn.y, mx.y), Mathf.Clamp(point.z, mn.z, mx.z));
+        }
+
+        public float SqrDistance(Vector3 point) => (ClosestPoint(point) - point).sqrMagnitude;
+
+        public static bool operator ==(Bounds lhs, Bounds rhs) => lhs.center == rhs.center && lhs.extents == rhs.extents;
+        public static bool operator !=(Bounds lhs, Bounds rhs) => !(lhs == rhs);
+        public override bool Equals(object other) => other is Bounds b && Equals(b);
+        public bool Equals(Bounds other) => center.Equals(other.center) && extents.Equals(other.extents);
+        public override int GetHashCode() => center.GetHashCode() ^ (extents.GetHashCode() << 2);
+
+        public override string ToString() => string.Format("Center: {0}, Extents: {1}", center, extents);
+    }
+}
