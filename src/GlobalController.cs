@@ -13,7 +13,9 @@ public enum WeaponType
     Portal,
     SWord,
     Axe,
-    Mace
+    Mace,
+    MachineGun,
+    LaserGun
 }
 
 [System.Serializable]

@@ -255,7 +255,7 @@ public class GunController : MonoBehaviour
             col.enabled = false;
             // Offline, id 0 stands for the local player and 1 for anyone else; SetUpgrades passes
             // it to IsLocal.
-            if (gp.type != Ragdoll.Upgrades.CharacterType.Player)
+            if (gp.type != CharacterType.Player)
             {
                 SetUpgrades(1);
             }
@@ -264,7 +264,7 @@ public class GunController : MonoBehaviour
                 SetUpgrades(0);
             }
             gp.GetGun(rb);
-            if (gp.type == Ragdoll.Upgrades.CharacterType.Bot)
+            if (gp.type == CharacterType.Bot)
             {
                 EventManager.OnTargetGetGun(this, gp.bot.current);
             }
@@ -312,11 +312,11 @@ public class GunController : MonoBehaviour
 
         time += Time.fixedDeltaTime;
 
-        if (gp.type != Ragdoll.Upgrades.CharacterType.Bot)
+        if (gp.type != CharacterType.Bot)
         {
             if (gp.player.alive &&
                 time >= asset.fireRate + upgrades.Rate &&
-                ((PlayerGlobalSettings.Instance.ControlsType != 3 && gp.joystick != Vector2.zero) || (PlayerGlobalSettings.Instance.ControlsType == 3 && gp.inputManager.FirePressed() && gp.player.current.type == Ragdoll.Upgrades.CharacterType.Player)))
+                ((PlayerGlobalSettings.Instance.ControlsType != 3 && gp.joystick != Vector2.zero) || (PlayerGlobalSettings.Instance.ControlsType == 3 && gp.inputManager.FirePressed() && gp.player.current.type == CharacterType.Player)))
             {
                 if (canShoot && gp.gunRB == rb && gp.enabled)
                 {
@@ -654,7 +654,7 @@ public class GunController : MonoBehaviour
     private void SetIgnoreCollision(Collider2D bulletCol)
     {
         Collider2D shieldCollider = null;
-        if (gp.type == Ragdoll.Upgrades.CharacterType.Player)
+        if (gp.type == CharacterType.Player)
         {
             if (gp.player.specials != null && gp.player.specials.wwShield != null)
             {
@@ -668,7 +668,7 @@ public class GunController : MonoBehaviour
                 shieldCollider = gp.bot.specials.wwShield.col;
             }
         }
-        if (gp.type == Ragdoll.Upgrades.CharacterType.Player)
+        if (gp.type == CharacterType.Player)
         {
             if (gp.player.specials != null && gp.player.specials.witcherShield != null)
             {

@@ -3,7 +3,7 @@
 /// </summary>
 public enum InputType
 {
-    fixedJoysticks,
+    twoJoysticks,
     floatJoysticks,
     moveAndShoot,
     joyAndButs

@@ -1,4 +1,3 @@
-using Control;
 using Managers;
 using Photon.Pun;
 using Ragdoll.HealthSystem;
@@ -60,7 +59,7 @@ public class Knuckle : MonoBehaviour
 
     private void Punch(GunPosition otherGp)
     {
-        if (otherGp.type == GunPosition.Type.PLAYER)
+        if (otherGp.type == CharacterType.Player)
         {
             otherGp.player.ChestRB().velocity = gp.joystick * GlobalController.instance.gameSettings.punchForce;
             otherGp.player.AfterPunch();
@@ -151,7 +150,7 @@ public class Knuckle : MonoBehaviour
     private void SetBuff(GunPosition otherGp)
     {
         SpecialType myUnitSpecialType = SpecialType.none;
-        if (gp.type == GunPosition.Type.PLAYER)
+        if (gp.type == CharacterType.Player)
         {
             if (gp.player.specials != null)
                 myUnitSpecialType = gp.player.specials.specialType;
@@ -165,7 +164,7 @@ public class Knuckle : MonoBehaviour
         if (myUnitSpecialType != SpecialType.PoisonIvy) return;
 
 
-        if (otherGp.type == GunPosition.Type.PLAYER)
+        if (otherGp.type == CharacterType.Player)
         {
             if (otherGp.player.poisonEffect == null)
             {

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Control;
 using Newtonsoft.Json;
 using Photon.Pun;
 using Photon.Realtime;
@@ -204,7 +203,7 @@ public class Launcher : MonoBehaviourPunCallbacks
 
         if (backPressed || cause == DisconnectCause.ClientTimeout)
         {
-            SceneManager.LoadScene("Menu");
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Menu");
         }
         else
         {

@@ -42,7 +42,7 @@ public class RealMoneyShop : MonoBehaviour {
     void BuyPremium(bool month) {
         int days = month ? 30 : 7;
         if (PlayerGlobalSettings.Instance.Premium) PlayerGlobalSettings.Instance.PremiumTime = PlayerGlobalSettings.Instance.PremiumTime.AddDays(days);
-        else PlayerGlobalSettings.Instance.PremiumTime = TimeManager.NtpTime().AddDays(days);
+        else PlayerGlobalSettings.Instance.PremiumTime = Server.Time.TimeManager.NtpTime().AddDays(days);
         PlayerGlobalSettings.Instance.Premium = true;
         PlayerGlobalSettings.Instance.SaveToDefaultPath();
     }

@@ -9,7 +9,6 @@ using ArtificialIntelligence.Path;
 using ArtificialIntelligence.Raycasting;
 using ArtificialIntelligence.Sight;
 using ArtificialIntelligence.Targeting;
-using LevelGeneration;
 using Person.Helpers;
 using Ragdoll;
 using Ragdoll.Boosts;

@@ -1,7 +1,6 @@
 using System.Collections;
 using DailyReward;
 using Facebook.Unity;
-using Ragdoll.Backgrounds;
 using Ragdoll.Menu;
 using Ragdoll.Roulette;
 using Server.Time;

@@ -20,6 +20,7 @@ namespace UnityEngine
         static readonly List<(Object obj, float at)> destroys = new List<(Object, float)>();
         static readonly List<Action> later = new List<Action>();
         static readonly List<Component> wakeQueue = new List<Component>();
+        internal static readonly List<Object> assets = new List<Object>();
         static readonly object nullWait = new object();
         internal static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
         static int deferDepth;
@@ -55,7 +56,8 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var go in objects.ToList()) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
-            objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear(); later.Clear(); wakeQueue.Clear();
+            foreach (var a in assets) a.destroyed = true;
+            assets.Clear(); objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear(); later.Clear(); wakeQueue.Clear();
             scenes.Clear(); Log.Clear();
             deferDepth = 0; pendingScene = -1; pendingOp = null; QuitRequested = false;
             SceneManager.activeIndex = 0; SceneManager.ClearEvents();

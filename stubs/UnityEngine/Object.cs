@@ -67,6 +67,7 @@ namespace UnityEngine
             {
                 var copy = (Object)CloneShallow(original);
                 copy.objectName = original.name + "(Clone)";
+                Engine.assets.Add(copy);
                 map[original] = copy;
                 CopyFields(copy, map);
                 return copy;

@@ -17,6 +17,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Engine.assets.Add(so);
             Engine.Send(so, "Awake", null);
             Engine.Send(so, "OnEnable", null);
             return so;

@@ -82,6 +82,30 @@ namespace ArtificialIntelligence.Path
             }
         }
 
+        // Moves the item down while a child ranks higher, swapping it with the higher child.
+        void SortDown(T item)
+        {
+            while (true)
+            {
+                int childIndexLeft = item.HeapIndex * 2 + 1;
+                int childIndexRight = item.HeapIndex * 2 + 2;
+                if (childIndexLeft >= currentItemCount)
+                {
+                    return;
+                }
+                int swapIndex = childIndexLeft;
+                if (childIndexRight < currentItemCount && items[childIndexLeft].CompareTo(items[childIndexRight]) < 0)
+                {
+                    swapIndex = childIndexRight;
+                }
+                if (item.CompareTo(items[swapIndex]) >= 0)
+                {
+                    return;
+                }
+                Swap(item, items[swapIndex]);
+            }
+        }
+
         void Swap(T itemA, T itemB)
         {
             // Array slots are swapped first, then the indices, using the saved index of itemA.

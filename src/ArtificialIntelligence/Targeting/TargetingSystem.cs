@@ -100,6 +100,6 @@ namespace ArtificialIntelligence.Targeting
 
         internal FirstAid GetFirstAidKit() => db.GetClosestFirstAid(currentBot.transform);
 
-        internal Ragdoll.Shield GetShield() => db.GetClosestShield(currentBot.transform);
+        internal Ragdoll.HealthSystem.Shield GetShield() => db.GetClosestShield(currentBot.transform);
     }
 }

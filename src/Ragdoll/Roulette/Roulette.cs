@@ -516,12 +516,12 @@ namespace Ragdoll.Roulette
 
                 // The doubled prize is granted only from the ad's reward callback.
                 AdsModel.Instance.ShowVideoForReward(methodToAdd);
-                transitions.ActivateSlidePlane(active: false);
+                transitions.ActivateSlidePlane(isActivate: false);
             }
             else
             {
                 GetPrize(item);
-                transitions.ActivateSlidePlane(active: false);
+                transitions.ActivateSlidePlane(isActivate: false);
             }
 
             CloseBanner(prizeBanner);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Ragdoll.AddressableAssetExtensions;
 using System.IO;
 using UnityEngine.UI;
 

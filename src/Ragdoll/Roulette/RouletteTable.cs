@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Ragdoll.AddressableAssetExtensions;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI.Extensions.CharacterStore;
 using UnityEngine.UI.Extensions.Managers;

@@ -77,7 +77,7 @@ namespace Ragdoll.Shields
                 PlayCharHit(other);
                 if (!PhotonNetwork.IsConnected)
                 {
-                    target.TakeDamage(damage);
+                    target.TakeDamage(damage, null, 0);
                     return;
                 }
 

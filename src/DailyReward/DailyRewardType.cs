@@ -1,0 +1,14 @@
+namespace DailyReward
+{
+    /// <summary>
+    /// What a calendar day gives.
+    /// </summary>
+    enum DailyRewardType
+    {
+        Coin,
+        Souls,
+        Energy,
+        Skin,
+        Chest
+    }
+}

@@ -1,0 +1,11 @@
+namespace Ragdoll.Upgrades
+{
+    public enum ShieldUpgradeField
+    {
+        hp,
+        resistance,
+        damage,
+        distance,
+        reflect
+    }
+}

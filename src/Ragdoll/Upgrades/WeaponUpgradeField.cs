@@ -1,0 +1,15 @@
+namespace Ragdoll.Upgrades
+{
+    public enum WeaponUpgradeField
+    {
+        damage,
+        rate,
+        distance,
+        spread,
+        extraShot,
+        bulletLifeTime,
+        cooldown,
+        extraBurst,
+        crabSpeed
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace Ragdoll.Upgrades
+{
+    /// <summary>
+    /// A struct, so a tier's List.Find gives a zero value for a field the tier does not list.
+    /// </summary>
+    [Serializable]
+    public struct WeaponUpgradeFieldData
+    {
+        public WeaponUpgradeField field;
+        public float value;
+    }
+}

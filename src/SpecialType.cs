@@ -1,0 +1,12 @@
+// The hero specials, in the order of HeroType; none for heroes without one.
+public enum SpecialType
+{
+    none,
+    HarleyQueen,
+    Aquaman,
+    Deadpool,
+    PoisonIvy,
+    Rick,
+    Witcher,
+    WonderWoman
+}
