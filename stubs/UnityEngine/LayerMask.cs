@@ -11,10 +11,10 @@ namespace UnityEngine
         }
         static LayerMask() => ResetNames();
 
-        int mask;
-        public int value { get => mask; set => mask = value; }
-        public static implicit operator int(LayerMask m) => m.mask;
-        public static implicit operator LayerMask(int i) => new LayerMask { mask = i };
+        [SerializeField] int m_Bits;
+        public int value { get => m_Bits; set => m_Bits = value; }
+        public static implicit operator int(LayerMask m) => m.m_Bits;
+        public static implicit operator LayerMask(int i) => new LayerMask { m_Bits = i };
         public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? layerNames[layer] ?? "" : "";
         public static int NameToLayer(string layerName) => System.Array.IndexOf(layerNames, layerName);
         public static int GetMask(params string[] layerNames)
