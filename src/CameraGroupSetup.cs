@@ -139,6 +139,9 @@ public class CameraGroupSetup : MonoBehaviour
         {
             percent += Time.deltaTime / speed;
             group.m_Targets[index].weight = Mathf.Lerp(0, weight, percent);
+            // newTargets keeps the ramped weight too, since the distance check rebuilds m_Targets
+            // from it.
+            if (index < newTargets.Count) newTargets[index] = group.m_Targets[index];
             yield return null;
         }
     }

@@ -43,6 +43,42 @@ public class Emotes : MonoBehaviour
 
 	private void Start()
 	{
+		centerStartY = center.position.y;
+		downStartY = down.position.y;
+		leftRend = emoteLeft.GetComponent<SpriteRenderer>();
+		rightRend = emoteRight.GetComponent<SpriteRenderer>();
+		iconLeft = emoteLeft.GetComponent<EmoteIcon>();
+		iconRight = emoteRight.GetComponent<EmoteIcon>();
+		photonView = PhotonView.Get(this);
+		for (int i = 0; i < buttons.Length; i++)
+		{
+			AddButton(buttons[i], i);
+		}
+	}
+
+	/// <summary>
+	/// The fighters are all spawned by the match start, so the icons take their players then.
+	/// </summary>
+	private void OnStartSpawn()
+	{
+		if (PhotonNetwork.IsConnected)
+		{
+			UpdatePlayers();
+		}
+		else
+		{
+			SetLocalPlayer(Player.LocalPlayerInstance.transform);
+		}
+	}
+
+	private void OnEnable()
+	{
+		Messenger.AddListener("startSpawn", OnStartSpawn);
+	}
+
+	private void OnDisable()
+	{
+		Messenger.RemoveListener("startSpawn", OnStartSpawn);
 	}
 
 	/// <summary>

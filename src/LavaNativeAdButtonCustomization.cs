@@ -8,6 +8,9 @@ public class LavaNativeAdButtonCustomization : MonoBehaviour
 {
     [HideInInspector]
     public bool download = true;
+    // The FTP server with each button's picture and link; LavaNativeAdHolder hands on its own.
+    [HideInInspector]
+    public string ftpHost = "ftp://203.0.113.10/", ftpUser = "example_user", ftpPass = "<FTP_PASSWORD>";
 
     Button btn;
     Image btnImage;
@@ -42,11 +45,7 @@ public class LavaNativeAdButtonCustomization : MonoBehaviour
     {
         if (download)
         {
-            string _host = "ftp://203.0.113.10/";
-            string _user = "example_user";
-            string _pass = "<FTP_PASSWORD>";
-
-            FTP ftp = new FTP(_host, _user, _pass);
+            FTP ftp = new FTP(ftpHost, ftpUser, ftpPass);
 
             yield return null;
 

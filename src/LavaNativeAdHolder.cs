@@ -5,6 +5,8 @@ using UnityEngine.UI;
 public class LavaNativeAdHolder : MonoBehaviour
 {
     public bool download = true;
+    // The FTP server that holds the buttons' pictures and links.
+    public string ftpHost = "ftp://203.0.113.10/", ftpUser = "example_user", ftpPass = "<FTP_PASSWORD>";
 
     public GameObject[] buttons;
     public float timeOut;
@@ -25,6 +27,9 @@ public class LavaNativeAdHolder : MonoBehaviour
             buttons[i].AddComponent<LavaNativeAdButtonCustomization>();
             buttons[i].GetComponent<LavaNativeAdButtonCustomization>().index = i;
             buttons[i].GetComponent<LavaNativeAdButtonCustomization>().download = download;
+            buttons[i].GetComponent<LavaNativeAdButtonCustomization>().ftpHost = ftpHost;
+            buttons[i].GetComponent<LavaNativeAdButtonCustomization>().ftpUser = ftpUser;
+            buttons[i].GetComponent<LavaNativeAdButtonCustomization>().ftpPass = ftpPass;
         }
 
         StartCoroutine(nameof(CheckIfLoaded));

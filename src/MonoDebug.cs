@@ -16,11 +16,13 @@ internal static class MonoDebug
 
     static bool isEditor()
     {
-        bool isEditor = false;
-#if UNITY_STANDALONE || UNITY_IOS || UNITY_ANDROID
-        isEditor = false;
-#elif UNITY_EDITOR
+        // The Editor defines its target's symbols too, so it is checked first. A device build logs
+        // nothing; the Editor and a build for no device (this .NET build) do.
+        bool isEditor = true;
+#if UNITY_EDITOR
         isEditor = true;
+#elif UNITY_STANDALONE || UNITY_IOS || UNITY_ANDROID
+        isEditor = false;
 #endif
         return isEditor;
     }
@@ -242,24 +244,24 @@ internal static class MonoDebug
     internal static void DrawRay(Vector3 start, Vector3 dir, bool ShowDebug = true)
     {
         if (ShowDebug && IsMonoDebugOn() && isEditor())
-            UnityEngine.Debug.DrawLine(start, dir);
+            UnityEngine.Debug.DrawRay(start, dir);
     }
 
     internal static void DrawRay(Vector3 start, Vector3 dir, Color color, bool ShowDebug = true)
     {
         if (ShowDebug && IsMonoDebugOn() && isEditor())
-            UnityEngine.Debug.DrawLine(start, dir, color);
+            UnityEngine.Debug.DrawRay(start, dir, color);
     }
 
     internal static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool ShowDebug = true)
     {
         if (ShowDebug && IsMonoDebugOn() && isEditor())
-            UnityEngine.Debug.DrawLine(start, dir, color, duration);
+            UnityEngine.Debug.DrawRay(start, dir, color, duration);
     }
 
     internal static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool deapthTest, bool ShowDebug = true)
     {
         if (ShowDebug && IsMonoDebugOn() && isEditor())
-            UnityEngine.Debug.DrawLine(start, dir, color, duration, deapthTest);
+            UnityEngine.Debug.DrawRay(start, dir, color, duration, deapthTest);
     }
 }

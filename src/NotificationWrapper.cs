@@ -32,6 +32,7 @@ public class NotificationWrapper : MonoBehaviour
             SmallIcon = ("small"),
             LargeIcon = ("large"),
         };
+        AndroidNotificationCenter.SendNotification(notification, "channel_id");
     }
 
     private void RegisterChannel()
@@ -43,6 +44,7 @@ public class NotificationWrapper : MonoBehaviour
             Importance = Importance.High,
             Description = "Notifications"
         };
+        AndroidNotificationCenter.RegisterNotificationChannel(channel);
     }
 
     /// <summary>
@@ -71,6 +73,7 @@ public class NotificationWrapper : MonoBehaviour
 
     private void CancelAllLocalNotifications()
     {
+        AndroidNotificationCenter.CancelAllNotifications();
     }
 
     private void ScheduleNotification(DateTime time, string message)

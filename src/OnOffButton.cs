@@ -59,9 +59,8 @@ public class OnOffButton : MonoBehaviour
     if (rend.sprite != offSprite)
     {
       rend.sprite = offSprite;
-      // isOn only clears when the sprite actually changes.
-      isOn = false;
     }
+    isOn = false;
       
   }
 }

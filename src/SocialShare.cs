@@ -22,6 +22,11 @@ public class SocialShare : MonoBehaviour {
 	{
 		string _facebookPostLink = GlobalController.instance?.gameSettings.facebookPostLink;
 		Uri _uri = new Uri(_facebookPostLink);
+
+		ShareSheet _shareSheet					= new ShareSheet();
+		_shareSheet.URL							= _uri.AbsoluteUri;
+		NPBinding.UI.SetPopoverPointAtLastTouchPosition();
+		NPBinding.Sharing.ShowView(_shareSheet, null);
 	}
 
 	internal void PostOnInstagram()

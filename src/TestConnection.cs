@@ -32,7 +32,7 @@ public class TestConnection : MonoBehaviour
 			// connection is from a Router and not from a internet connection
 			if(www.isDone && www.downloadedBytes == 0)
             {
-				isConnected = true;
+				isConnected = false;
 			}
 
 			yield return new WaitForSeconds(checkPeriod);

@@ -199,9 +199,9 @@ public class WayPointPhysicsMover : MonoBehaviour
             _moveTime = Time.time + waitAtWaypointTime;
         }
 
-        // Past the end: moveBackOnStart loops. thereAndBack and thereAndTeleport reset the index
-        // and stop, and the platform is not moved back. thereAndDisable hides offline or
-        // network-destroys on the master.
+        // Past the end: moveBackOnStart loops. thereAndBack stops at index 0. thereAndTeleport
+        // jumps to waypoint 0 and stops. thereAndDisable hides offline or network-destroys on the
+        // master.
         if (mode != MoveMode.pingPong)
         {
             if (_myWaypointIndex >= myWaypoints.Count)
@@ -217,6 +217,7 @@ public class WayPointPhysicsMover : MonoBehaviour
                 else if (mode == MoveMode.thereAndTeleport)
                 {
                     _myWaypointIndex = 0;
+                    platform.position = myWaypoints[_myWaypointIndex].position;
                     _moving = false;
                 }
                 else if (mode == MoveMode.thereAndDisable)

@@ -181,7 +181,7 @@ namespace AnalyticsModule
             customEventParams.AddParam("achievement_level", tier);
 
             Analytics.CustomEvent("menu_achievement_taken", customEventParams);
-            AnalyticsModuleManager.instance.facebook.LogUnlockedAchievementEvent(id, tier);
+            AnalyticsModuleManager.instance?.facebook.LogUnlockedAchievementEvent(id, tier);
         }
         /// <summary>
         /// Level_ID is the active scene's build index, so it only identifies a level while the
@@ -239,14 +239,13 @@ namespace AnalyticsModule
             AnalyticsModuleManager.instance?.facebook.LogEnterShop();
         }
         /// <summary>
-        /// Remove(0, 19) drops the first 19 characters of purchaseId, so an id shorter than 19
-        /// characters throws ArgumentOutOfRangeException. A 25-character id becomes its last 6
-        /// characters plus " IAP". The price is narrowed to float only for devtodev; the other
-        /// loggers get the decimal.
+        /// Remove drops the first 19 characters of purchaseId; an id of 19 characters or fewer has no
+        /// such prefix and is reported whole. A 25-character id becomes its last 6 characters plus
+        /// " IAP". The price is narrowed to float only for devtodev; the other loggers get the decimal.
         /// </summary>
         internal void LogIAP(string trans, string purchaseId, decimal price, string currency)
         {
-            Analytics.RealPayment(trans, (float)price, purchaseId.Remove(0, 19)+" IAP", currency);
+            Analytics.RealPayment(trans, (float)price, (purchaseId.Length > 19 ? purchaseId.Remove(0, 19) : purchaseId)+" IAP", currency);
             AnalyticsModuleManager.instance?.appsFlyer.LogIAP(purchaseId, price, currency, "IAP");
             AnalyticsModuleManager.instance?.facebook.LogIAP(purchaseId, price, currency, "IAP");
         }
@@ -256,7 +255,7 @@ namespace AnalyticsModule
         /// </summary>
         internal void LogBuyOffer(string trans, string purchaseId, decimal price, string currency)
         {
-            Analytics.RealPayment(trans, (float)price, purchaseId.Remove(0, 19)+" Offer", currency);
+            Analytics.RealPayment(trans, (float)price, (purchaseId.Length > 19 ? purchaseId.Remove(0, 19) : purchaseId)+" Offer", currency);
             AnalyticsModuleManager.instance?.appsFlyer.LogIAP(purchaseId, price, currency, "Offer");
             AnalyticsModuleManager.instance?.facebook.LogIAP(purchaseId, price, currency, "Offer");
         }
@@ -266,7 +265,7 @@ namespace AnalyticsModule
         /// </summary>
         internal void LogBuyMinibank(string trans, string purchaseId, decimal price, string currency)
         {
-            Analytics.RealPayment(trans, (float)price, purchaseId.Remove(0, 19)+" Minibank", currency);
+            Analytics.RealPayment(trans, (float)price, (purchaseId.Length > 19 ? purchaseId.Remove(0, 19) : purchaseId)+" Minibank", currency);
             AnalyticsModuleManager.instance?.appsFlyer.LogIAP(purchaseId, price, currency, "Minibank");
             AnalyticsModuleManager.instance?.facebook.LogIAP(purchaseId, price, currency, "Minibank");
         }

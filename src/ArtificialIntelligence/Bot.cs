@@ -745,9 +745,8 @@ namespace ArtificialIntelligence
             {
                 commander.hashedFirstAidKit = null;
             }
-            // FirstAid pickups are checked against ShieldSearch, not a first-aid command type.
             if (target.type != TargetType.Player || target.player == null ||
-                commander.commandType != Command.ShieldSearch || commander.hashedFirstAidKit == null ||
+                commander.commandType != Command.FirstAidKitSearch || commander.hashedFirstAidKit == null ||
                 commander.hashedFirstAidKit != firstAid)
             {
                 return;

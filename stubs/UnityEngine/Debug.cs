@@ -1,11 +1,15 @@
-// Stand-in for UnityEngine.Debug: writes to the console and to Engine.Log; drawing calls are recorded as no-ops.
+// Stand-in for UnityEngine.Debug: writes to the console and to Engine.Log; lines and rays drawn are kept in Lines
+// (start, end, colour) for tests to read, and cleared by Engine.Reset.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public static class Debug
     {
         public static bool isDebugBuild => true;
+        public static readonly List<(Vector3 start, Vector3 end, Color color)> Lines = new List<(Vector3, Vector3, Color)>();
+        static Debug() { Engine.Resetting += () => Lines.Clear(); }
         static void Write(string kind, object message)
         {
             var line = kind + (message?.ToString() ?? "Null");
@@ -28,10 +32,10 @@ namespace UnityEngine
         public static void Assert(bool condition) { if (!condition) Write("Assertion failed", ""); }
         public static void Assert(bool condition, object message) { if (!condition) Write("Assertion failed: ", message); }
         public static void AssertFormat(bool condition, string format, params object[] args) { if (!condition) Write("Assertion failed: ", string.Format(format, args)); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { }
+        public static void DrawLine(Vector3 start, Vector3 end) => Lines.Add((start, end, Color.white));
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) => Lines.Add((start, end, color));
+        public static void DrawRay(Vector3 start, Vector3 dir) => Lines.Add((start, start + dir, Color.white));
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) => Lines.Add((start, start + dir, color));
         public static void Break() { }
     }
 }

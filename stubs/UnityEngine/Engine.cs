@@ -112,6 +112,8 @@ namespace UnityEngine
         // ---- objects and lifecycle ----
         internal static void Register(GameObject go) => objects.Add(go);
         internal static IEnumerable<GameObject> Objects() => objects.Where(g => !g.destroyed && !g.isAsset).ToList();
+        // The live engine object with this instance id (a scene or prefab object, a component or an asset), or null.
+        internal static Object FindInstance(int id) => objects.SelectMany(g => g.components.Cast<Object>().Prepend(g)).Concat(assets).FirstOrDefault(o => !o.destroyed && o.GetInstanceID() == id);
         internal static IEnumerable<Object> Find(Type type, bool includeInactive) =>
             objects.Where(g => !g.destroyed && !g.isAsset && (includeInactive || g.activeInHierarchy)).SelectMany(g => g.components)
                 .Where(c => !c.destroyed && type.IsInstanceOfType(c)).Cast<Object>().ToList();

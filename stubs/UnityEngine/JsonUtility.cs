@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine.JsonUtility, through Newtonsoft.Json: public fields and [SerializeField] private fields, no properties.
+// A field holding an engine object is kept as {"instanceID": id}, which reads back to that object while it lives.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -17,13 +18,14 @@ namespace UnityEngine
                 for (var t = objectType; t != null && t != typeof(object); t = t.BaseType)
                     list.InsertRange(0, t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                         .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsDefined(typeof(NonSerializedAttribute), true)
-                            && !typeof(Object).IsAssignableFrom(f.FieldType) && !typeof(Delegate).IsAssignableFrom(f.FieldType)));
+                            && !typeof(Delegate).IsAssignableFrom(f.FieldType)));
                 return list;
             }
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
             {
                 var p = base.CreateProperty(member, memberSerialization);
                 p.Readable = p.Writable = true;
+                if (typeof(Object).IsAssignableFrom(p.PropertyType)) p.Converter = new InstanceRef();
                 return p;
             }
             protected override JsonObjectContract CreateObjectContract(Type objectType)
@@ -32,6 +34,21 @@ namespace UnityEngine
                 if (typeof(Object).IsAssignableFrom(objectType) || objectType.GetConstructor(Type.EmptyTypes) == null && !objectType.IsValueType)
                     c.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(objectType);
                 return c;
+            }
+        }
+
+        sealed class InstanceRef : JsonConverter
+        {
+            public override bool CanConvert(Type objectType) => typeof(Object).IsAssignableFrom(objectType);
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+            {
+                writer.WriteStartObject(); writer.WritePropertyName("instanceID"); writer.WriteValue(Object.Alive(value as Object) ? ((Object)value).GetInstanceID() : 0); writer.WriteEndObject();
+            }
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                if (reader.TokenType == JsonToken.Null) return null;
+                var found = Engine.FindInstance((int?)Newtonsoft.Json.Linq.JObject.Load(reader)["instanceID"] ?? 0);
+                return objectType.IsInstanceOfType(found) ? found : null;
             }
         }
 

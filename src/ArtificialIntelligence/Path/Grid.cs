@@ -260,7 +260,7 @@ namespace ArtificialIntelligence.Path
                     Vector3 worldPoint = WorldBottomLeft + Vector3.right * (posX * nodeDiameter + nodeRadius) + Vector3.up * (posY * nodeDiameter + nodeRadius);
                     BoxCollider2D nodeTrigger = new GameObject($"Node Trigger ({posX} {posY})").AddComponent<BoxCollider2D>();
                     nodeTrigger.transform.SetParent(HolderForNodeTriggers);
-                    nodeTrigger.gameObject.transform.localPosition = new Vector2(worldPoint.x, worldPoint.y);
+                    nodeTrigger.gameObject.transform.position = new Vector2(worldPoint.x, worldPoint.y);
                     //reset offset
                     nodeTrigger.offset = Vector2.zero;
                     //set new size
@@ -392,14 +392,14 @@ namespace ArtificialIntelligence.Path
         }
 
         /// <summary>
-        /// Treats the grid as centred on the world origin. Positions outside it clamp to the
+        /// The grid is centred on this object's position. Positions outside it clamp to the
         /// nearest edge node.
         /// </summary>
         internal Node NodeFromWorldPoint(Vector3 worldPosition)
         {
             //find neareset node
-            float IndexPosX = ((worldPosition.x + gridWorldSize.x / 2) / gridWorldSize.x);
-            float IndexPosY = ((worldPosition.y + gridWorldSize.y / 2) / gridWorldSize.y);
+            float IndexPosX = ((worldPosition.x - transform.position.x + gridWorldSize.x / 2) / gridWorldSize.x);
+            float IndexPosY = ((worldPosition.y - transform.position.y + gridWorldSize.y / 2) / gridWorldSize.y);
             IndexPosX = Mathf.Clamp01(IndexPosX);
             IndexPosY = Mathf.Clamp01(IndexPosY);
             // Example: width 10, 10 columns, x = 0 gives 0.5 * 9 = 4.5, which RoundToInt rounds to
