@@ -85,11 +85,8 @@ public class BuyCoinsEnergy : MonoBehaviour {
                 break;
         }
         // 5 is the energy cap used throughout this class; at or above it every buy button is
-        // disabled. Nothing here re-enables them once energy drops.
-        if (PlayerGlobalSettings.Instance.Energy >= 5)
-        {
-            buttons.buyButton.interactable = false;
-        }
+        // disabled, below it enabled again.
+        buttons.buyButton.interactable = PlayerGlobalSettings.Instance.Energy < 5;
     }
 
     public void OpenEnergy()
@@ -106,6 +103,7 @@ public class BuyCoinsEnergy : MonoBehaviour {
                 energy.noInternet.SetActive(true);
             }
             OpenPanel(energyPanel);
+            SetAllButtons();
             SetBloodAnim();
         }
     }

@@ -241,6 +241,7 @@ public class EnergyHandler : MonoBehaviour
 
 	private void UpdateEnergyWithPlayfab()
 	{
+		PlayFabClientAPI.GetTime(new GetTimeRequest(), OnGetTimeSuccess, OnGetTimeFail);
 	}
 
 	internal void UpdateEnergyTillNow(bool updateDaily)
@@ -261,6 +262,7 @@ public class EnergyHandler : MonoBehaviour
 		{
 			noInternet.SetActive(value: true);
 		};
+		PlayFabClientAPI.GetTime(new GetTimeRequest(), onGetTimeSuccess, onGetTimeFail);
 	}
 
 	internal void SetFleeEnergy()
@@ -280,5 +282,6 @@ public class EnergyHandler : MonoBehaviour
 
 	internal void SetTimeEnergy()
 	{
+		PlayFabClientAPI.GetTime(new GetTimeRequest(), OnGetTimeEnergySuccess, OnGetTimeEnergyFail);
 	}
 }

@@ -70,9 +70,8 @@ public class ObjectPooler : MonoBehaviour
       for (int i = 0; i < item.pooledAmount; i++)
       {
         if (item.pooledBullet == null) continue;
-        // This returns rather than continues, so one Photon item while connected stops local
-        // creation for every later entry in the list too.
-        if (item.hasPhotonView && PhotonNetwork.IsConnected) return;
+        // Photon items come from the network pool while connected.
+        if (item.hasPhotonView && PhotonNetwork.IsConnected) continue;
 
         CollisionEffectsController bull = Instantiate(item.pooledBullet, BulletParent);
         bull.gameObject.SetActive(false);
@@ -168,7 +167,7 @@ public class ObjectPooler : MonoBehaviour
       for (int i = 0; i < item.pooledAmount; i++)
       {
         if (item.pooledObject == null) continue;
-        if (item.hasPhotonView && PhotonNetwork.IsConnected) return;
+        if (item.hasPhotonView && PhotonNetwork.IsConnected) continue;
         
         GameObject obj = Instantiate(item.pooledObject, pooledObjectParent);
         obj.SetActive(false);
@@ -180,8 +179,8 @@ public class ObjectPooler : MonoBehaviour
   }
 
   /// <summary>
-  /// On the local path an exception is logged with the prefab name and rethrown. A missing entry
-  /// gives null, which then throws at the position assignment.
+  /// On the local path an exception is logged with the prefab name and rethrown. A missing entry,
+  /// or an empty pool that may not grow, gives null.
   /// </summary>
   public GameObject GetPooledObject(GameObject go, Vector3 pos = new Vector3(), Quaternion rot = new Quaternion())
   {
@@ -202,6 +201,8 @@ public class ObjectPooler : MonoBehaviour
         Console.WriteLine(e);
         throw;
       }
+      if (obj == null)
+        return null;
       
       obj.transform.position = pos;
       obj.transform.rotation = rot;

@@ -46,13 +46,16 @@ public class PackSelect : MonoBehaviour
   {
     SetPrice(buttons.buyCoinsButton.gameObject, buttons.coinsPrice);
     SetPrice(buttons.buySoulsButton.gameObject, buttons.soulsPrice);
-    // Owned packs hide both buy buttons. Unowned packs hide select and selected and rebind the buy
-    // handlers.
+    // Owned packs hide both buy buttons and bind select. Unowned packs hide select and selected and
+    // rebind the buy handlers.
     if (PlayerGlobalSettings.Instance.OpenedPacks.Contains((int)buttons.type))
     {
       buttons.buttonImage.sprite = buttons.openSprite;
       buttons.buyCoinsButton.gameObject.SetActive(false);
       buttons.buySoulsButton.gameObject.SetActive(false);
+      buttons.selectButton.gameObject.SetActive(true);
+      buttons.selectButton.onClick.RemoveAllListeners();
+      buttons.selectButton.onClick.AddListener(() => SetSelectButton(buttons));
     }
     else
     {
@@ -74,11 +77,12 @@ public class PackSelect : MonoBehaviour
   }
 
   /// <summary>
-  /// Expects a Text component among the button's children.
+  /// Expects a Text component among the button's children; found also while an owned pack's button
+  /// is hidden.
   /// </summary>
   private void SetPrice(GameObject go, int price)
   {
-    go.GetComponentInChildren<Text>().text = price.ToString();
+    go.GetComponentInChildren<Text>(true).text = price.ToString();
   }
 
   public void ShowPanel()
@@ -120,11 +124,6 @@ public class PackSelect : MonoBehaviour
       item.anim.enabled = false;
       item.particles.SetActive(false);
     }
-    
-
-    // Clears every opened pack and saves, so no purchase persists past closing the panel.
-    PlayerGlobalSettings.Instance.OpenedPacks.Clear();
-    PlayerGlobalSettings.Instance.SaveToDefaultPath();
   }
 
   private void BuyCoins(ButtonSetup buttons)

@@ -68,6 +68,10 @@ internal class SoulsCheatButton : MonoBehaviour
     private IEnumerator Start()
     {
         cheatMenu.SetActive(false);
+        if (button != null)
+        {
+            button.gameObject.SetActive(false);
+        }
 
         yield return new WaitWhile(() => !StaticSettings.UseCheatForTest);
 

@@ -301,8 +301,8 @@ namespace ArtificialIntelligence
             {
                 // Equal and opposite forces above and below the pivot form a torque that rights
                 // the chest; the extra upward force on the top point also lifts the chest.
-                iBalance.chestRb.AddForceAtPosition(new Vector3(0.0f, iBalance.uprightForce + iBalance.additionalUpwardForce, 0.0f), transform.position + (Vector3) ((Vector2) transform.TransformPoint(new Vector3(0.0f, iBalance.uprightOffset, 0.0f))), ForceMode2D.Force);
-                iBalance.chestRb.AddForceAtPosition(new Vector3(0.0f, -iBalance.uprightForce, 0.0f), transform.position + (Vector3) ((Vector2) transform.TransformPoint(new Vector3(0.0f, -iBalance.uprightOffset, 0.0f))), ForceMode2D.Force);
+                iBalance.chestRb.AddForceAtPosition(new Vector3(0.0f, iBalance.uprightForce + iBalance.additionalUpwardForce, 0.0f), (Vector3) ((Vector2) transform.TransformPoint(new Vector3(0.0f, iBalance.uprightOffset, 0.0f))), ForceMode2D.Force);
+                iBalance.chestRb.AddForceAtPosition(new Vector3(0.0f, -iBalance.uprightForce, 0.0f), (Vector3) ((Vector2) transform.TransformPoint(new Vector3(0.0f, -iBalance.uprightOffset, 0.0f))), ForceMode2D.Force);
             }
             if (iBalance.dampenAngularForce > 0f)
             {

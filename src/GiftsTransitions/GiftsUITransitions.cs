@@ -44,10 +44,15 @@ namespace GiftsTransitions
 
         private void Awake()
         {
+            Pack.onBuyPack += OnBuyPack;
+            // The slide plane's animator takes the Activate and Deactivate triggers.
+            currentAnimator = slidePlane.GetComponent<Animator>();
+            CreateAsset();
         }
 
         private void Start()
         {
+            StartCoroutine(StartWithDelay());
         }
 
         private void OnBuyPack()
@@ -113,6 +118,7 @@ namespace GiftsTransitions
 
         private void OnDestroy()
         {
+            Pack.onBuyPack -= OnBuyPack;
         }
 
         private void Update()
@@ -171,18 +177,33 @@ namespace GiftsTransitions
             StartTimer(timeToReg);
         }
 
+        /// <summary>
+        /// Counts down what is left of the current interval; at its end the wheel button shows.
+        /// </summary>
         private void StartTimer(DateTime serverTime)
         {
+            rewardTimer.StartTimer(this, serverTime.Ticks, data.lastGiftTime, times.rouletteTimes[data.currentUsedTimeID].timeInMinutes,
+                RewardTimer.TimeType.InMinutes, timer, ActivateRouletteButton);
         }
 
+        /// <summary>
+        /// The daily gift is due 24 hours after the last one was taken. Until then the wheel, or its
+        /// countdown, is shown for this time.
+        /// </summary>
         internal bool isDailyReady(long timeToCheck, Action OnReadyCallback = null)
         {
+            if (rewardReadiness.isReady(timeToCheck, rewardComponent.data.lastGiftTime, 24f, RewardReadiness.TimeType.InHours, OnReadyCallback))
+            {
+                return true;
+            }
+
+            SetCurrentTime(new DateTime(timeToCheck));
             return false;
         }
 
         internal bool isReadyRoulette(long timeToCheck)
         {
-            return false;
+            return rewardReadiness.isReady(timeToCheck, data.lastGiftTime, times.rouletteTimes[data.currentUsedTimeID].timeInMinutes, RewardReadiness.TimeType.InMinutes);
         }
 
         internal void ResetTimerAsset()
@@ -192,8 +213,9 @@ namespace GiftsTransitions
                 CreateAsset();
             }
 
-            // Both values are zeroed before EndCheckingForRoulette saves. The end result is a
-            // hidden button with no listeners and a saved zero state.
+            // The values are zeroed before EndCheckingForRoulette saves. The end result is a
+            // hidden button with no listeners and a saved zero state, so the intervals start over.
+            data.nextID = 0;
             data.currentUsedTimeID = 0;
             data.lastGiftTime = 0;
 

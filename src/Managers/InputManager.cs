@@ -172,7 +172,7 @@ namespace Managers
                 return false;
             }
 
-            return (PlayerGlobalSettings.Instance.ControlsType == (int)InputType.moveAndShoot && selector.sideFire.GetButton());
+            return (PlayerGlobalSettings.Instance.ControlsType == (int)InputType.joyAndButs && selector.sideFire.GetButton());
         }
 
         private bool IsEditor()

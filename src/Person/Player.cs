@@ -418,11 +418,11 @@ namespace Person
                     //First force is upwards
                     //Second force is the downwards
                     //Pushing character after his flip, so it goes up until 0 angle
-                    iBalance.chestRb.AddForceAtPosition(new Vector3(0, iBalance.uprightForce + iBalance.additionalUpwardForce, 0), transform.position + transform.TransformPoint(new Vector3(0, iBalance.uprightOffset, 0)), ForceMode2D.Force);
+                    iBalance.chestRb.AddForceAtPosition(new Vector3(0, iBalance.uprightForce + iBalance.additionalUpwardForce, 0), transform.TransformPoint(new Vector3(0, iBalance.uprightOffset, 0)), ForceMode2D.Force);
                     // The opposing pairs act about uprightOffset above and below and make a torque
                     // toward vertical. Their vertical forces largely cancel, apart from
                     // additionalUpwardForce.
-                    iBalance.chestRb.AddForceAtPosition(new Vector3(0, -iBalance.uprightForce, 0), transform.position + transform.TransformPoint(new Vector3(0, -iBalance.uprightOffset, 0)), ForceMode2D.Force);
+                    iBalance.chestRb.AddForceAtPosition(new Vector3(0, -iBalance.uprightForce, 0), transform.TransformPoint(new Vector3(0, -iBalance.uprightOffset, 0)), ForceMode2D.Force);
                 }
 
                 if (iBalance.dampenAngularForce > 0)

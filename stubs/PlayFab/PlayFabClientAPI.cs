@@ -1,5 +1,6 @@
-// Stand-in for the PlayFab client SDK (PlayFabClientAPI, PlayFabError): no sign-in service. Nobody is ever logged in,
-// GetTime answers with this machine's UTC time, and every call that needs a login fails through its error callback.
+// Stand-in for the PlayFab client SDK (PlayFabClientAPI, PlayFabError): no sign-in service. Nobody is logged in unless a
+// test sets LoggedIn (Engine.Reset clears it), GetTime answers with this machine's UTC time, and every call that needs a
+// login fails through its error callback.
 // Answers come on the next frame, as a web call's would.
 using System;
 using System.Collections.Generic;
@@ -30,7 +31,10 @@ namespace PlayFab
 
     public static class PlayFabClientAPI
     {
-        public static bool IsClientLoggedIn() => false;
+        public static bool LoggedIn;
+        static PlayFabClientAPI() { Engine.Resetting += () => LoggedIn = false; }
+
+        public static bool IsClientLoggedIn() => LoggedIn;
 
         public static void GetTime(GetTimeRequest request, Action<GetTimeResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {

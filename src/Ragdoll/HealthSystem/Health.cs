@@ -127,6 +127,9 @@ namespace Ragdoll.HealthSystem
                 // The aquaShield null check keeps this from being set again on every later hit.
                 if (specials.specialType == SpecialType.Aquaman && specials.aquaShield == null && health <= GlobalController.instance.gameSettings.specials.healthToEnable)
                     specials.SetAquaManShield();
+
+                // A hit puts the Witcher's shield up, unless one is still up.
+                specials.WitcherShield();
             }
 
             // The invoke is cancelled by its string name, so renaming DeadpoolHeal breaks this

@@ -67,6 +67,8 @@ namespace Ragdoll.Menu
                 return;
             }
             AudioManager.instance?.PlayOneShotUiMixer(AudioManager.instance.audioFiles?.fightButton);
+            // A match from the menu is a new one: Launcher waits for the mode instead of continuing the last PvP series.
+            PlayerGlobalSettings.Instance.isFromPvp = false;
             if (mode == OnlineMode)
                 LevelManager.LoadGame(mode);
             else

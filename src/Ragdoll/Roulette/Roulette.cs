@@ -45,8 +45,8 @@ namespace Ragdoll.Roulette
 
             foreach (Item item in itemsInGroup)
             {
-                item.DataInitialization();
                 item.groupType = groupType;
+                item.DataInitialization();
             }
         }
 

@@ -201,7 +201,7 @@ namespace Ragdoll.Roulette
             else if (itemInstance.groupType == GroupType.skins)
             {
                 if (itemInstance.itemType == ItemType.usual && !IsHasClosedSkin()) { return ExchangeCharacter(pickedCharacter, itemInstance); }
-                else if (itemInstance.itemType == ItemType.rare && !IsHasClosedSkin()) { return ExchangeCharacter(pickedSpecialCharacter, itemInstance); }
+                else if (itemInstance.itemType == ItemType.rare && !IsHasClosedSpecialSkin()) { return ExchangeCharacter(pickedSpecialCharacter, itemInstance); }
                 else { return itemInstance; }
             }
             else { return itemInstance; }

@@ -286,7 +286,8 @@ namespace Ragdoll.Upgrades
                 return tier1.levelsToEndTier * i + tier2.levelsToEndTier * i + curData.level * i;
             }
             else
-                return int.MaxValue;
+                // A maxed upgrade costs int.MaxValue in all, which no balance reaches; more would wrap negative.
+                return int.MaxValue - info.coinPrice;
             //i is a multiplier for price normalizing and keep the progression simple
         }
         private int ExtraSouls(int i)
@@ -488,7 +489,8 @@ namespace Ragdoll.Upgrades
                 return tier1.levelsToEndTier * i + tier2.levelsToEndTier * i + curData.level * i;
             }
             else
-                return int.MaxValue;
+                // A maxed upgrade costs int.MaxValue in all, which no balance reaches; more would wrap negative.
+                return int.MaxValue - info.coinPrice;
             //i is a multiplier for price normalizing and keep the progression simple
         }
         private int ExtraSouls(int i)

@@ -8,7 +8,7 @@ namespace UnityEngine.UI.Extensions.CharacterStore
     /// <summary>
     /// One hero of the store: its model on the store stage, its saved state (Save/Characters/), how
     /// it is sold and its cell. The Setup methods wire the store's buttons for this hero; the int
-    /// passed to them is the game mode that Play starts.
+    /// passed to them is the index of the hero shown, this one.
     /// </summary>
     [Serializable]
     public class Character
@@ -145,7 +145,7 @@ namespace UnityEngine.UI.Extensions.CharacterStore
             });
         }
 
-        // Play chooses this hero and starts the game mode.
+        // Play chooses this hero; the menu's play buttons start the match.
         void SetupPlay(Button play, int index, Action unselectOthers, Image img)
         {
             play.gameObject.SetActive(true);
@@ -153,11 +153,6 @@ namespace UnityEngine.UI.Extensions.CharacterStore
             play.onClick.AddListener(() =>
             {
                 Select(unselectOthers, img);
-                // A match needs energy, as in the menu.
-                if (PlayerGlobalSettings.Instance.Energy > 0)
-                    LevelManager.LoadGame(index);
-                else
-                    MonoDebug.Log("not enough energy", true);
             });
         }
 

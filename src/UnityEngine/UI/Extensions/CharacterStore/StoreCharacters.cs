@@ -78,8 +78,8 @@ namespace UnityEngine.UI.Extensions.CharacterStore
         /// </summary>
         internal void AssignIndex(int _index)
         {
-            // This stored index, not the scrolled characterIndex, is what gets passed to every
-            // button setup call.
+            // The stored index is what gets passed to every button setup call; each index change
+            // assigns the hero shown.
             index = _index;
         }
 
@@ -95,6 +95,7 @@ namespace UnityEngine.UI.Extensions.CharacterStore
                 if (maker.all.Count > 0)
                     if (maker.all[characterIndex] != null)
                     {
+                        AssignIndex(characterIndex);
                         // Every character is parked 100 units up and only the chosen one is
                         // returned to the origin, so exactly one is in view.
                         foreach (var i in maker.all)
