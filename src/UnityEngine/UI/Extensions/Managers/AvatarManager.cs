@@ -7,15 +7,13 @@ namespace UnityEngine.UI.Extensions.Managers
 {
     /// <summary>
     /// The load screen's two hero avatars: the local player on the left, the opponent on the right.
-    /// Online each client sends its hero by the SetAvatar RPC; offline LevelManager sets the mode.
+    /// Online each client sends its hero by the SetAvatar RPC; in a game against bots SetLevelID shows the local hero.
     /// </summary>
     public class AvatarManager : MonoBehaviour
     {
         [SerializeField] Image leftAvatar;
         [SerializeField] Image rightAvatar;
         [SerializeField] List<DailyReward.Avatar> avatars = new List<DailyReward.Avatar>();
-        // The load screen's view for each game mode; only the one of the mode being loaded is shown.
-        [SerializeField] GameObject[] modeViews = new GameObject[0];
 
         [PunRPC]
         void SetAvatar(int actor, string heroName)
@@ -39,10 +37,6 @@ namespace UnityEngine.UI.Extensions.Managers
         /// </summary>
         internal void SetLevelID(int id)
         {
-            for (int i = 0; i < modeViews.Length; i++)
-            {
-                modeViews[i].SetActive(i == id);
-            }
             ShowAvatar(leftAvatar, GetHeroType().ToString());
         }
 
