@@ -21,8 +21,6 @@ public class BulletDestroy : MonoBehaviour
     private void Awake()
     {
         colCon = GetComponent<CollisionEffectsController>();
-        if(colCon!=null)
-            lifeMod = colCon.lifeTimeMod;
         col = GetComponent<Collider2D>();
         tr = GetComponentsInChildren<TrailRenderer>();
         spr = GetComponent<SpriteRenderer>();
@@ -48,6 +46,8 @@ public class BulletDestroy : MonoBehaviour
             tr[i].Clear();
         }
         rb.constraints = RigidbodyConstraints2D.None;
+        if(colCon!=null)
+            lifeMod = colCon.lifeTimeMod;
         if (type == disableType.lifeTime || type == disableType.lifeTimeAndCollision)
             Invoke(nameof(DisableObject), lifeTime + lifeMod);
     }

@@ -71,7 +71,6 @@ public class CollisionEffectsController : MonoBehaviour
         noTarget = false;
         col.enabled = true;
         extraDamage = 0;
-        lifeTimeMod = 0;
         crabSpeedMod = 0;
         canDamage = true;
         EnableVirtual();
@@ -88,6 +87,8 @@ public class CollisionEffectsController : MonoBehaviour
     void OnDisable()
     {
         targetTransform = null;
+        // The lifetime bonus is set before the next enable, so it is cleared here rather than there.
+        lifeTimeMod = 0;
         // The collider is turned off while the object sits inactive in the pool.
         col.enabled = false;
         StopAllCoroutines();

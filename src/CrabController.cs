@@ -171,7 +171,7 @@ public class CrabController : MonoBehaviour
     IEnumerator TimerDeathAnim()
     {
         // The death animation starts 0.35 seconds before the explosion timer, so the two line up.
-        yield return new WaitForSeconds(colCon.timeToExplosion - 0.35f);
+        yield return new WaitForSeconds(colCon.timeToExplosion + colCon.lifeTimeMod - 0.35f);
         DeathAnim();
     }
     [PunRPC]

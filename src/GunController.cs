@@ -193,7 +193,6 @@ public class GunController : MonoBehaviour
 
         EventManager.OnRaisedGun(this);
         SetAim(true);
-        DisableNotTakenEffect();
         if (PhotonNetwork.IsConnected)
         {
             PhotonView view = null;
@@ -228,6 +227,7 @@ public class GunController : MonoBehaviour
         {
             GunTaken();
             StopDisableGun();
+            DisableNotTakenEffect();
             canBeTaken = false;
             col.enabled = false;
 
@@ -237,6 +237,7 @@ public class GunController : MonoBehaviour
                 player.RPC("GetGun", RpcTarget.All, pView.ViewID);
             }
         }
+        else gp = null;
     }
     #endregion
 
@@ -251,6 +252,7 @@ public class GunController : MonoBehaviour
         {
             GunTaken();
             StopDisableGun();
+            DisableNotTakenEffect();
             canBeTaken = false;
             col.enabled = false;
             // Offline, id 0 stands for the local player and 1 for anyone else; SetUpgrades passes
@@ -273,6 +275,7 @@ public class GunController : MonoBehaviour
                 EventManager.OnTargetGetGun(this, gp.player.current);
             }
         }
+        else gp = null;
     }
 
     /// <summary>
@@ -595,11 +598,11 @@ public class GunController : MonoBehaviour
     {
         bullet.transform.position = shootPoint.position;
         bullet.transform.rotation = Quaternion.FromToRotation(Vector3.right, joystick.normalized);
+        bullet.lifeTimeMod = upgrades.BulletLifeTime;
         bullet.gameObject.SetActive(true);
         bullet.shootedUnit = gp.user;
         bullet.extraDamage = upgrades.Damage;
         bullet.targetTransform = gp.otherTarget;
-        bullet.lifeTimeMod = upgrades.BulletLifeTime;
         bullet.crabSpeedMod = upgrades.CrabSpeed;
 
         SetBulletLayer(bullet);

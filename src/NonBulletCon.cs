@@ -22,7 +22,7 @@ public class NonBulletCon : CollisionEffectsController
 
     void ApplyNonBulletForce(Collision2D other)
     {
-        if (effectsList.damagebleType == DamagebleType.Traps && effectsList.trapsType == TrapsType.Saw)
+        if (effectsList.damagebleType == DamagebleType.Traps && effectsList.trapsType == TrapsType.Saw && trapAudioData != null)
             AudioManager.instance?.PlayOneShotShootMixer(trapAudioData.damageClip);
 
         // Offline, or without a view, the impulse is applied locally using the first contact

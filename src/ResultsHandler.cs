@@ -120,9 +120,9 @@ public class ResultsHandler : BaseViewPresenter, IOnEventCallback
         }
         offer = FindObjectOfType<CustomOffer>();
         settingsCanvas.worldCamera = gameCam;
-        DisableObjects();
         buttonsS = buttons.GetComponentsInChildren<SLayout>();
         chestBannerS = chestBanner.GetComponentsInChildren<SLayout>();
+        DisableObjects();
         mm = GetComponent<MultiplayerManager>();
         // Online play takes its last-round signal from elsewhere, so the offline matchData check
         // below is skipped.
@@ -411,7 +411,7 @@ public class ResultsHandler : BaseViewPresenter, IOnEventCallback
             DailyQuestData.Instance.AddStatistic(DailyStatName.flawless, 1);
         }
 
-        PlayFabStats.instance.IncrementLocalStat(StatName.winStreak, 1, false);
+        if (!lose) PlayFabStats.instance.IncrementLocalStat(StatName.winStreak, 1, false);
 
         // These track which build indexes and level settings have been played, and each is added
         // only once.

@@ -7,9 +7,9 @@ public class SetGlowShaderTexture : MonoBehaviour
 
 	private Image im;
 
-	private void Start()
+	private void Awake()
 	{
-		// im is assigned only in SetTexture, so that must run before Start.
+		im = GetComponent<Image>();
 		prevTex = im.material.GetTexture("Texture2D_6C807599");
 	}
 

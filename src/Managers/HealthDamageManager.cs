@@ -286,7 +286,7 @@ namespace Managers
 
         void CheckBots()
         {
-            if (!PhotonNetwork.IsConnected && bots.Count <= 0 && !tutorial)
+            if (!finished && !PhotonNetwork.IsConnected && bots.Count <= 0 && !tutorial)
             {
                 Messenger<bool>.Broadcast("winPanel", false);
                 finished = true;
@@ -322,8 +322,10 @@ namespace Managers
             else
             {
                 KillWithLowHp(damageDealer, damageTaker);
-                CheckLocalPlayerKillWeapon();
-                CheckOtherPlayerKillWeapon();
+                if (damageDealer != null && damageDealer == currentPlayerTarg)
+                    CheckLocalPlayerKillWeapon();
+                else if (damageDealer != null && damageTaker == currentPlayerTarg)
+                    CheckOtherPlayerKillWeapon();
                 CheckIfDeathByTrap(damageDealer, damageTaker);
 
                 recalcDamage = healthDict[damageTaker].heathClass.health;
@@ -376,7 +378,7 @@ namespace Managers
                     temp.damageDealt += damage;
                     damageAmount[lastHit] = temp;
 
-                    if (healthDict[taker].heathClass.health - damage < 0)
+                    if (healthDict[taker].heathClass.health - damage <= 0)
                     {
                         KillWithTrap(taker);
                     }
