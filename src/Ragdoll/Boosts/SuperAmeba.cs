@@ -6,7 +6,7 @@ using UnityEngine;
 namespace Ragdoll.Boosts
 {
     // The Ameba boost's creature, from the pool. It chases the nearest living fighter other than the one who
-    // picked it up (or whoever shoots at it), deals data.amebaDamage to the first one it touches and is spent.
+    // picked it up, deals data.amebaDamage to the first one it touches and is spent.
     // Shots and blasts wear its hp down; after its work time it is gone too.
     internal class SuperAmeba : MonoBehaviour, IDamageable
     {
@@ -99,11 +99,9 @@ namespace Ragdoll.Boosts
             return owner;
         }
 
-        // Whoever shoots at it becomes its prey.
+        // Nothing is credited for hitting it.
         public void SetDamageFrom(Target tg)
         {
-            if (tg != null && tg != owner)
-                prey = tg;
         }
 
         public bool Alive()
