@@ -6,7 +6,6 @@ namespace UnityEngine.Android
 {
     public struct Permission
     {
-        public const string ExternalStorageRead = "android.permission.READ_EXTERNAL_STORAGE";
         public const string ExternalStorageWrite = "android.permission.WRITE_EXTERNAL_STORAGE";
 
         public static readonly HashSet<string> Granted = new HashSet<string>();

@@ -10,7 +10,6 @@ namespace ChartboostSDK
         readonly string name;
         CBLocation(string name) { this.name = name; }
         public static readonly CBLocation Default = new CBLocation("Default");
-        public static CBLocation locationFromName(string name) => new CBLocation(name);
         public override string ToString() => name;
         public override bool Equals(object obj) => obj is CBLocation other && other.name == name;
         public override int GetHashCode() => name.GetHashCode();

@@ -38,7 +38,6 @@ namespace UnityEngine.Networking
         volatile bool finished;
         Result outcome = Result.InProgress;
         string errorText;
-        long code;
         long received;
 
         public string url { get; set; }
@@ -55,12 +54,8 @@ namespace UnityEngine.Networking
 
         public bool isDone => finished;
         public Result result => finished ? outcome : Result.InProgress;
-        public bool isNetworkError => result == Result.ConnectionError;
-        public bool isHttpError => result == Result.ProtocolError;
         public string error => finished ? errorText : null;
-        public long responseCode => Interlocked.Read(ref code);
         public ulong downloadedBytes => (ulong)Interlocked.Read(ref received);
-        public float downloadProgress => finished ? 1f : 0f;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -81,7 +76,6 @@ namespace UnityEngine.Networking
                 timer.CancelAfter(TimeSpan.FromSeconds(seconds));
                 using var request = new HttpRequestMessage(new HttpMethod(method ?? kHttpVerbGET), address);
                 using var response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, timer.Token);
-                Interlocked.Exchange(ref code, (long)response.StatusCode);
                 var body = await response.Content.ReadAsByteArrayAsync(timer.Token);
                 Interlocked.Exchange(ref received, body.LongLength);
                 if (downloadHandler != null) { downloadHandler.bytes = body; downloadHandler.isDone = true; }

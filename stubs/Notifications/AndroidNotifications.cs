@@ -56,9 +56,6 @@ namespace Unity.Notifications.Android
             return id;
         }
 
-        public static void CancelNotification(int id) => Scheduled.RemoveAll(s => s.id == id);
-        public static void CancelAllScheduledNotifications() => Scheduled.Clear();
-        public static void CancelAllDisplayedNotifications() { }
         public static void CancelAllNotifications() => Scheduled.Clear();
     }
 }

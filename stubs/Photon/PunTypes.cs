@@ -30,7 +30,6 @@ namespace Photon.Pun
         }
 
         public bool IsWriting { get; }
-        public bool IsReading => !IsWriting;
         public void SendNext(object obj) { if (IsWriting) data.Add(obj); else Debug.LogError("Error: you cannot write/send to this stream as it's not writing!"); }
         public object ReceiveNext()
         {

@@ -24,11 +24,6 @@ namespace PlayFab
         public override string ToString() => GenerateErrorReport();
     }
 
-    public static class PlayFabSettings
-    {
-        public static string TitleId;
-    }
-
     public static class PlayFabClientAPI
     {
         public static bool LoggedIn;

@@ -33,8 +33,6 @@ namespace UnityEngine.Purchasing
         public string productId;
         public OnPurchaseCompletedEvent onPurchaseComplete = new OnPurchaseCompletedEvent();
         public OnPurchaseFailedEvent onPurchaseFailed = new OnPurchaseFailedEvent();
-        public Text titleText;
-        public Text descriptionText;
         public Text priceText;
         public Product product;
 
@@ -60,7 +58,5 @@ namespace UnityEngine.Purchasing
             onPurchaseComplete.Invoke(e.purchasedProduct);
             return PurchaseProcessingResult.Complete;
         }
-
-        public void OnPurchaseFailed(Product p, PurchaseFailureReason reason) => onPurchaseFailed.Invoke(p, reason);
     }
 }

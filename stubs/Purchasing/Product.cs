@@ -56,10 +56,8 @@ namespace UnityEngine.Purchasing
     {
         public ProductDefinition definition { get; private set; }
         public ProductMetadata metadata { get; private set; }
-        public bool availableToPurchase { get; set; } = true;
         public string transactionID { get; set; }
         public string receipt { get; set; }
-        public bool hasReceipt => !string.IsNullOrEmpty(receipt);
 
         public Product(ProductDefinition definition, ProductMetadata metadata, string transactionID = null, string receipt = null)
         {

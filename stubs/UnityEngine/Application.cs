@@ -12,22 +12,14 @@ namespace UnityEngine
     public static class Application
     {
         public static string persistentDataPath { get; internal set; } = Path.Combine(Path.GetTempPath(), "game-data");
-        public static string dataPath => Path.Combine(persistentDataPath, "Data");
         public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static string temporaryCachePath => Path.GetTempPath();
         public static string version { get; set; } = "1.0";
         public static string identifier { get; set; } = "com.game.ragdoll";
-        public static string productName { get; set; } = "Ragdoll";
-        public static string companyName { get; set; } = "";
-        public static string unityVersion => "2019.4";
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static bool isEditor => false;
-        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
         public static bool isPlaying => true;
-        public static bool isFocused { get; set; } = true;
         public static NetworkReachability internetReachability { get; internal set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static event Action quitting;

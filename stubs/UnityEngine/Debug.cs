@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static bool isDebugBuild => true;
         public static readonly List<(Vector3 start, Vector3 end, Color color)> Lines = new List<(Vector3, Vector3, Color)>();
         static Debug() { Engine.Resetting += () => Lines.Clear(); }
         static void Write(string kind, object message)
@@ -36,6 +35,5 @@ namespace UnityEngine
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) => Lines.Add((start, end, color));
         public static void DrawRay(Vector3 start, Vector3 dir) => Lines.Add((start, start + dir, Color.white));
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) => Lines.Add((start, start + dir, color));
-        public static void Break() { }
     }
 }

@@ -39,8 +39,6 @@ namespace UnityEngine
         public static void AddScene(string name, Action build = null) => scenes.Add((name, build));
         public static void AddResource(string path, Object asset) => Resources.assets[path] = asset;
         public static void PressKey(KeyCode key) => Input.pressed.Add(key);
-        public static void HoldKey(KeyCode key, bool held) { if (held) { Input.held.Add(key); Input.pressed.Add(key); } else { Input.held.Remove(key); Input.released.Add(key); } }
-        public static void SetTouches(params Touch[] touches) => Input.touchList = touches.ToList();
         public static void Later(Action action) => later.Add(action);
 
         // A prefab: a template object that is never woken; Instantiate gives active, woken copies.

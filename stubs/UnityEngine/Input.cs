@@ -8,30 +8,21 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
     public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Alpha0 = 48, Alpha1, Alpha2, Alpha3, A = 97, D = 100, S = 115, W = 119, UpArrow = 273, DownArrow, RightArrow, LeftArrow, Mouse0 = 323, Mouse1, Mouse2 }
 
     public static class Input
     {
-        internal static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(), released = new HashSet<KeyCode>();
+        internal static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
         internal static List<Touch> touchList = new List<Touch>();
         public static Vector3 mousePosition { get; set; }
-        public static bool multiTouchEnabled { get; set; } = true;
         public static bool GetKeyDown(KeyCode key) => pressed.Contains(key);
-        public static bool GetKey(KeyCode key) => held.Contains(key) || pressed.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => released.Contains(key);
-        public static bool GetMouseButtonDown(int button) => pressed.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => released.Contains(KeyCode.Mouse0 + button);
+        public static bool GetKey(KeyCode key) => pressed.Contains(key);
         public static int touchCount => touchList.Count;
         public static Touch[] touches => touchList.ToArray();
-        public static Touch GetTouch(int index) => touchList[index];
         public static float GetAxis(string axisName) => axisName == "Horizontal" ? (GetKey(KeyCode.RightArrow) || GetKey(KeyCode.D) ? 1 : 0) - (GetKey(KeyCode.LeftArrow) || GetKey(KeyCode.A) ? 1 : 0) : 0;
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-        internal static void EndFrame() { pressed.Clear(); released.Clear(); }
-        internal static void Reset() { pressed.Clear(); held.Clear(); released.Clear(); touchList.Clear(); mousePosition = Vector3.zero; }
+        internal static void EndFrame() => pressed.Clear();
+        internal static void Reset() { pressed.Clear(); touchList.Clear(); mousePosition = Vector3.zero; }
     }
 }

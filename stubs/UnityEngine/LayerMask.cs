@@ -15,7 +15,6 @@ namespace UnityEngine
         public int value { get => m_Bits; set => m_Bits = value; }
         public static implicit operator int(LayerMask m) => m.m_Bits;
         public static implicit operator LayerMask(int i) => new LayerMask { m_Bits = i };
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? layerNames[layer] ?? "" : "";
         public static int NameToLayer(string layerName) => System.Array.IndexOf(layerNames, layerName);
         public static int GetMask(params string[] layerNames)
         {

@@ -167,7 +167,6 @@ namespace UnityEngine
 
         public static Quaternion Inverse(Quaternion rotation) => new Quaternion(-rotation.x, -rotation.y, -rotation.z, rotation.w);
 
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
         public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
         {
             float dot = Dot(a, b);
@@ -202,15 +201,6 @@ namespace UnityEngine
         }
         public void Normalize() { this = Normalize(this); }
         [JsonIgnore] public Quaternion normalized => Normalize(this);
-
-        public void ToAngleAxis(out float angle, out Vector3 axis)
-        {
-            Quaternion q = Normalize(this);
-            if (q.w < 0F) q = new Quaternion(-q.x, -q.y, -q.z, -q.w);
-            angle = 2F * (float)Math.Acos(Math.Min(q.w, 1F)) * Mathf.Rad2Deg;
-            float s = (float)Math.Sqrt(Math.Max(0F, 1F - q.w * q.w));
-            axis = s < 0.0001F ? Vector3.right : new Vector3(q.x / s, q.y / s, q.z / s);
-        }
 
         public override bool Equals(object other) => other is Quaternion q && Equals(q);
         public bool Equals(Quaternion other) => x == other.x && y == other.y && z == other.z && w == other.w;

@@ -47,16 +47,6 @@ namespace UnityEngine
             }
         }
 
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                double u;
-                lock (sync) u = rng.NextDouble();
-                return onUnitSphere * (float)Math.Cbrt(u);
-            }
-        }
-
         // Uniformly distributed rotation (Shoemake).
         public static Quaternion rotation
         {
@@ -68,6 +58,5 @@ namespace UnityEngine
                 return new Quaternion((float)(a * Math.Sin(u2)), (float)(a * Math.Cos(u2)), (float)(b * Math.Sin(u3)), (float)(b * Math.Cos(u3)));
             }
         }
-        public static Quaternion rotationUniform => rotation;
     }
 }

@@ -12,6 +12,5 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object => Load(path) as T ?? (Load(path) is GameObject g ? g.GetComponent<T>() : null);
         public static Object Load(string path, Type systemTypeInstance) => Load(path);
         public static T[] LoadAll<T>(string path) where T : Object => assets.Where(p => p.Key.StartsWith(path)).Select(p => p.Value).OfType<T>().ToArray();
-        public static void UnloadUnusedAssets() { }
     }
 }

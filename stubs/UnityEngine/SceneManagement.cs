@@ -15,9 +15,7 @@ namespace UnityEngine.SceneManagement
         public int buildIndex => index;
         public string path => name == null ? null : "Assets/Scenes/" + name + ".unity";
         public bool isLoaded => index == SceneManager.activeIndex || index == -1;
-        public bool IsValid() => index >= -1 && index < Engine.scenes.Count;
         public int handle => index;
-        public int rootCount => GetRootGameObjects().Length;
         public GameObject[] GetRootGameObjects()
         {
             int i = index;
@@ -42,13 +40,8 @@ namespace UnityEngine.SceneManagement
                 try { ((UnityAction<Scene, LoadSceneMode>)d)(s, LoadSceneMode.Single); } catch (System.Exception e) { Debug.LogException(e); }
         }
 
-        public static int sceneCount => 1;
-        public static int sceneCountInBuildSettings => Engine.scenes.Count;
         public static Scene GetActiveScene() => new Scene(activeIndex);
-        public static Scene GetSceneAt(int index) => GetActiveScene();
-        public static Scene GetSceneByBuildIndex(int buildIndex) => new Scene(buildIndex);
         public static Scene GetSceneByName(string name) => new Scene(IndexOf(name));
-        public static bool SetActiveScene(Scene scene) => scene.buildIndex == activeIndex;
 
         static int IndexOf(string name)
         {

@@ -8,10 +8,7 @@ namespace UnityEngine
     {
         public static int width { get; internal set; } = 1920;
         public static int height { get; internal set; } = 1080;
-        public static float dpi { get; set; } = 320f;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Landscape;
-        public static bool fullScreen { get; set; } = true;
-        public static Rect safeArea => new Rect(0, 0, width, height);
     }
 }

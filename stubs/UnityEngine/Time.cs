@@ -7,17 +7,14 @@ namespace UnityEngine
         internal static bool inFixed;
         public static float time { get; internal set; }
         public static float deltaTime => inFixed ? fixedDeltaTime : frameDelta;
-        public static float smoothDeltaTime => deltaTime;
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float fixedTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
         public static float timeSinceLevelLoad { get; internal set; }
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
 
         internal static void Reset()
         {

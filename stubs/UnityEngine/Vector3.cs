@@ -81,7 +81,6 @@ namespace UnityEngine
             if (sqrMag < Mathf.Epsilon) return zero;
             return onNormal * (Dot(vector, onNormal) / sqrMag);
         }
-        public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal) => vector - Project(vector, planeNormal);
 
         public static float Angle(Vector3 from, Vector3 to)
         {

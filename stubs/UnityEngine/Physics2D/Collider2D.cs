@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine's 2D colliders (Collider2D and its Box, Circle, Polygon, Edge and Capsule kinds): shape state and world geometry, no contacts.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -12,14 +11,12 @@ namespace UnityEngine
         [SerializeField] bool m_UsedByEffector;
         [SerializeField] bool m_UsedByComposite;
         [SerializeField] Vector2 m_Offset;
-        [SerializeField] float m_Density = 1f;
         [SerializeField] PhysicsMaterial2D m_Material;
 
         public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
         public bool usedByEffector { get => m_UsedByEffector; set => m_UsedByEffector = value; }
         public bool usedByComposite { get => m_UsedByComposite; set => m_UsedByComposite = value; }
         public Vector2 offset { get => m_Offset; set => m_Offset = value; }
-        public float density { get => m_Density; set => m_Density = value; }
         public PhysicsMaterial2D sharedMaterial { get => m_Material; set => m_Material = value; }
         public float friction => m_Material is null ? 0.4f : m_Material.friction;
         public float bounciness => m_Material is null ? 0f : m_Material.bounciness;
@@ -39,8 +36,6 @@ namespace UnityEngine
 
         public Bounds bounds => Shape().Bounds(transform.position.z);
         public bool OverlapPoint(Vector2 point) => Shape().Contains(point);
-        public bool IsTouchingLayers(int layerMask = Physics2D.AllLayers) => false;
-        public bool IsTouching(Collider2D collider) => false;
 
         internal Vector2 World(Vector2 local) => transform.TransformPoint(offset + local);
         internal float ScaleFactor { get { var s = transform.lossyScale; return Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)); } }
@@ -58,10 +53,8 @@ namespace UnityEngine
     {
         [SerializeField] Vector2 m_Size = Vector2.one;
         [SerializeField] float m_EdgeRadius;
-        [SerializeField] bool m_AutoTiling;
         public Vector2 size { get => m_Size; set => m_Size = value; }
         public float edgeRadius { get => m_EdgeRadius; set => m_EdgeRadius = value; }
-        public bool autoTiling { get => m_AutoTiling; set => m_AutoTiling = value; }
         internal override Shape2D Shape()
         {
             var h = m_Size * 0.5f;
@@ -104,14 +97,7 @@ namespace UnityEngine
     {
         [SerializeField] Vector2[][] m_Paths = { new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) } };
         public Vector2[] points { get => (Vector2[])m_Paths[0].Clone(); set => m_Paths[0] = value is null ? new Vector2[0] : (Vector2[])value.Clone(); }
-        public int pathCount
-        {
-            get => m_Paths.Length;
-            set { var n = new Vector2[Math.Max(1, value)][]; for (int i = 0; i < n.Length; i++) n[i] = i < m_Paths.Length ? m_Paths[i] : new Vector2[0]; m_Paths = n; }
-        }
-        public int GetTotalPointCount() { int n = 0; foreach (var p in m_Paths) n += p.Length; return n; }
         public Vector2[] GetPath(int index) => (Vector2[])m_Paths[index].Clone();
-        public void SetPath(int index, Vector2[] points) => m_Paths[index] = (Vector2[])points.Clone();
         internal override Shape2D Shape()
         {
             var p = m_Paths[0];
@@ -126,8 +112,6 @@ namespace UnityEngine
         [SerializeField] Vector2[] m_Points = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
         [SerializeField] float m_EdgeRadius;
         public Vector2[] points { get => (Vector2[])m_Points.Clone(); set => m_Points = value is null ? new Vector2[0] : (Vector2[])value.Clone(); }
-        public int pointCount => m_Points.Length;
-        public int edgeCount => Math.Max(0, m_Points.Length - 1);
         public float edgeRadius { get => m_EdgeRadius; set => m_EdgeRadius = value; }
         internal override Shape2D Shape()
         {

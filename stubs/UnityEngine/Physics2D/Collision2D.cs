@@ -23,9 +23,6 @@ namespace UnityEngine
         public Vector2 point { get; set; }
         public Vector2 normal { get; set; }
         public Vector2 relativeVelocity { get; set; }
-        public float separation { get; set; }
-        public float normalImpulse { get; set; }
-        public float tangentImpulse { get; set; }
         public Collider2D collider { get; set; }
         public Collider2D otherCollider { get; set; }
         public Rigidbody2D rigidbody { get; set; }

@@ -17,7 +17,6 @@ namespace UnityEngine
         public static bool callbacksOnDisable { get; set; } = true;
 
         static readonly HashSet<(int, int)> ignoredPairs = new HashSet<(int, int)>();
-        static readonly int[] layerIgnore = new int[32];
 
         static Physics2D() { Engine.Resetting += ResetState; }
 
@@ -28,7 +27,6 @@ namespace UnityEngine
             queriesStartInColliders = true;
             callbacksOnDisable = true;
             ignoredPairs.Clear();
-            Array.Clear(layerIgnore, 0, layerIgnore.Length);
         }
 
         static (int, int) Pair(Collider2D a, Collider2D b)
@@ -42,15 +40,6 @@ namespace UnityEngine
             if (collider1 is null || collider2 is null) throw new ArgumentNullException(collider1 is null ? "collider1" : "collider2");
             if (ignore) ignoredPairs.Add(Pair(collider1, collider2)); else ignoredPairs.Remove(Pair(collider1, collider2));
         }
-        public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2) => ignoredPairs.Contains(Pair(collider1, collider2));
-
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            if (ignore) { layerIgnore[layer1] |= 1 << layer2; layerIgnore[layer2] |= 1 << layer1; }
-            else { layerIgnore[layer1] &= ~(1 << layer2); layerIgnore[layer2] &= ~(1 << layer1); }
-        }
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => (layerIgnore[layer1] & (1 << layer2)) != 0;
-        public static int GetLayerCollisionMask(int layer) => ~layerIgnore[layer];
 
         static IEnumerable<Collider2D> Candidates(int layerMask, float minDepth, float maxDepth)
         {
@@ -94,18 +83,6 @@ namespace UnityEngine
             float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
             => Cast(origin, direction, distance, layerMask, minDepth, maxDepth).FirstOrDefault();
 
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers,
-            float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-            => Cast(origin, direction, distance, layerMask, minDepth, maxDepth).ToArray();
-
-        public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers,
-            float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-            => Cast(start, end - start, (end - start).magnitude, layerMask, minDepth, maxDepth).FirstOrDefault();
-
-        public static RaycastHit2D[] LinecastAll(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers,
-            float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-            => Cast(start, end - start, (end - start).magnitude, layerMask, minDepth, maxDepth).ToArray();
-
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers,
             float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
             => Candidates(layerMask, minDepth, maxDepth).Where(c => c.Shape().OverlapsCircle(point, radius)).ToArray();
@@ -128,10 +105,6 @@ namespace UnityEngine
         public static Collider2D[] OverlapAreaAll(Vector2 pointA, Vector2 pointB, int layerMask = DefaultRaycastLayers,
             float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
             => OverlapBoxAll((pointA + pointB) * 0.5f, new Vector2(Mathf.Abs(pointA.x - pointB.x), Mathf.Abs(pointA.y - pointB.y)), 0f, layerMask, minDepth, maxDepth);
-
-        public static Collider2D OverlapArea(Vector2 pointA, Vector2 pointB, int layerMask = DefaultRaycastLayers,
-            float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-            => OverlapAreaAll(pointA, pointB, layerMask, minDepth, maxDepth).FirstOrDefault();
 
         public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers,
             float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)

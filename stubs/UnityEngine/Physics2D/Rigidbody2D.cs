@@ -22,14 +22,12 @@ namespace UnityEngine
         [SerializeField] float m_AngularVelocity;
         [SerializeField] float m_Mass = 1f;
         [SerializeField] float m_LinearDrag;
-        [SerializeField] float m_AngularDrag = 0.05f;
         [SerializeField] float m_GravityScale = 1f;
         [SerializeField] float m_Inertia = -1f;
         [SerializeField] Vector2 m_CenterOfMass;
         [SerializeField] RigidbodyType2D m_BodyType;
         [SerializeField] RigidbodyConstraints2D m_Constraints;
         [SerializeField] bool m_Simulated = true;
-        [SerializeField] bool m_UseAutoMass;
         [SerializeField] bool m_UseFullKinematicContacts;
         [SerializeField] bool m_Sleeping;
         [SerializeField] RigidbodyInterpolation2D m_Interpolate;
@@ -41,18 +39,11 @@ namespace UnityEngine
         public float angularVelocity { get => m_AngularVelocity; set => m_AngularVelocity = value; }
         public float mass { get => m_Mass; set => m_Mass = Mathf.Max(value, 0.0001f); }
         public float drag { get => m_LinearDrag; set => m_LinearDrag = value; }
-        public float angularDrag { get => m_AngularDrag; set => m_AngularDrag = value; }
         public float gravityScale { get => m_GravityScale; set => m_GravityScale = value; }
         public RigidbodyType2D bodyType { get => m_BodyType; set => m_BodyType = value; }
         public bool isKinematic { get => m_BodyType == RigidbodyType2D.Kinematic; set => m_BodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
         public RigidbodyConstraints2D constraints { get => m_Constraints; set => m_Constraints = value; }
-        public bool freezeRotation
-        {
-            get => (m_Constraints & RigidbodyConstraints2D.FreezeRotation) != 0;
-            set => m_Constraints = value ? m_Constraints | RigidbodyConstraints2D.FreezeRotation : m_Constraints & ~RigidbodyConstraints2D.FreezeRotation;
-        }
         public bool simulated { get => m_Simulated; set => m_Simulated = value; }
-        public bool useAutoMass { get => m_UseAutoMass; set => m_UseAutoMass = value; }
         public bool useFullKinematicContacts { get => m_UseFullKinematicContacts; set => m_UseFullKinematicContacts = value; }
         public RigidbodyInterpolation2D interpolation { get => m_Interpolate; set => m_Interpolate = value; }
         public RigidbodySleepMode2D sleepMode { get => m_SleepingMode; set => m_SleepingMode = value; }
@@ -69,7 +60,6 @@ namespace UnityEngine
             get => transform.eulerAngles.z;
             set { var e = transform.eulerAngles; transform.rotation = Quaternion.Euler(e.x, e.y, value); }
         }
-        public Vector2 centerOfMass { get => m_CenterOfMass; set => m_CenterOfMass = value; }
         public Vector2 worldCenterOfMass => GetRelativePoint(m_CenterOfMass);
 
         public float inertia
@@ -109,8 +99,6 @@ namespace UnityEngine
             ChangeVelocity(force / m_Mass * (mode == ForceMode2D.Force ? Time.fixedDeltaTime : 1f));
         }
 
-        public void AddRelativeForce(Vector2 relativeForce, ForceMode2D mode = ForceMode2D.Force) => AddForce(GetRelativeVector(relativeForce), mode);
-
         public void AddForceAtPosition(Vector2 force, Vector2 position, ForceMode2D mode = ForceMode2D.Force)
         {
             if (!TakesForces) return;
@@ -119,25 +107,14 @@ namespace UnityEngine
             ChangeAngular(r.x * force.y - r.y * force.x, mode);
         }
 
-        public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force)
-        {
-            if (!TakesForces) return;
-            m_Sleeping = false;
-            ChangeAngular(torque, mode);
-        }
-
         public void MovePosition(Vector2 position) { this.position = position; }
         public void MoveRotation(float angle) { rotation = angle; }
         public void MoveRotation(Quaternion rotation) { this.rotation = rotation.eulerAngles.z; }
 
         public void Sleep() { m_Sleeping = true; }
         public void WakeUp() { m_Sleeping = false; }
-        public bool IsSleeping() => m_Sleeping;
-        public bool IsAwake() => !m_Sleeping;
 
-        public Vector2 GetPoint(Vector2 point) => Quaternion.Euler(0f, 0f, -rotation) * (Vector3)(point - position);
         public Vector2 GetRelativePoint(Vector2 relativePoint) => position + GetRelativeVector(relativePoint);
-        public Vector2 GetVector(Vector2 vector) => Quaternion.Euler(0f, 0f, -rotation) * (Vector3)vector;
         public Vector2 GetRelativeVector(Vector2 relativeVector) => Quaternion.Euler(0f, 0f, rotation) * (Vector3)relativeVector;
         public Vector2 GetPointVelocity(Vector2 point)
         {
@@ -145,7 +122,6 @@ namespace UnityEngine
             float w = m_AngularVelocity * Mathf.Deg2Rad;
             return m_Velocity + new Vector2(-w * r.y, w * r.x);
         }
-        public Vector2 GetRelativePointVelocity(Vector2 relativePoint) => GetPointVelocity(GetRelativePoint(relativePoint));
 
         public bool OverlapPoint(Vector2 point)
         {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Animator, RuntimeAnimatorController, AnimationClip, AnimatorStateInfo and AnimatorClipInfo: plain state, the Animator records its parameters, triggers and the state last played.
+// Stand-in for UnityEngine's Animator, RuntimeAnimatorController, AnimationClip and AnimatorClipInfo: plain state, the Animator records its parameters, triggers and the state last played.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,21 +25,6 @@ namespace UnityEngine
         internal float weightValue;
         public AnimationClip clip => clipValue;
         public float weight => weightValue;
-    }
-
-    public struct AnimatorStateInfo
-    {
-        internal int shortHash, fullHash;
-        internal float time, stateLength, stateSpeed;
-        internal bool looping;
-
-        public bool IsName(string name) { int h = Animator.StringToHash(name); return h == shortHash || h == fullHash; }
-        public int shortNameHash => shortHash;
-        public int fullPathHash => fullHash;
-        public float normalizedTime => stateLength > 0 ? time / stateLength : 0f;
-        public float length => stateLength;
-        public float speed => stateSpeed;
-        public bool loop => looping;
     }
 
     public class Animator : Behaviour
@@ -89,17 +74,6 @@ namespace UnityEngine
         {
             var clip = Clip();
             return clip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clipValue = clip, weightValue = 1f } };
-        }
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            var clip = Clip();
-            string name = clip?.name ?? "";
-            return new AnimatorStateInfo
-            {
-                shortHash = StringToHash(name), fullHash = StringToHash("Base Layer." + name),
-                time = (Time.time - stateStart) * speed, stateLength = clip?.length ?? 1f, stateSpeed = speed, looping = clip != null && clip.isLooping,
-            };
         }
     }
 }

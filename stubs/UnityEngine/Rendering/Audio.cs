@@ -45,7 +45,6 @@ namespace UnityEngine
         public void Play() { playing = true; paused = false; startTime = Time.unscaledTime; }
         public void Stop() { playing = false; paused = false; }
         public void Pause() { if (playing && !paused) { paused = true; pausedAt = Time.unscaledTime; } }
-        public void UnPause() { if (paused) { paused = false; startTime += Time.unscaledTime - pausedAt; } }
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
 

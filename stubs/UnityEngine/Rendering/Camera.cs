@@ -3,8 +3,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
-
     // Screen points: x and y in pixels from the bottom left, z the distance in front of the camera. The camera looks
     // along its transform's forward; orthographic cameras span orthographicSize up and down from the centre,
     // perspective ones widen with fieldOfView.
@@ -21,8 +19,6 @@ namespace UnityEngine
         public float aspect => pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f;
 
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
-
-        public void Render() { }
 
         float HalfHeight(float distance) => orthographic ? orthographicSize : Mathf.Abs(distance) * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 
@@ -45,17 +41,13 @@ namespace UnityEngine
         public Vector3 ScreenToViewportPoint(Vector3 position) => new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);
         public Vector3 ViewportToScreenPoint(Vector3 position) => new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z);
         public Vector3 ViewportToWorldPoint(Vector3 position) => ScreenToWorldPoint(ViewportToScreenPoint(position));
-        public Vector3 WorldToViewportPoint(Vector3 position) => ScreenToViewportPoint(WorldToScreenPoint(position));
     }
 
     public class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
         public Camera worldCamera { get; set; }
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public bool overrideSorting { get; set; }
-        public float scaleFactor { get; set; } = 1f;
     }
 
     public class CanvasGroup : Behaviour
@@ -63,8 +55,6 @@ namespace UnityEngine
         public float alpha { get => a; set => a = Mathf.Clamp01(value); }
         float a = 1f;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
     }
 
     public static class Gizmos
@@ -75,7 +65,6 @@ namespace UnityEngine
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
         public static void DrawCube(Vector3 center, Vector3 size) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
     }
 
     public static class QualitySettings

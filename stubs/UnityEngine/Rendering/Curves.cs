@@ -35,8 +35,6 @@ namespace UnityEngine
         public GradientAlphaKey[] alphaKeys { get => (GradientAlphaKey[])m_AlphaKeys.Clone(); set => m_AlphaKeys = Sorted(value, k => k.time); }
         public GradientMode mode { get => m_Mode; set => m_Mode = value; }
 
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys) { this.colorKeys = colorKeys; this.alphaKeys = alphaKeys; }
-
         public Color Evaluate(float time)
         {
             var c = Sample(m_ColorKeys, time, k => k.time, k => (Vector4)k.color);
@@ -94,8 +92,6 @@ namespace UnityEngine
         public Keyframe[] keys { get => m_Curve.ToArray(); set { m_Curve = new List<Keyframe>(value ?? new Keyframe[0]); m_Curve.Sort((a, b) => a.time.CompareTo(b.time)); } }
         public int length => m_Curve.Count;
         public Keyframe this[int index] => m_Curve[index];
-        public WrapMode preWrapMode { get => m_PreInfinity; set => m_PreInfinity = value; }
-        public WrapMode postWrapMode { get => m_PostInfinity; set => m_PostInfinity = value; }
 
         public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
         public int AddKey(Keyframe key)
@@ -106,8 +102,6 @@ namespace UnityEngine
             m_Curve.Insert(i, key);
             return i;
         }
-        public int MoveKey(int index, Keyframe key) { m_Curve.RemoveAt(index); return AddKey(key); }
-        public void RemoveKey(int index) => m_Curve.RemoveAt(index);
 
         public float Evaluate(float time)
         {
@@ -142,8 +136,6 @@ namespace UnityEngine
             float slope = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
         }
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
-            new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 
         public bool Equals(AnimationCurve other) => !(other is null) && m_Curve.SequenceEqual(other.m_Curve);
         public override bool Equals(object o) => Equals(o as AnimationCurve);

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's ParticleSystem with its MainModule, EmissionModule, ShapeModule, MinMaxCurve and MinMaxGradient: no particles are simulated; the system keeps its settings and its play state.
+// Stand-in for UnityEngine's ParticleSystem with its MainModule, ShapeModule, MinMaxCurve and MinMaxGradient: no particles are simulated; the system keeps its settings and its play state.
 using System;
 using System.Linq;
 
@@ -30,12 +30,7 @@ namespace UnityEngine
 
             public ParticleSystemCurveMode mode { get => m_Mode; set => m_Mode = value; }
             public float constant { get => m_ConstantMax; set => m_ConstantMax = value; }
-            public float constantMin { get => m_ConstantMin; set => m_ConstantMin = value; }
-            public float constantMax { get => m_ConstantMax; set => m_ConstantMax = value; }
-            public float curveMultiplier { get => m_CurveMultiplier; set => m_CurveMultiplier = value; }
             public AnimationCurve curve { get => m_CurveMax; set => m_CurveMax = value; }
-            public AnimationCurve curveMin { get => m_CurveMin; set => m_CurveMin = value; }
-            public AnimationCurve curveMax { get => m_CurveMax; set => m_CurveMax = value; }
 
             public float Evaluate(float time) => Evaluate(time, 1f);
             public float Evaluate(float time, float lerpFactor) => m_Mode switch
@@ -70,11 +65,7 @@ namespace UnityEngine
 
             public ParticleSystemGradientMode mode { get => m_Mode; set => m_Mode = value; }
             public Color color { get => m_ColorMax; set => m_ColorMax = value; }
-            public Color colorMin { get => m_ColorMin; set => m_ColorMin = value; }
-            public Color colorMax { get => m_ColorMax; set => m_ColorMax = value; }
             public Gradient gradient { get => m_GradientMax; set => m_GradientMax = value; }
-            public Gradient gradientMin { get => m_GradientMin; set => m_GradientMin = value; }
-            public Gradient gradientMax { get => m_GradientMax; set => m_GradientMax = value; }
 
             public Color Evaluate(float time) => Evaluate(time, 1f);
             public Color Evaluate(float time, float lerpFactor) => m_Mode switch
@@ -96,23 +87,12 @@ namespace UnityEngine
             internal MainModule(ParticleSystem system) { s = system; }
             public float duration { get => s.m_Duration; set => s.m_Duration = Mathf.Max(0.05f, value); }
             public bool loop { get => s.m_Loop; set => s.m_Loop = value; }
-            public MinMaxCurve startLifetime { get => s.m_StartLifetime; set => s.m_StartLifetime = value; }
-            public MinMaxCurve startSpeed { get => s.m_StartSpeed; set => s.m_StartSpeed = value; }
-            public MinMaxCurve startSize { get => s.m_StartSize; set => s.m_StartSize = value; }
             public MinMaxCurve startRotation { get => s.m_StartRotation; set => s.m_StartRotation = value; }
             public MinMaxGradient startColor { get => s.m_StartColor; set => s.m_StartColor = value; }
             public float simulationSpeed { get => s.m_SimulationSpeed; set => s.m_SimulationSpeed = value; }
             public bool useUnscaledTime { get => s.m_UseUnscaledTime; set => s.m_UseUnscaledTime = value; }
             public bool playOnAwake { get => s.m_PlayOnAwake; set => s.m_PlayOnAwake = value; }
             public ParticleSystemStopAction stopAction { get => s.m_StopAction; set => s.m_StopAction = value; }
-        }
-
-        public struct EmissionModule
-        {
-            readonly ParticleSystem s;
-            internal EmissionModule(ParticleSystem system) { s = system; }
-            public bool enabled { get => s.m_EmissionEnabled; set => s.m_EmissionEnabled = value; }
-            public MinMaxCurve rateOverTime { get => s.m_RateOverTime; set => s.m_RateOverTime = value; }
         }
 
         public struct ShapeModule
@@ -125,27 +105,22 @@ namespace UnityEngine
 
         [SerializeField] float m_Duration = 5f, m_SimulationSpeed = 1f;
         [SerializeField] bool m_Loop = true, m_PlayOnAwake = true, m_UseUnscaledTime;
-        [SerializeField] MinMaxCurve m_StartLifetime = 5f, m_StartSpeed = 5f, m_StartSize = 1f, m_StartRotation = 0f;
+        [SerializeField] MinMaxCurve m_StartLifetime = 5f, m_StartRotation = 0f;
         [SerializeField] MinMaxGradient m_StartColor = Color.white;
         [SerializeField] ParticleSystemStopAction m_StopAction;
-        [SerializeField] bool m_EmissionEnabled = true, m_ShapeEnabled = true;
-        [SerializeField] MinMaxCurve m_RateOverTime = 10f;
+        [SerializeField] bool m_ShapeEnabled = true;
         [SerializeField] float m_Radius = 1f;
 
         [NonSerialized] bool playing, paused, dying, wasActive;
         [NonSerialized] float playStart, pausedAt, deadAt;
 
         public MainModule main => new MainModule(this);
-        public EmissionModule emission => new EmissionModule(this);
         public ShapeModule shape => new ShapeModule(this);
 
         [Obsolete("startColor property is deprecated. Use main.startColor instead.")]
         public Color startColor { get => m_StartColor.color; set => m_StartColor = value; }
 
         public bool isPlaying { get { Sync(); return playing && !paused; } }
-        public bool isEmitting { get { Sync(); return playing && !paused; } }
-        public bool isPaused { get { Sync(); return paused; } }
-        public bool isStopped { get { Sync(); return !playing && !paused && !dying; } }
         public float time
         {
             get { Sync(); if (!playing && !paused) return 0f; float t = ((paused ? pausedAt : Now) - playStart) * m_SimulationSpeed; return m_Loop ? t % m_Duration : Mathf.Min(t, m_Duration); }

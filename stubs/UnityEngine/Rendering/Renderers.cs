@@ -7,18 +7,12 @@ namespace UnityEngine
     public class Shader : Object
     {
         static readonly Dictionary<string, Shader> found = new Dictionary<string, Shader>();
-        static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
         static readonly List<string> idNames = new List<string>();
 
         public static Shader Find(string name)
         {
             if (!found.TryGetValue(name, out var s)) found[name] = s = new Shader { name = name };
             return s;
-        }
-        public static int PropertyToID(string name)
-        {
-            if (!ids.TryGetValue(name, out int id)) { id = idNames.Count; idNames.Add(name); ids[name] = id; }
-            return id;
         }
         internal static string NameOf(int id) => id >= 0 && id < idNames.Count ? idNames[id] : "#" + id;
     }
@@ -44,7 +38,6 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 
         public bool HasProperty(string name) => colors.ContainsKey(name) || floats.ContainsKey(name) || textures.ContainsKey(name);
         public bool HasProperty(int nameID) => HasProperty(Shader.NameOf(nameID));
@@ -77,7 +70,6 @@ namespace UnityEngine
         public int sortingOrder { get; set; }
 
         public Material sharedMaterial { get => m_Materials.Length > 0 ? m_Materials[0] : null; set { SetFirst(value); instanced = false; } }
-        public Material[] sharedMaterials { get => (Material[])m_Materials.Clone(); set { m_Materials = (Material[])(value ?? new Material[0]).Clone(); instanced = false; } }
         public Material material
         {
             get { Instance(); return m_Materials[0]; }
@@ -107,7 +99,6 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
     public class LineRenderer : Renderer
@@ -117,7 +108,6 @@ namespace UnityEngine
 
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
         public Gradient colorGradient { get => gradient.Copy(); set => gradient = value is null ? new Gradient() : value.Copy(); }
         public int positionCount { get => points.Length; set => Array.Resize(ref points, Math.Max(0, value)); }
 

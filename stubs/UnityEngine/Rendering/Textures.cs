@@ -36,24 +36,12 @@ namespace UnityEngine
         public TextureFormat format { get; private set; }
 
         Color32[] Data => data ??= new Color32[w * h];
-        int Index(int x, int y) => Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1);
 
-        public Color GetPixel(int x, int y) => Data[Index(x, y)];
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < w && y < h) Data[y * w + x] = color; }
-        public Color[] GetPixels() => Array.ConvertAll(Data, c => (Color)c);
-        public void SetPixels(Color[] colors) { for (int i = 0; i < colors.Length && i < w * h; i++) Data[i] = colors[i]; }
         public Color32[] GetPixels32() => (Color32[])Data.Clone();
         public void SetPixels32(Color32[] colors) { for (int i = 0; i < colors.Length && i < w * h; i++) Data[i] = colors[i]; }
         public void Apply() { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
-
-        // Nothing is rendered here: the screen (or the active render texture) reads as opaque black.
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
-        {
-            for (int y = 0; y < (int)source.height; y++)
-                for (int x = 0; x < (int)source.width; x++)
-                    SetPixel(destX + x, destY + y, Color.black);
-        }
 
         internal void Load(int width, int height, Color32[] pixels) { w = width; h = height; data = pixels; format = TextureFormat.RGBA32; }
     }

@@ -6,7 +6,6 @@ namespace UnityEngine.UI
     public class ScrollRect : UIBehaviour
     {
         public RectTransform content { get; set; }
-        public RectTransform viewport { get; set; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
         public Vector2 velocity { get; set; }
@@ -20,10 +19,8 @@ namespace UnityEngine.UI
     public class GridLayoutGroup : LayoutGroup
     {
         [SerializeField] Vector2 m_CellSize = new Vector2(100f, 100f);
-        [SerializeField] Vector2 m_Spacing = Vector2.zero;
 
         public Vector2 cellSize { get => m_CellSize; set => m_CellSize = value; }
-        public Vector2 spacing { get => m_Spacing; set => m_Spacing = value; }
     }
 
     public class GraphicRaycaster : UIBehaviour

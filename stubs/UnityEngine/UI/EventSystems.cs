@@ -32,13 +32,7 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData : AbstractEventData
     {
-        public BaseEventData(EventSystem eventSystem) { currentInputModuleSystem = eventSystem; }
-        readonly EventSystem currentInputModuleSystem;
-        public GameObject selectedObject
-        {
-            get => currentInputModuleSystem is null ? null : currentInputModuleSystem.currentSelectedGameObject;
-            set { if (!(currentInputModuleSystem is null)) currentInputModuleSystem.SetSelectedGameObject(value); }
-        }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
@@ -47,13 +41,10 @@ namespace UnityEngine.EventSystems
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
-        public int pointerId { get; set; } = -1;
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
         public Camera pressEventCamera { get; set; }
         public InputButton button { get; set; }
-        public GameObject pointerPress { get; set; }
     }
 
     public interface IEventSystemHandler { }

@@ -22,24 +22,18 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Image : MaskableGraphic
     {
         public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
-        public enum FillMethod { Horizontal = 0, Vertical = 1, Radial90 = 2, Radial180 = 3, Radial360 = 4 }
 
         [SerializeField] Sprite m_Sprite;
-        [NonSerialized] Sprite m_OverrideSprite;
         [SerializeField] float m_FillAmount = 1f;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Sprite overrideSprite { get => m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; set => m_OverrideSprite = value; }
         public Type type { get; set; } = Type.Simple;
-        public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
-        public bool preserveAspect { get; set; }
     }
 
     public class Text : MaskableGraphic
@@ -47,6 +41,5 @@ namespace UnityEngine.UI
         [SerializeField] string m_Text = "";
 
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
-        public int fontSize { get; set; } = 14;
     }
 }

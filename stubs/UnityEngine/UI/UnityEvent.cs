@@ -14,7 +14,6 @@ namespace UnityEngine.Events
         protected void Add(Delegate d) { if (d != null) calls.Add(d); }
         protected void Remove(Delegate d) { calls.RemoveAll(c => c.Equals(d)); }
         public void RemoveAllListeners() => calls.Clear();
-        public int GetPersistentEventCount() => 0;
         // Listeners added or removed while invoking take effect from the next Invoke, as in Unity.
         protected Delegate[] Snapshot() => calls.ToArray();
     }
