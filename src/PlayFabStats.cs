@@ -5,7 +5,8 @@ using PlayFab.ClientModels;
 using UnityEngine;
 
 // The player's statistics, rank and achievements: counted and saved on this device, and sent to
-// PlayFab while logged in. It lives through scene loads; the first copy stays.
+// PlayFab while logged in; it logs in when the game starts. It lives through scene loads; the first
+// copy stays.
 public class PlayFabStats : MonoBehaviour
 {
     public static PlayFabStats instance;
@@ -41,6 +42,9 @@ public class PlayFabStats : MonoBehaviour
         }
         instance = this;
         DontDestroyOnLoad(gameObject);
+        // Signs in with the device's id, creating the account on the first start.
+        PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = SystemInfo.deviceUniqueIdentifier, CreateAccount = true },
+            result => Debug.Log("PlayFab: logged in as " + result.PlayFabId), OnPlayFabError);
         if (dataAsset == null)
         {
             dataAsset = ScriptableObject.CreateInstance<PlayFabStatsData>();

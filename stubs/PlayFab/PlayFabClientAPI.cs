@@ -1,35 +1,31 @@
-// Stand-in for the PlayFab client SDK (PlayFabClientAPI, PlayFabError): no sign-in service. Nobody is logged in unless a
-// test sets LoggedIn (Engine.Reset clears it), GetTime answers with this machine's UTC time, and every call that needs a
-// login fails through its error callback.
+// Stand-in for the PlayFab client SDK (PlayFabClientAPI, PlayFabError): the sign-in service is not rebuilt. A login
+// succeeds while Application.internetReachability is not NotReachable, and the client is then logged in with a PlayFabId
+// made from the id it gave (Engine.Reset logs it out); without a network the login fails through its error callback.
+// GetTime answers with this machine's UTC time. UpdatePlayerStatistics and UpdateUserData are answered through their
+// result callback while logged in, and fail through their error callback while nobody is.
 // Answers come on the next frame, as a web call's would.
 using System;
 using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
 using PlayFab.ClientModels;
 using UnityEngine;
 
 namespace PlayFab
 {
-    public enum PlayFabErrorCode { Unknown, ConnectionError, ServiceUnavailable, NotAuthenticated }
-
     public class PlayFabError
     {
         public string ApiEndpoint;
-        public int HttpCode;
-        public string HttpStatus;
-        public PlayFabErrorCode Error;
         public string ErrorMessage;
-        public Dictionary<string, List<string>> ErrorDetails;
-        public object CustomData;
         public string GenerateErrorReport() => ApiEndpoint + ": " + ErrorMessage;
-        public override string ToString() => GenerateErrorReport();
     }
 
     public static class PlayFabClientAPI
     {
-        public static bool LoggedIn;
-        static PlayFabClientAPI() { Engine.Resetting += () => LoggedIn = false; }
+        static string playFabId;
+        static PlayFabClientAPI() { Engine.Resetting += () => playFabId = null; }
 
-        public static bool IsClientLoggedIn() => LoggedIn;
+        public static bool IsClientLoggedIn() => playFabId != null;
 
         public static void GetTime(GetTimeRequest request, Action<GetTimeResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
@@ -37,35 +33,35 @@ namespace PlayFab
         }
 
         public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-            => Fail("/Client/LoginWithCustomID", PlayFabErrorCode.ServiceUnavailable, "No PlayFab service is reachable from this build.", errorCallback, customData);
-
-        public static void LoginWithAndroidDeviceID(LoginWithAndroidDeviceIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-            => Fail("/Client/LoginWithAndroidDeviceID", PlayFabErrorCode.ServiceUnavailable, "No PlayFab service is reachable from this build.", errorCallback, customData);
+        {
+            if (Application.internetReachability == NetworkReachability.NotReachable)
+            {
+                Fail("/Client/LoginWithCustomID", "Cannot reach the server: no network.", errorCallback);
+                return;
+            }
+            Engine.Later(() =>
+            {
+                var hash = SHA256.HashData(Encoding.UTF8.GetBytes(request.CustomId ?? ""));
+                playFabId = Convert.ToHexString(hash, 0, 8);
+                resultCallback?.Invoke(new LoginResult { PlayFabId = playFabId, Request = request, CustomData = customData });
+            });
+        }
 
         public static void UpdatePlayerStatistics(UpdatePlayerStatisticsRequest request, Action<UpdatePlayerStatisticsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-            => NeedsLogin("/Client/UpdatePlayerStatistics", errorCallback, customData);
-
-        public static void GetPlayerStatistics(GetPlayerStatisticsRequest request, Action<GetPlayerStatisticsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-            => NeedsLogin("/Client/GetPlayerStatistics", errorCallback, customData);
+            => Answer("/Client/UpdatePlayerStatistics", new UpdatePlayerStatisticsResult { Request = request, CustomData = customData }, resultCallback, errorCallback);
 
         public static void UpdateUserData(UpdateUserDataRequest request, Action<UpdateUserDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-            => NeedsLogin("/Client/UpdateUserData", errorCallback, customData);
+            => Answer("/Client/UpdateUserData", new UpdateUserDataResult { Request = request, CustomData = customData }, resultCallback, errorCallback);
 
-        public static void GetUserData(GetUserDataRequest request, Action<GetUserDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-            => NeedsLogin("/Client/GetUserData", errorCallback, customData);
-
-        public static void GetLeaderboard(GetLeaderboardRequest request, Action<GetLeaderboardResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-            => NeedsLogin("/Client/GetLeaderboard", errorCallback, customData);
-
-        public static void UpdateUserTitleDisplayName(UpdateUserTitleDisplayNameRequest request, Action<UpdateUserTitleDisplayNameResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-            => NeedsLogin("/Client/UpdateUserTitleDisplayName", errorCallback, customData);
-
-        static void NeedsLogin(string api, Action<PlayFabError> errorCallback, object customData)
-            => Fail(api, PlayFabErrorCode.NotAuthenticated, "Must be logged in to call this method", errorCallback, customData);
-
-        static void Fail(string api, PlayFabErrorCode code, string message, Action<PlayFabError> errorCallback, object customData)
+        static void Answer<T>(string api, T result, Action<T> resultCallback, Action<PlayFabError> errorCallback)
         {
-            var error = new PlayFabError { ApiEndpoint = api, HttpCode = 0, HttpStatus = code.ToString(), Error = code, ErrorMessage = message, CustomData = customData };
+            if (IsClientLoggedIn()) Engine.Later(() => resultCallback?.Invoke(result));
+            else Fail(api, "Must be logged in to call this method", errorCallback);
+        }
+
+        static void Fail(string api, string message, Action<PlayFabError> errorCallback)
+        {
+            var error = new PlayFabError { ApiEndpoint = api, ErrorMessage = message };
             Engine.Later(() =>
             {
                 Debug.Log("PlayFab " + error.GenerateErrorReport());

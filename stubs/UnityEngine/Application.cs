@@ -28,4 +28,11 @@ namespace UnityEngine
         public static void Quit(int exitCode) => Quit();
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
     }
+
+    // The device's id: this machine's name, hashed, so it stays the same from run to run.
+    public static class SystemInfo
+    {
+        public static string deviceUniqueIdentifier =>
+            Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName))).ToLowerInvariant();
+    }
 }

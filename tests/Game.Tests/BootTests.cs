@@ -30,5 +30,6 @@ public class BootTests
         Assert.NotNull(GlobalController.instance);
         Assert.NotNull(DailyQuestData.Instance);
         Assert.NotNull(Ragdoll.Upgrades.UpgradesData.Instance);
+        Assert.True(PlayFab.PlayFabClientAPI.IsClientLoggedIn());
     }
 }

@@ -44,6 +44,7 @@ public class CurrencyJobTests
     static PlayerGlobalSettings Saved() => ScriptableObject.CreateInstance<PlayerGlobalSettings>();
 
     // The menu's balances and their handlers, the MiniBank banner, and the energy counter; the start values are saved.
+    // PlayFabStats logs in as at the boot: the answer comes with the first frame.
     void Menu(int points = 100, int soulsOwned = 10, int energyOwned = 5, Action<EnergyHandler> energySetup = null, Action more = null)
     {
         PlayerGlobalSettings.Instance = ScriptableObject.CreateInstance<PlayerGlobalSettings>();
@@ -126,14 +127,15 @@ public class CurrencyJobTests
     }
 
     // Back after 17 minutes at one point per 5: three points, the 2 minutes left carry on; a full bar stops the clock.
-    // Premium ends once the server time passes its end.
+    // Premium ends once the server time passes its end. Without a network the game's login fails: energy stays.
     [Theory]
-    [InlineData(1, 4, -1, false)]
-    [InlineData(3, 5, 1, true)]
-    public void OnStartEnergyRegeneratesOnServerTimeAndPremiumExpires(int energyBefore, int energyAfter, int premiumDaysLeft, bool premiumAfter)
+    [InlineData(1, 4, -1, false, true)]
+    [InlineData(3, 5, 1, true, true)]
+    [InlineData(1, 1, 1, true, false)]
+    public void OnStartEnergyRegeneratesOnServerTimeAndPremiumExpires(int energyBefore, int energyAfter, int premiumDaysLeft, bool premiumAfter, bool network)
     {
         Engine.Reset();
-        PlayFabClientAPI.LoggedIn = true;
+        if (!network) Engine.SetReachability(NetworkReachability.NotReachable);
         DateTime away = DateTime.Now.AddMinutes(-17);
         Menu(energyOwned: energyBefore, energySetup: e =>
         {
@@ -147,8 +149,9 @@ public class CurrencyJobTests
         var saved = Saved();
         Assert.Equal(energyAfter, saved.Energy);
         Assert.Equal(energyAfter.ToString(), energy.currentEnergy[0].text);
-        Assert.Equal(energyAfter < 5 ? away.AddMinutes(15) : DateTime.MaxValue, saved.TimeEnergy);
-        Assert.Equal(premiumAfter, saved.Premium);
+        Assert.Equal(network, PlayFabClientAPI.IsClientLoggedIn());
+        Assert.Equal(energyAfter < 5 ? away.AddMinutes(5 * (energyAfter - energyBefore)) : DateTime.MaxValue, PlayerGlobalSettings.Instance.TimeEnergy);
+        Assert.Equal(premiumAfter, PlayerGlobalSettings.Instance.Premium);
     }
 
     [Theory]
@@ -157,7 +160,6 @@ public class CurrencyJobTests
     public void TheEnergyCountdownShowsTheTimeLeftAndAddsAPointWhenItEnds(double elapsedSeconds, string shown, int energyAfter)
     {
         Engine.Reset();
-        PlayFabClientAPI.LoggedIn = true;
         Menu(energyOwned: 4, energySetup: e =>
         {
             e.onUpdate = true;
@@ -235,6 +237,7 @@ public class CurrencyJobTests
         Engine.Reset();
         EnergyShop(2);
         Assert.True(shop.energyPanel.gameObject.activeSelf);
+        Assert.False(energy.noInternet.activeSelf);
 
         Click(GameObject.Find(button).GetComponent<Button>());
         Engine.Run(1f);
@@ -507,7 +510,7 @@ public class CurrencyJobTests
     }
 
     // The IAP buttons of the shop: souls alone, with no-ads, with a week of premium from now, and a month more on top
-    // of premium already running.
+    // of premium already running. Bought in Tokyo, premium ends in local time, as the premium check reads it.
     [Theory]
     [InlineData("BuySouls", 100, false, 0, 0)]
     [InlineData("BuySoulsAndNoAds", 300, true, 0, 0)]
@@ -516,9 +519,22 @@ public class CurrencyJobTests
     public void ARealMoneyPurchaseGrantsSoulsNoAdsAndPremium(string callback, int bought, bool noAds, int premiumDaysBefore, int premiumDaysAfter)
     {
         Engine.Reset();
+        string zone = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+        TimeZoneInfo.ClearCachedData();
+        try { BuyFromTheShop(callback, bought, noAds, premiumDaysBefore, premiumDaysAfter); }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+        }
+    }
+
+    void BuyFromTheShop(string callback, int bought, bool noAds, int premiumDaysBefore, int premiumDaysAfter)
+    {
         RealMoneyShop shop = null;
         IAPButton iap = null;
-        DateTime premiumEnd = DateTime.UtcNow.AddDays(premiumDaysBefore);
+        DateTime premiumEnd = DateTime.Now.AddDays(premiumDaysBefore);
         Menu(more: () =>
         {
             PlayerGlobalSettings.Instance.Premium = premiumDaysBefore > 0;

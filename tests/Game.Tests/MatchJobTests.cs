@@ -458,6 +458,8 @@ public class MatchJobTests : System.IDisposable
         PlayerGlobalSettings.Instance.matchData[2] = 1;
         PlayerGlobalSettings.Instance.matchPoints = 70;
         PlayerGlobalSettings.Instance.isFromPvp = pvp;
+        // A full bar, as the menu leaves it once the game has logged in.
+        PlayerGlobalSettings.Instance.TimeEnergy = System.DateTime.MaxValue;
         StartMatch(false);
         EndRound(win, false);
         Engine.Step();

@@ -42,7 +42,7 @@ public class ServicesTests
         Engine.Step();
 
         Assert.InRange(answer.Value, before, DateTime.UtcNow);
-        // No time server answers on this machine.
-        Assert.InRange(TimeManager.NtpTime(), before, DateTime.UtcNow);
+        // No time server answers on this machine: the local clock.
+        Assert.InRange(TimeManager.NtpTime(), before.ToLocalTime(), DateTime.Now);
     }
 }

@@ -27,11 +27,12 @@ namespace Server.Time
                 error =>
                 {
                     Debug.LogWarning("Server time failed: " + error.GenerateErrorReport());
-                    callback?.Invoke(NtpTime());
+                    callback?.Invoke(NtpTime().ToUniversalTime());
                 });
         }
 
-        // The UTC time of the NTP server; this machine's UTC clock when the server does not answer.
+        // The NTP server's time in local time, like the times it is compared with; this machine's clock
+        // when the server does not answer.
         public static DateTime NtpTime()
         {
             try
@@ -50,12 +51,12 @@ namespace Server.Time
                 ulong seconds = (ulong)data[40] << 24 | (ulong)data[41] << 16 | (ulong)data[42] << 8 | data[43];
                 ulong fraction = (ulong)data[44] << 24 | (ulong)data[45] << 16 | (ulong)data[46] << 8 | data[47];
                 double ms = seconds * 1000.0 + fraction * 1000.0 / 0x100000000L;
-                return new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(ms);
+                return new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(ms).ToLocalTime();
             }
             catch (Exception ex)
             {
                 Debug.LogWarning("NTP time failed: " + ex.Message);
-                return DateTime.UtcNow;
+                return DateTime.Now;
             }
         }
     }
