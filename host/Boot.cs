@@ -34,12 +34,12 @@ public static class Boot
         return asset;
     }
 
-    static LevelSettings LoadSettings(string dataFolder)
+    public static LevelSettings LoadSettings(string dataFolder)
     {
         var settings = Asset<LevelSettings>(dataFolder, "LevelSettings");
         settings.botLevels = Asset<BotLevels>(dataFolder, "BotLevels");
         settings.pvpLevels = Asset<LevelPack>(dataFolder, "PvpLevels");
-        settings.upgradeSettings = ScriptableObject.CreateInstance<UpgradeSettings>();
+        settings.upgradeSettings = Asset<UpgradeSettings>(dataFolder, "UpgradeSettings");
         return settings;
     }
 
@@ -62,6 +62,7 @@ public static class Boot
         Add<AudioManager>("AudioManager");
         var stats = Add<PlayFabStats>("PlayFabStats");
         stats.achievements = global.achievements;
+        JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(dataFolder, "PlayFabStats.json")), stats);
         Add<SDKManager>("SDKManager");
         Add<RouletteModManager>("RouletteModManager");
 

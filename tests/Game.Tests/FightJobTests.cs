@@ -34,16 +34,14 @@ public class FightJobTests
         Engine.AddScene("Level");
         Messenger.eventTable.Clear();
         foreach (var f in typeof(EventManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic)) f.SetValue(null, null);
-        settings = ScriptableObject.CreateInstance<LevelSettings>();
+        // The settings the boot ships (specials, punch and gun-drop forces), on this scene's layers.
+        settings = Boot.LoadSettings(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Data"));
         settings.layerMask = new LayerSetup
         {
             walkableLayer = 1 << Walk, bodyLayerMask = (1 << Body) | (1 << Enemy), bodyLayer = Body, enemyBodyLayer = Enemy,
             secondBodyLayer = 20, secondEnemyBodyLayer = 21, playerBulletLayer = PlayerBullet, enemyBulletLayer = EnemyBullet,
             secondPlayerBulletLayer = 22, secondEnemyBulletLayer = 23, shieldLayer = ShieldLayer,
         };
-        settings.specials = new SpecialSetup();
-        settings.punchForce = 10;
-        settings.dropGunForce = new Vector2(2, 5);
         number = Prefab("Number");
         Set(number.AddComponent<HealingNumbers>(), "number", number.AddComponent<Text>());
         settings.damageEffect = settings.healEffect = number;

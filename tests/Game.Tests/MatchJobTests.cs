@@ -49,7 +49,8 @@ public class MatchJobTests : System.IDisposable
         PlayerGlobalSettings.Instance = ScriptableObject.CreateInstance<PlayerGlobalSettings>();
         DailyQuestData.Instance = ScriptableObject.CreateInstance<DailyQuestData>();
         UpgradesData.Instance = ScriptableObject.CreateInstance<UpgradesData>();
-        settings = ScriptableObject.CreateInstance<LevelSettings>();
+        // The settings the boot ships (the upgrade catalogue and bot templates), with shorter waits and this test's arena.
+        settings = Boot.LoadSettings(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Data"));
         settings.delayBeforeSceneLoad = 1;
         settings.timeToLoadSingle = 2;
         settings.roundTime = 5;
@@ -57,9 +58,6 @@ public class MatchJobTests : System.IDisposable
         settings.botLevels.levelNames = new List<string> { "Arena" };
         settings.pvpLevels = ScriptableObject.CreateInstance<LevelPack>();
         settings.pvpLevels.sceneNames = new[] { "Arena" };
-        settings.upgradeSettings = ScriptableObject.CreateInstance<UpgradeSettings>();
-        settings.upgradeSettings.botUpgrades = new List<BotUpgradeTemplate>();
-        settings.notifications = new Notifications { shareWinText = new[] { "I won!" }, shareLoseText = new[] { "I lost" } };
         Engine.Build(() =>
         {
             var global = Add<GlobalController>("Global");
@@ -315,6 +313,8 @@ public class MatchJobTests : System.IDisposable
         Assert.Equal("Arena", Scene);
         Assert.Equal(pvp, PlayerGlobalSettings.Instance.isFromPvp);
         Assert.True(StaticSettings.IsThisGameThisBot);
+        // The bot takes the shipped template of a new player's bot level.
+        Assert.Equal(2f, UpgradesData.Instance.GetUpgradeData(WeaponType.Pistol, false).Damage);
         Assert.False(PhotonNetwork.IsConnected);
         NoErrors();
     }
@@ -542,8 +542,8 @@ public class MatchJobTests : System.IDisposable
     }
 
     [Theory]
-    [InlineData(true, "I won!")]
-    [InlineData(false, "I lost")]
+    [InlineData(true, "I won a ragdoll fight!")]
+    [InlineData(false, "I lost a ragdoll fight")]
     public void ShareSharesTheResult(bool win, string text)
     {
         LastRound(win, false);

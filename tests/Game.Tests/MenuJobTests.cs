@@ -76,15 +76,8 @@ public class MenuJobTests : IDisposable
         PlayerGlobalSettings.Instance.SaveToDefaultPath();
     }
 
-    static LevelSettings Settings()
-    {
-        var settings = ScriptableObject.CreateInstance<LevelSettings>();
-        settings.upgradeSettings = ScriptableObject.CreateInstance<UpgradeSettings>();
-        var template = new UpgradesList();
-        template.weaponUpgrades.Add(new WeaponUpgradeData(3, 0, 0, 0) { type = WeaponType.Rifle, level = 4 });
-        settings.upgradeSettings.botUpgrades = new List<BotUpgradeTemplate> { new BotUpgradeTemplate { level = 0, settings = template } };
-        return settings;
-    }
+    // The settings the boot loads from host/Data.
+    static LevelSettings Settings() => global::Boot.LoadSettings(Path.Combine(AppContext.BaseDirectory, "Data"));
 
     static void Load(string scene)
     {
@@ -303,7 +296,7 @@ public class MenuJobTests : IDisposable
         Assert.Equal(online, PhotonNetwork.IsConnected);
         Assert.Equal(online ? 0 : 3, PlayerGlobalSettings.Instance.WinCountForAdsPvP);
         Assert.True(online || !PlayerGlobalSettings.Instance.isFromPvp);
-        Assert.Equal(online ? 0 : 4, UpgradesData.Instance.GetUpgradeData(WeaponType.Rifle, false).level);
+        Assert.Equal(online ? 0f : 2f, UpgradesData.Instance.GetUpgradeData(WeaponType.Pistol, false).Damage);
         Assert.Null(Object.FindObjectOfType<LevelManager>());
         Assert.DoesNotContain(Engine.Log, line => line.Contains("Exception"));
     }
@@ -670,28 +663,33 @@ public class MenuJobTests : IDisposable
         return catalogue;
     }
 
-    static UpgradeSettings Upgrades()
+    // The catalogue the boot ships, or the one given.
+    static UpgradeSettings Upgrades(Func<UpgradeSettings> catalogue = null)
     {
-        UpgradeSettings catalogue = null;
         Boot(settings: () =>
         {
-            var settings = ScriptableObject.CreateInstance<LevelSettings>();
-            settings.upgradeSettings = catalogue = Catalogue();
+            var settings = Settings();
+            if (catalogue != null) settings.upgradeSettings = catalogue();
             return settings;
         });
-        return catalogue;
+        return GlobalController.instance.gameSettings.upgradeSettings;
     }
 
     static T Json<T>(string json) => JsonConvert.DeserializeObject<T>(json);
 
+    // Each weapon and shield of the shipped catalogue has a price; levels and tiers bought add to it.
     [Theory]
-    [InlineData(0, 2, 400, 20)]
-    [InlineData(1, 1, 800, 35)]
-    [InlineData(2, 0, 1200, 35)]
-    [InlineData(3, 0, int.MaxValue, 35)]
+    [InlineData(0, 2, 300, 15)]
+    [InlineData(1, 1, 700, 30)]
+    [InlineData(2, 0, 1100, 30)]
+    [InlineData(3, 0, int.MaxValue, 30)]
     public void UpgradePricesGrowWithTheTierAndAMaxedOneStaysOutOfReach(int tier, int level, int coins, int souls)
     {
         var catalogue = Upgrades();
+        foreach (WeaponType type in Enum.GetValues(typeof(WeaponType)))
+            Assert.True(catalogue.GetUpgradeSettings(type).GetCoinPrice() > 0 && catalogue.GetUpgradeSettings(type).GetSoulsPrice() > 0, type + " has no price");
+        foreach (ShieldType type in Enum.GetValues(typeof(ShieldType)))
+            Assert.True(catalogue.GetUpgradeSettings(type).GetCoinPrice() > 0 && catalogue.GetUpgradeSettings(type).GetSoulsPrice() > 0, type + " has no price");
         var weapon = UpgradesData.Instance.GetUpgradeData(WeaponType.Pistol, true);
         weapon.currentTier = tier;
         weapon.level = level;
@@ -700,8 +698,9 @@ public class MenuJobTests : IDisposable
 
         Assert.Equal(coins, catalogue.GetUpgradeSettings(WeaponType.Pistol).GetCoinPrice());
         Assert.Equal(souls, catalogue.GetUpgradeSettings(WeaponType.Pistol).GetSoulsPrice());
-        Assert.Equal(coins, catalogue.GetUpgradeSettings(ShieldType.basic).GetCoinPrice());
-        Assert.Equal(souls, catalogue.GetUpgradeSettings(ShieldType.basic).GetSoulsPrice());
+        // The shield starts 200 coins and 10 souls above the pistol.
+        Assert.Equal(tier < 3 ? coins + 200 : coins, catalogue.GetUpgradeSettings(ShieldType.basic).GetCoinPrice());
+        Assert.Equal(souls + 10, catalogue.GetUpgradeSettings(ShieldType.basic).GetSoulsPrice());
     }
 
     [Theory]
@@ -709,7 +708,7 @@ public class MenuJobTests : IDisposable
     [InlineData(-0.1f, 2.5f, 1f, false)]
     public void ShopShowsTheTierValueItsFillAndWhetherTheTierIsFull(float rateBought, float shownRate, float fill, bool canUpgrade)
     {
-        var catalogue = Upgrades();
+        var catalogue = Upgrades(Catalogue);
         var weapon = UpgradesData.Instance.GetUpgradeData(WeaponType.Pistol, true);
         weapon.Rate = rateBought;
         var shields = UpgradesData.Instance.localPlayer.shieldUpgrades;
@@ -726,25 +725,21 @@ public class MenuJobTests : IDisposable
         Assert.Equal(0f, catalogue.GetTierEndValue(BonusType.antiGrav, BonusUpgradeField.time, 1));
     }
 
+    // A new player's bots (level 0) take the shipped template; a level without one leaves the bot none.
     [Theory]
-    [InlineData(2, 40f, 6f)]
+    [InlineData(0, 2f, 20f)]
     [InlineData(7, 0f, 0f)]
-    public void BotUpgradesAreTheTemplateOfItsLevelOrNone(int botLevel, float shieldHp, float jetTime)
+    public void BotUpgradesAreTheTemplateOfItsLevelOrNone(int botLevel, float pistolDamage, float shieldHp)
     {
-        var catalogue = Upgrades();
-        var template = new UpgradesList();
-        template.shieldUpgrades.Add(Json<ShieldUpgradeData>($"{{\"type\":{(int)ShieldType.mirror},\"hp\":40}}"));
-        template.bonusUpgrades.Add(Json<BonusUpgradeData>($"{{\"type\":{(int)BonusType.jetPack},\"time\":6}}"));
-        catalogue.botUpgrades.Add(new BotUpgradeTemplate { level = 2, settings = template });
-        PlayerGlobalSettings.Instance.botLevel = 2;
+        Upgrades();
         UpgradesData.Instance.SetBotUpgrades();
         PlayerGlobalSettings.Instance.botLevel = botLevel;
 
         UpgradesData.Instance.SetBotUpgrades();
 
-        Assert.Equal(shieldHp, UpgradesData.Instance.GetUpgradeData(ShieldType.mirror, false).Hp);
-        Assert.Equal(jetTime, UpgradesData.Instance.GetUpgradeData(BonusType.jetPack, false).Time);
-        Assert.Equal(0f, UpgradesData.Instance.GetUpgradeData(ShieldType.mirror, true).Hp);
+        Assert.Equal(pistolDamage, UpgradesData.Instance.GetUpgradeData(WeaponType.Pistol, false).Damage);
+        Assert.Equal(shieldHp, UpgradesData.Instance.GetUpgradeData(ShieldType.basic, false).Hp);
+        Assert.Equal(0f, UpgradesData.Instance.GetUpgradeData(ShieldType.basic, true).Hp);
         Assert.Equal(Enum.GetValues(typeof(ShieldType)).Length, UpgradesData.Instance.otherPlayer.shieldUpgrades.Count);
     }
 }

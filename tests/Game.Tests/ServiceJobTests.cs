@@ -299,6 +299,29 @@ public class ServiceJobTests
         Assert.True(shot.GetScreenshot() != null);
     }
 
+    // Each effect that shows counts itself with the pool: with the shipped settings the gameplay shots fall on the
+    // 25th and the 30th.
+    [Fact]
+    public void TheGameplayShotsFallOnThe25thAnd30thEffect()
+    {
+        Engine.Reset();
+        var global = BuildGlobal();
+        global.gameSettings = Boot.LoadSettings(Path.Combine(AppContext.BaseDirectory, "Data"));
+        Engine.Build(() => Add<ObjectPooler>("Pool").itemsToPool = new List<ObjectPoolItem>());
+        Texture2D Shown(int effects)
+        {
+            Engine.Build(() => { for (int i = 0; i < effects; i++) Add<OnDisablePoolerMessage>("Effect"); });
+            Engine.Run(0.2f);
+            return global.screenshot.GetGameplayScreen();
+        }
+
+        Assert.True(Shown(24) == null);
+        var on25 = Shown(1);
+        Assert.True(on25 != null);
+        Assert.Same(on25, Shown(4));
+        Assert.NotSame(on25, Shown(1));
+    }
+
     [Theory]
     [InlineData(false, "I won!")]
     [InlineData(true, "I lost.")]

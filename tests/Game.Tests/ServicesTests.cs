@@ -1,33 +1,39 @@
 using System;
+using System.IO;
 using Server.Time;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class ServicesTests
 {
+    // From the boot with the shipped achievements and goals: the coins earned in play reach the coins achievement's
+    // first tier; the stats and the tiers reached are saved.
     [Fact]
     public void StatsAreKeptAndSavedAndReachAchievementTiers()
     {
         Engine.Reset();
-        var list = ScriptableObject.CreateInstance<AchievementListData>();
-        list.achievements.Add(new AchievementInfo { hasTiers = true });
-        var stats = new GameObject("PlayFab").AddComponent<PlayFabStats>();
-        stats.achievements = list;
-        stats.goals.Add(new PlayFabStats.AchievementGoal { achievementIndex = 0, stat = StatName.coinsGot, tiers = new[] { 10, 50, 100 } });
+        Boot.AddScenes(Path.Combine(AppContext.BaseDirectory, "Data"));
+        SceneManager.LoadScene(0);
+        Engine.Step();
+        var stats = PlayFabStats.instance;
+        var coins = new GameObject("Coins").AddComponent<CoinsHandler>();
 
-        stats.IncrementLocalStat(StatName.coinsGot, 40);
-        // Not logged in to PlayFab: the value is kept on this device only.
-        stats.IncrementLocalStat(StatName.coinsGot, 20, isNeedSendToServer: true);
-        stats.ShowNewAchievements();
+        coins.AddCoins(600);
+        Assert.False(stats.achievements.achievements[1].t1got);
+        coins.AddCoins(500);
         stats.AddRank(-1);
         Engine.Step();
 
-        Assert.Equal(60, stats.GetStatistic(StatName.coinsGot));
-        Assert.True(list.achievements[0].t2got);
-        Assert.False(list.achievements[0].t3got);
+        Assert.Equal(1100, stats.GetStatistic(StatName.coinsGot));
+        Assert.True(stats.achievements.achievements[1].t1got);
+        Assert.False(stats.achievements.achievements[1].t2got);
         var next = ScriptableObject.CreateInstance<PlayFabStatsData>();
-        Assert.Equal(60, next.GetStat(StatName.coinsGot));
+        Assert.Equal(1100, next.GetStat(StatName.coinsGot));
         Assert.Equal(0, next.rankStars);
+        var saved = ScriptableObject.CreateInstance<AchievementListData>();
+        LoadManager.Load(saved, "Achievements", Application.persistentDataPath + "/Save/");
+        Assert.True(saved.achievements[1].t1got);
     }
 
     [Fact]
