@@ -16,6 +16,7 @@ using Ragdoll.Boosts;
 using Ragdoll.HealthSystem;
 using Ragdoll.Settings;
 using Ragdoll.Targets;
+using Ragdoll.Upgrades;
 using UnityEngine;
 using Xunit;
 using Grid = ArtificialIntelligence.Path.Grid;
@@ -341,6 +342,40 @@ public class BotJobTests : IDisposable
         Assert.Equal(player.current, bot.commander.targetForCombat);
         Assert.Null(bot.commander.hashedGun);
         Assert.Null(bot.commander.hashedFirstAidKit);
+    }
+
+    // A shield the bot knows of, nearer than its foe: the bot heads for it, and gives it up when the player takes it.
+    [Fact]
+    public void BotGoesForAShieldUntilThePlayerTakesIt()
+    {
+        Bot bot = null;
+        Player player = null;
+        ShieldBoost pickup = null;
+        Engine.Build(() =>
+        {
+            Level();
+            bot = MakeBot(new GameObject("Bot"), new Vector2(0, -3), Difficulty());
+            player = MakePlayer(new Vector2(8, -3), 100);
+            player.gameObject.AddComponent<BoxCollider2D>();
+            var shield = new GameObject("Shield").AddComponent<Shield>();
+            shield.transform.position = new Vector2(-3, -4);
+            pickup = shield.gameObject.AddComponent<ShieldBoost>();
+            Set(pickup, "bdata", ScriptableObject.CreateInstance<BoostData>());
+            Set(pickup, "shield", shield);
+        });
+        UpgradesData.Instance = ScriptableObject.CreateInstance<UpgradesData>();
+        Engine.Step();
+        pickup.SendMessage("OnTriggerEnter2D", GameObject.Find("Floor").GetComponent<BoxCollider2D>());
+        Engine.Run(1f);
+        Assert.Equal(Command.ShieldSearch, bot.commander.commandType);
+        Assert.True(bot.iBalance.chestRb.velocity.x < 0);
+
+        pickup.SendMessage("OnTriggerEnter2D", player.GetComponent<Collider2D>());
+        Engine.Run(0.1f);
+
+        Assert.Equal(Command.Attack, bot.commander.commandType);
+        Assert.Null(bot.commander.hashedShield);
+        NoExceptions();
     }
 
     // ---- path finding: the grid built from the level, placed anywhere ----

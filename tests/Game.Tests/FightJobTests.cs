@@ -907,7 +907,7 @@ public class FightJobTests
     {
         var go = new GameObject(typeof(T).Name) { layer = ShieldLayer, tag = "mirrorShield" };
         go.SetActive(false);
-        go.transform.SetParent(host.transform);
+        go.transform.SetParent(host?.transform);
         go.AddComponent<CircleCollider2D>().isTrigger = typeof(T) != typeof(MirrorShield);
         var shield = go.AddComponent<T>();
         EffectPlayer Fx(string name)
@@ -978,6 +978,31 @@ public class FightJobTests
         Assert.False(shield.gameObject.activeSelf);
         Hit(Shot(40, bot.current), hero);
         Assert.Equal(40f, hero.health);
+        NoErrors();
+    }
+
+    // A shield lying in the level goes onto the fighter whose body touches it first, and takes its share of the next hit.
+    [Fact]
+    public void AShieldPickupShieldsTheFighterWhoTouchesIt()
+    {
+        Duel();
+        var data = Boosts();
+        data.BasicShield = new BoostData.Basic { hp = 50, absorb = 50, workTime = 1 };
+        var shield = MakeShield<Shield>(null);
+        var pickup = shield.gameObject.AddComponent<ShieldBoost>();
+        Set(pickup, "bdata", data);
+        Set(pickup, "shield", shield);
+        shield.gameObject.SetActive(true);
+
+        pickup.SendMessage("OnTriggerEnter2D", hero.gunPos.leftArm.GetComponent<Collider2D>());
+        pickup.SendMessage("OnTriggerEnter2D", bot.GetComponent<Collider2D>());
+
+        Assert.Same(hero.transform, shield.transform.parent);
+        Assert.Equal(1, PlayFabStats.instance.GetStatistic(StatName.takeBonus));
+        Hit(Shot(40, bot.current), hero);
+        Assert.Equal(80f, hero.health);
+        Assert.Equal(30f, hero.shieldHealth);
+        Assert.Equal(0f, bot.shieldHealth);
         NoErrors();
     }
 

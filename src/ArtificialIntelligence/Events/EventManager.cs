@@ -6,7 +6,7 @@ using Ragdoll.Targets;
 namespace ArtificialIntelligence.Events
 {
     // What happens to the pickups, for the bots: a gun, boost, first-aid kit or shield lands on the ground (spawn)
-    // or is taken or lost (raise), and who got a gun. No shield pickup raises its events in this game.
+    // or is taken or lost (raise), and who got a gun.
     internal static class EventManager
     {
         internal static event Action<GunController> onSpawnGunEvent;
@@ -32,5 +32,9 @@ namespace ArtificialIntelligence.Events
         internal static void OnSpawnFirstAid(FirstAid firstAid) => onSpawnFirstAidEvent?.Invoke(firstAid);
 
         internal static void OnRaisedFirstAid(FirstAid firstAid, Target target) => onRaisedFirstAidEvent?.Invoke(firstAid, target);
+
+        internal static void OnSpawnShield(Shield shield) => onSpawnShieldEvent?.Invoke(shield);
+
+        internal static void OnRaisedShield(Shield shield, Target target) => onRaisedShieldEvent?.Invoke(shield, target);
     }
 }
