@@ -22,7 +22,7 @@ public class DailyQuestData : ScriptableObject
         {
             if (value.Date.Ticks != questsDay)
             {
-                PickQuests(value.Date);
+                PickQuests(value);
             }
         }
     }
@@ -43,8 +43,8 @@ public class DailyQuestData : ScriptableObject
         LoadManager.Save(this, fileName, SavePath());
     }
 
-    // One quest of each type, drawn from the quest list at random.
-    void PickQuests(DateTime day)
+    // One quest of each type, drawn from the quest list at random; a reminder is queued for the next day's.
+    void PickQuests(DateTime time)
     {
         if (DailyQuestList.loaded == null || DailyQuestList.loaded.questList.Count == 0)
         {
@@ -64,8 +64,9 @@ public class DailyQuestData : ScriptableObject
             todaysQuests.Add(quest.index);
             statusList.Add(new QuestStatus { questIndex = quest.index, stat = quest.stat, value = quest.value, needed = quest.count });
         }
-        questsDay = day.Ticks;
+        questsDay = time.Date.Ticks;
         SaveToDefaultPath();
+        GlobalController.instance.gameSettings.notifications.QuestNotification((int)Math.Ceiling((time.Date.AddDays(1) - time).TotalMinutes));
     }
 
     public void AddStatistic(DailyStatName stat, int amount)

@@ -184,6 +184,8 @@ namespace GiftsTransitions
         {
             rewardTimer.StartTimer(this, serverTime.Ticks, data.lastGiftTime, times.rouletteTimes[data.currentUsedTimeID].timeInMinutes,
                 RewardTimer.TimeType.InMinutes, timer, ActivateRouletteButton);
+            // The wheel's reminder, for the minutes left of the interval (rounded up, so never before the wheel is ready).
+            GlobalController.instance.gameSettings.notifications.RouletteReady((int)Math.Ceiling(times.rouletteTimes[data.currentUsedTimeID].timeInMinutes - (serverTime.Ticks - (long)data.lastGiftTime) / (double)TimeSpan.TicksPerMinute));
         }
 
         /// <summary>

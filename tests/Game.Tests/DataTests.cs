@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI.Extensions.CharacterStore;
 using Xunit;
@@ -8,8 +9,16 @@ public class DataTests
 {
     static PlayerGlobalSettings MakeSettings() => ScriptableObject.CreateInstance("PlayerGlobalSettings") as PlayerGlobalSettings;
 
+    // The quests are made with the global object, whose settings hold the new quests' reminder.
     static DailyQuestData MakeQuests(params QuestInfo[] quests)
     {
+        Engine.Build(() =>
+        {
+            var global = new GameObject("GlobalController").AddComponent<GlobalController>();
+            global.gameSettings = ScriptableObject.CreateInstance<LevelSettings>();
+            global.gameSettings.notifications.dailyQuestReady = "New quests";
+            global.notifications = global.gameObject.AddComponent<NotificationWrapper>();
+        });
         var list = ScriptableObject.CreateInstance<DailyQuestList>();
         list.questList.AddRange(quests);
         return ScriptableObject.CreateInstance("DailyQuestData") as DailyQuestData;
@@ -105,5 +114,9 @@ public class DataTests
 
         Assert.Equal(new[] { 4 }, quests.todaysQuests);
         Assert.False(quests.statusList[0].IsAchieved());
+        // Each pick queues the reminder for when the next day's quests come.
+        var reminder = PlayerGlobalSettings.Instance.notifications.Single();
+        Assert.Equal("New quests", reminder.message);
+        Assert.InRange((reminder.time - DateTime.Today.AddDays(1)).TotalMinutes, 0, 1);
     }
 }

@@ -20,7 +20,7 @@ using Object = UnityEngine.Object;
 public class RewardJobTests
 {
     const string Coins300 = "0,0,0,300", Souls20 = "1,1,0,20", Energy2 = "2,2,0,2", Pack = "5,5,0,1";
-    const string Joker = "3,3,0,1", RareSkin = "3,3,1,1", NoCoins = "0,0,0,9000,0", NoSouls = "1,1,0,300,0";
+    const string Joker = "3,3,0,1", RareSkin = "3,3,1,1", NoCoins = "0,0,0,9000,0", NoSouls = "1,1,0,300,0", Premium = "4,4,0,1";
 
     DailyRewardComponent daily;
     Customizer calendar;
@@ -46,6 +46,8 @@ public class RewardJobTests
             var global = Add<GlobalController>("Global");
             global.gameSettings = ScriptableObject.CreateInstance<LevelSettings>();
             global.gameSettings.coinAnimationTime = global.gameSettings.soulAnimationTime = 0.3f;
+            global.gameSettings.notifications.rouletteReady = "Spin the roulette";
+            global.notifications = global.gameObject.AddComponent<NotificationWrapper>();
             Add<AudioManager>("Audio");
             Add<PlayFabStats>("PlayFab");
             Add<RouletteModManager>("RouletteModManager");
@@ -204,6 +206,8 @@ public class RewardJobTests
             "Souls" => s.Souls.ToString(),
             "Energy" => s.Energy.ToString(),
             "Packs" => string.Join(",", s.OpenedPacks),
+            // Whole days of premium left, on the clock that grants them.
+            "Premium" => s.Premium + " " + Math.Round((s.PremiumTime - Server.Time.TimeManager.NtpTime()).TotalDays),
             _ => Hero(Enum.Parse<HeroType>(name)).isUnlocked.ToString(),
         };
     }
@@ -302,6 +306,8 @@ public class RewardJobTests
     [InlineData(Energy2 + ";" + NoCoins, false, 5, "250 coins recieved!", "Points", "350")]
     [InlineData(Pack, false, 3, "1 epickSkinsAndLevelPacks recieved!", "Packs", "0")]
     [InlineData(Joker, false, 3, "1 skins recieved!", "Joker", "True")]
+    [InlineData(Premium, false, 3, "1 premium recieved!", "Premium", "True 1")]
+    [InlineData(Premium, true, 3, "1 premium recieved!", "Premium", "True 2")]
     public void TheWheelButtonSpinsAndTheClaimPaysThePrize(string prizes, bool doubled, int energy, string banner, string paid, string expected)
     {
         table = prizes;
@@ -352,6 +358,21 @@ public class RewardJobTests
         Assert.Equal(ready, Shown(RouletteButton));
         Assert.Equal(!ready, Shown((Image)typeof(GiftsUITransitions).GetField("rouletteTimerHolder", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(gifts)));
         if (!ready) Assert.InRange(TimeSpan.Parse(Timer.text).TotalSeconds, 8, 10);
+    }
+
+    // The countdown started at launch queues the wheel's reminder for when the interval ends; losing focus schedules it.
+    [Fact]
+    public void TheWheelsReminderIsScheduledWhenTheGameLosesFocus()
+    {
+        SavedDay(1, 1);
+        SavedWheel(2, 30);
+        Launch();
+
+        GlobalController.instance.notifications.SendMessage("OnApplicationFocus", false);
+
+        var reminder = Unity.Notifications.Android.AndroidNotificationCenter.Scheduled.Single().notification;
+        Assert.Equal("Spin the roulette", reminder.Text);
+        Assert.InRange((reminder.FireTime - DateTime.Now).TotalSeconds, 58, 60);
     }
 
     // A new daily gift hides the wheel and starts its intervals over, so the next spin waits the first interval again.
