@@ -40,7 +40,10 @@ public class RealMoneyShop : MonoBehaviour {
         BuyPremium(true);
     }
     void BuyPremium(bool month) {
-        int days = month ? 30 : 7;
+        AddPremium(month ? 30 : 7);
+    }
+    // Days of premium, added to a premium still running (the roulette's premium prize comes here too).
+    internal static void AddPremium(int days) {
         if (PlayerGlobalSettings.Instance.Premium) PlayerGlobalSettings.Instance.PremiumTime = PlayerGlobalSettings.Instance.PremiumTime.AddDays(days);
         else PlayerGlobalSettings.Instance.PremiumTime = Server.Time.TimeManager.NtpTime().AddDays(days);
         PlayerGlobalSettings.Instance.Premium = true;

@@ -6,11 +6,7 @@ namespace PlayFab.ClientModels
 {
     public class PlayFabRequestCommon { }
 
-    public class PlayFabResultCommon
-    {
-        public PlayFabRequestCommon Request;
-        public object CustomData;
-    }
+    public class PlayFabResultCommon { }
 
     public class GetTimeRequest : PlayFabRequestCommon { }
     public class GetTimeResult : PlayFabResultCommon { public DateTime Time; }

@@ -29,7 +29,7 @@ namespace PlayFab
 
         public static void GetTime(GetTimeRequest request, Action<GetTimeResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Engine.Later(() => resultCallback?.Invoke(new GetTimeResult { Time = DateTime.UtcNow, Request = request, CustomData = customData }));
+            Engine.Later(() => resultCallback?.Invoke(new GetTimeResult { Time = DateTime.UtcNow }));
         }
 
         public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
@@ -43,15 +43,15 @@ namespace PlayFab
             {
                 var hash = SHA256.HashData(Encoding.UTF8.GetBytes(request.CustomId ?? ""));
                 playFabId = Convert.ToHexString(hash, 0, 8);
-                resultCallback?.Invoke(new LoginResult { PlayFabId = playFabId, Request = request, CustomData = customData });
+                resultCallback?.Invoke(new LoginResult { PlayFabId = playFabId });
             });
         }
 
         public static void UpdatePlayerStatistics(UpdatePlayerStatisticsRequest request, Action<UpdatePlayerStatisticsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-            => Answer("/Client/UpdatePlayerStatistics", new UpdatePlayerStatisticsResult { Request = request, CustomData = customData }, resultCallback, errorCallback);
+            => Answer("/Client/UpdatePlayerStatistics", new UpdatePlayerStatisticsResult(), resultCallback, errorCallback);
 
         public static void UpdateUserData(UpdateUserDataRequest request, Action<UpdateUserDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-            => Answer("/Client/UpdateUserData", new UpdateUserDataResult { Request = request, CustomData = customData }, resultCallback, errorCallback);
+            => Answer("/Client/UpdateUserData", new UpdateUserDataResult(), resultCallback, errorCallback);
 
         static void Answer<T>(string api, T result, Action<T> resultCallback, Action<PlayFabError> errorCallback)
         {

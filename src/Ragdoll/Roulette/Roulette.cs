@@ -662,17 +662,7 @@ namespace Ragdoll.Roulette
                     }
                     break;
                 case GroupType.premium:
-                    int days = isDoubleReward ? item.count * 2 : item.count;
-                    if (PlayerGlobalSettings.Instance.Premium)
-                    {
-                        PlayerGlobalSettings.Instance.PremiumTime = PlayerGlobalSettings.Instance.PremiumTime.AddDays(days);
-                    }
-                    else
-                    {
-                        PlayerGlobalSettings.Instance.PremiumTime = Server.Time.TimeManager.NtpTime().AddDays(days);
-                    }
-                    PlayerGlobalSettings.Instance.Premium = true;
-                    PlayerGlobalSettings.Instance.SaveToDefaultPath();
+                    RealMoneyShop.AddPremium(isDoubleReward ? item.count * 2 : item.count);
                     break;
                 case GroupType.skins:
                     if (item.itemType == ItemType.common)
