@@ -312,16 +312,16 @@ public class GameSettingsMenu : MonoBehaviour
                 sl.position = new Vector2(startButX, sl.position.y);
             }, () =>
             {
-                // On completion the quest and achievement buttons stay disabled and hidden after
-                // the others slide back in.
-                questButton.interactable = false;
-                achButton.interactable = false;
-                questButton.gameObject.SetActive(false);
-                achButton.gameObject.SetActive(false);
+                // On completion the quest and achievement buttons are enabled and shown again
+                // after the others slide back in.
+                questButton.interactable = true;
+                achButton.interactable = true;
+                questButton.gameObject.SetActive(true);
+                achButton.gameObject.SetActive(true);
             });
         }
-        questButton.gameObject.SetActive(false);
-        achButton.gameObject.SetActive(false);
+        questButton.gameObject.SetActive(true);
+        achButton.gameObject.SetActive(true);
     }
 
     public void OpenSettings()

@@ -571,6 +571,23 @@ public class MenuJobTests : IDisposable
         Assert.DoesNotContain(Engine.Log, line => line.Contains("Exception"));
     }
 
+    [Fact]
+    public void ClosingTheAchievementsBringsTheAchievementAndQuestButtonsBack()
+    {
+        Boot();
+        GlobalController.instance.achievements.achievements.Add(new AchievementInfo { hasTiers = true });
+        Load("Menu");
+
+        gsm.OpenAchievements();
+        Engine.Run(0.3f);
+        Assert.False(gsm.achButton.gameObject.activeSelf || gsm.questButton.gameObject.activeSelf);
+        gsm.CloseAchievements();
+        Engine.Run(0.3f);
+
+        Assert.True(gsm.achButton.gameObject.activeSelf && gsm.achButton.interactable);
+        Assert.True(gsm.questButton.gameObject.activeSelf && gsm.questButton.interactable);
+    }
+
     [Theory]
     [InlineData(1)]
     [InlineData(2)]
