@@ -131,7 +131,7 @@ public class BuyCoinsEnergy : MonoBehaviour {
         {
             gameSettingsMenu.ShowButtons();
         }
-        if (panel.gameObject.activeSelf)
+        if (panel != null && panel.gameObject.activeSelf)
         {
             AudioManager.instance.BackButton();
             panel.Animate(scaleTime, () => panel.scale = 0, () => { panel.gameObject.SetActive(false); blocker.SetActive(false); });

@@ -159,5 +159,6 @@ public class CoinsHandler : MonoBehaviour
     private void OnDisable()
     {
         StopAllCoroutines();
+        SetCoinsText();
 	}
 }

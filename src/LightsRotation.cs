@@ -71,7 +71,7 @@ public class LightsRotation : MonoBehaviour
     void ChangeDelay()
     {
         float temp = Random.Range(0f, 1f);
-        delay = startDelay + temp;
+        delay = Time.time + startDelay + temp;
     }
 
     void ChangeColor()

@@ -98,7 +98,7 @@ public class MasterPack : Pack
 
     private void Update()
     {
-        if (Input.GetKeyDown(KeyCode.Escape))
+        if (Input.GetKeyDown(KeyCode.Escape) && banner.activeSelf)
         {
             Close();
         }

@@ -156,8 +156,8 @@ public class PackSelect : MonoBehaviour
     buttons.buyCoinsButton.gameObject.SetActive(false);
     buttons.buySoulsButton.gameObject.SetActive(false);
     buttons.selectButton.gameObject.SetActive(true);
-    // Added without a prior RemoveAllListeners, so buying again adds another handler to
-    // selectButton.
+    // Removed before adding, so buying again does not stack handlers on selectButton.
+    buttons.selectButton.onClick.RemoveAllListeners();
     buttons.selectButton.onClick.AddListener(() => SetSelectButton(buttons));
   }
 

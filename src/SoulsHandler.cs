@@ -130,6 +130,7 @@ public class SoulsHandler : MonoBehaviour
     private void OnDisable()
     {
         StopAllCoroutines();
+        SetSoulsText();
     }
 
     #endregion  // services

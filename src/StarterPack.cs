@@ -83,7 +83,7 @@ public class StarterPack : Pack
 
     void Update()
     {
-        if (Input.GetKeyDown(KeyCode.Escape))
+        if (Input.GetKeyDown(KeyCode.Escape) && banner.activeSelf)
         {
             Close();
         }

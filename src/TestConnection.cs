@@ -34,6 +34,7 @@ public class TestConnection : MonoBehaviour
             {
 				isConnected = false;
 			}
+			www.Dispose();
 
 			yield return new WaitForSeconds(checkPeriod);
 		}
