@@ -26,7 +26,7 @@ class BotCustomizer : MonoBehaviour
 
         for (int i = 0; i < Ragdoll.Settings.StaticSettings.botCount; i++)
         {
-            bot = Instantiate(GetBot(), points[i].transform.position, new Quaternion(0, 0, 0, 0));
+            bot = Instantiate(GetBot(), points[i].transform.position, Quaternion.identity);
 
             // With several bots, a new random skin is saved after each spawn, so the next bot
             // loaded by GetBot differs.

@@ -146,7 +146,7 @@ namespace ArtificialIntelligence
                 }
                 foreach (var manager in iAnimation.springManager)
                 {
-                    manager.stiffnessForce *= -1;
+                    manager.stiffnessForce = flip ? -Mathf.Abs(manager.stiffnessForce) : Mathf.Abs(manager.stiffnessForce);
                     manager.UpdateStiffnessForce();
                 }
             }

@@ -383,7 +383,9 @@ public class BotJobTests : IDisposable
     [Theory]
     [InlineData(0f, 0f)]
     [InlineData(10f, 5f)]
-    public void GridBuildsFromTheLevelAndNodeTriggersCloseNodes(float gx, float gy)
+    [InlineData(3.7f, 0.8f)]
+    [InlineData(0f, 0f, 22f)]
+    public void GridBuildsFromTheLevelAndNodeTriggersCloseNodes(float gx, float gy, float width = 20)
     {
         var at = new Vector2(gx, gy);
         Grid grid = null;
@@ -401,9 +403,12 @@ public class BotJobTests : IDisposable
             // The editor's "regenerate grid" tick, saved with the scene.
             Set(grid, "regenerateGrid", true);
             grid.SendMessage("OnValidate");
+            // Widened after, without regenerating the triggers: the outer columns have none.
+            grid.gridWorldSize = new Vector2(width, 10);
             // Not serialized: the saved scene loads without it.
             Set(grid, "walkableRegionsDictionary", new System.Collections.Generic.Dictionary<int, int>());
         });
+        Assert.All(UnityEngine.Object.FindObjectsOfType<NodeTrigger>(), t => Assert.NotNull(t.node));
         Node Node(float x, float y) => grid.NodeFromWorldPoint(at + new Vector2(x, y));
         Vector3 from = at + new Vector2(-6, -4.5f), to = at + new Vector2(6, -4.5f);
 
@@ -422,6 +427,14 @@ public class BotJobTests : IDisposable
         trigger.SendMessage("OnTriggerEnter2D", crate);
         Assert.False(Pathfinding.FindPath(grid, from, to, out _));
         trigger.SendMessage("OnTriggerExit2D", crate);
+        Assert.True(Pathfinding.FindPath(grid, from, to, out _));
+        // Two crates in the gap: it opens only when both have left.
+        var crate2 = Box("Crate 2", Crate, at + new Vector2(0.5f, 4.5f), Vector2.one);
+        trigger.SendMessage("OnTriggerEnter2D", crate);
+        trigger.SendMessage("OnTriggerEnter2D", crate2);
+        trigger.SendMessage("OnTriggerExit2D", crate);
+        Assert.False(Pathfinding.FindPath(grid, from, to, out _));
+        trigger.SendMessage("OnTriggerExit2D", crate2);
         Assert.True(Pathfinding.FindPath(grid, from, to, out _));
         NoExceptions();
     }

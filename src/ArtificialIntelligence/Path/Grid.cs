@@ -228,16 +228,19 @@ namespace ArtificialIntelligence.Path
                     //--
                     if(nodeTriggers != null)
                     {
-                        // Positions are compared exactly, so every node centre needs a trigger at
-                        // the same x and y.
+                        // Positions are compared within Vector2's tolerance; a node centre with
+                        // no trigger at its x and y (triggers not regenerated) keeps none.
                         if (nodeTriggers.Count > 0)
                         {
                             //find node
-                            var findNode = nodeTriggers.Find((a) => a.transform.position.x == grid[x, y].worldPosition.x && a.transform.position.y == grid[x, y].worldPosition.y);
-                            //set current grid
-                            findNode.node = grid[x, y];
-                            //set node
-                            findNode.grid = this;
+                            var findNode = nodeTriggers.Find((a) => (Vector2)a.transform.position == (Vector2)grid[x, y].worldPosition);
+                            if (findNode != null)
+                            {
+                                //set current grid
+                                findNode.node = grid[x, y];
+                                //set node
+                                findNode.grid = this;
+                            }
                         }
                     }
                 }

@@ -52,7 +52,7 @@ namespace ArtificialIntelligence.Path
         /// <summary>
         /// Trusts the item's HeapIndex, so it only answers for items added to this heap.
         /// </summary>
-        internal bool Contains(T item) => Equals(items[item.HeapIndex], item);
+        internal bool Contains(T item) => item.HeapIndex < currentItemCount && Equals(items[item.HeapIndex], item);
 
         /// <summary>
         /// At the root, (0 - 1) / 2 is 0 in integer division. The item is compared with itself,

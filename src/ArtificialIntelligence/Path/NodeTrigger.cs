@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 namespace ArtificialIntelligence.Path
 {
@@ -10,6 +11,8 @@ namespace ArtificialIntelligence.Path
         internal Node node;
         [SerializeField]
         internal Grid grid;
+        // The solid colliders now inside; the node opens when the last one leaves.
+        readonly HashSet<Collider2D> solidsInside = new HashSet<Collider2D>();
 
         /// <summary>
         /// The layer bit must already be in triggerLayers; layer 8 is bit 256. It also requires a
@@ -24,6 +27,7 @@ namespace ArtificialIntelligence.Path
                 // Trigger and effector colliders never change walkability.
                 if(!other.isTrigger && !other.usedByEffector)
                 {
+                    solidsInside.Add(other);
                     node.walkable = false;
                 }
             }
@@ -35,8 +39,8 @@ namespace ArtificialIntelligence.Path
             {
                 if (!other.isTrigger && !other.usedByEffector)
                 {
-                    // Any matching exit marks the node walkable.
-                    node.walkable = true;
+                    solidsInside.Remove(other);
+                    node.walkable = solidsInside.Count == 0;
                 }
             }
         }
