@@ -92,6 +92,9 @@ public class CollisionEffectsController : MonoBehaviour
         // The collider is turned off while the object sits inactive in the pool.
         col.enabled = false;
         StopAllCoroutines();
+        // A thorn sound stopped midway clears its flags here, or no thorn sound plays again.
+        if (isPlaying) AudioManager.instance.isThornsPlaying = false;
+        isPlaying = false;
     }
     #endregion
     #region Endpoints

@@ -221,6 +221,8 @@ public class GunController : MonoBehaviour
     [PunRPC]
     private void CollisionControlNetwork(int id)
     {
+        // The first pickup to arrive wins; a later one for the same gun is dropped on every client.
+        if (gp != null) return;
         PhotonView player = PhotonView.Find(id);
         gp = player.GetComponent<GunPosition>();
         if (!IsHarleyHammer(gp) && gp != null && gp.enabled)
@@ -237,7 +239,11 @@ public class GunController : MonoBehaviour
                 player.RPC("GetGun", RpcTarget.All, pView.ViewID);
             }
         }
-        else gp = null;
+        else
+        {
+            gp = null;
+            SetAim(false);
+        }
     }
     #endregion
 
@@ -275,7 +281,11 @@ public class GunController : MonoBehaviour
                 EventManager.OnTargetGetGun(this, gp.player.current);
             }
         }
-        else gp = null;
+        else
+        {
+            gp = null;
+            SetAim(false);
+        }
     }
 
     /// <summary>

@@ -642,11 +642,14 @@ public class GunPosition : MonoBehaviour, IPunObservable
     /// </summary>
     private void OneHandGunControl()
     {
-        if ((joystick.x < 0 || flip) && gunRB.transform.localScale.x != -1)
+        if (joystick.x < 0 || flip)
         {
-            Vector2 tempV2 = gunRB.transform.localScale;
-            tempV2.x = -1;
-            gunRB.transform.localScale = tempV2;
+            if (gunRB.transform.localScale.x != -1)
+            {
+                Vector2 tempV2 = gunRB.transform.localScale;
+                tempV2.x = -1;
+                gunRB.transform.localScale = tempV2;
+            }
         }
         else if (joystick.x > 0 || !flip)
         {

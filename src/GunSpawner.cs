@@ -60,9 +60,9 @@ public class GunSpawner : MonoBehaviour
         {
             GetRandomInt();
             if (Photon.Pun.PhotonNetwork.IsConnected && Photon.Pun.PhotonNetwork.IsMasterClient)
-                photonView.RPC("SelectGun", Photon.Pun.RpcTarget.All, randomInt);
+                photonView.RPC("SelectGun", Photon.Pun.RpcTarget.All, randomInt, SpawnPoint());
             else if (!Photon.Pun.PhotonNetwork.IsConnected)
-                SelectGun(randomInt);
+                SelectGun(randomInt, SpawnPoint());
             firstSpawn = true;
             time = 0;
         }
@@ -70,20 +70,21 @@ public class GunSpawner : MonoBehaviour
         {
             GetRandomInt();
             if (Photon.Pun.PhotonNetwork.IsConnected && Photon.Pun.PhotonNetwork.IsMasterClient)
-                photonView.RPC("SelectGun", Photon.Pun.RpcTarget.All, randomInt);
+                photonView.RPC("SelectGun", Photon.Pun.RpcTarget.All, randomInt, SpawnPoint());
             else if (!Photon.Pun.PhotonNetwork.IsConnected)
-                SelectGun(randomInt);
+                SelectGun(randomInt, SpawnPoint());
             time = 0;
         }
     }
     private void GetRandomInt()
     {
-        // The int range excludes its top, so the values are 0 to fullChance. Example: chances 3
-        // and 1 give 0..4. Item 0 takes 0..2 and item 1 takes 3..4.
-        randomInt = Random.Range(0, fullChance + 1);
+        // The int range excludes its top, so the values are 0 to fullChance - 1. Example: chances 3
+        // and 1 give 0..3. Item 0 takes 0..2 and item 1 takes 3.
+        randomInt = Random.Range(0, fullChance);
     }
+    // place is picked by the sender, so every client drops the gun at the same spot.
     [Photon.Pun.PunRPC]
-    private void SelectGun(int rand)
+    private void SelectGun(int rand, Vector2 place)
     {
         int bot = 0;
         int top;
@@ -92,12 +93,11 @@ public class GunSpawner : MonoBehaviour
             top = bot + items[i].dropChance;
             if(i == items.Length -1)
             {
-                // Widens the last slot to cover rand == fullChance.
+                // Widens the last slot to cover rand == fullChance, which the draw no longer gives.
                 top++;
             }
             if(rand>=bot&&rand<top)
             {
-                Vector2 place = SpawnPoint();
                 if(spawnEffect != null)
                 {
                     spawnEffect.gameObject.transform.position = place;

@@ -81,7 +81,7 @@ public class LeftJoystick : MonoBehaviour, IDragHandler, IPointerUpHandler, IPoi
                 screenMax = cam.ViewportToWorldPoint(new Vector3(1, 1, 0));
 
                 pos2.x = Mathf.Clamp(pos2.x, screenMin.x + ((bgImage.rectTransform.sizeDelta.x / 2) * bgImage.transform.parent.localScale.x), screenMax.x - ((bgImage.rectTransform.sizeDelta.x / 2) * bgImage.transform.parent.localScale.x));
-                pos2.y = Mathf.Clamp(pos2.y, screenMin.y + ((bgImage.rectTransform.sizeDelta.y / 2) * bgImage.transform.parent.localScale.x), screenMax.y - ((bgImage.rectTransform.sizeDelta.y / 2) * bgImage.transform.parent.localScale.x));
+                pos2.y = Mathf.Clamp(pos2.y, screenMin.y + ((bgImage.rectTransform.sizeDelta.y / 2) * bgImage.transform.parent.localScale.y), screenMax.y - ((bgImage.rectTransform.sizeDelta.y / 2) * bgImage.transform.parent.localScale.y));
 
                 if (!joystickStaysUnderPointer)
                     bgImage.rectTransform.position = pos2;

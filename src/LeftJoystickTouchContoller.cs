@@ -54,14 +54,9 @@ public class LeftJoystickTouchContoller : MonoBehaviour
 
 
 
-    // Update is called once per frame
+    // Update is called once per frame; touches begin and end within one frame, which a fixed
+    // step may skip
     void Update()
-    {
-    }
-
-
-    // Better as a Fixed Update for Input and navigation things
-    void FixedUpdate()
     {
         if (blocker.activeInHierarchy)
         {

@@ -32,7 +32,8 @@ public class SpriteAnimation : MonoBehaviour
             yield return new WaitForSeconds(frameTime);
         }
 
-        if (rend.enabled)
-            yield return StartCoroutine(Animation());
+        // The next cycle runs as a coroutine of its own, so the cycles do not nest.
+        if (rend.enabled && sprites.Length > 0)
+            StartCoroutine(Animation());
     }
 }

@@ -20,6 +20,8 @@ public class WitcherShield : MonoBehaviour
     {
         ps.Play();
         col.enabled = true;
+        // A call left from an earlier enable would end this shield early.
+        CancelInvoke("DisableShield");
         Invoke("DisableShield", GlobalController.instance.gameSettings.specials.witcherShieldTime);
     }
 

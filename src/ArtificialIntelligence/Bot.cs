@@ -140,15 +140,15 @@ namespace ArtificialIntelligence
                     localScale.x = 1f;
                 }
                 transform.localScale = localScale;
-                if (iAnimation.springManager == null)
-                {
-                    continue;
-                }
-                foreach (var manager in iAnimation.springManager)
-                {
-                    manager.stiffnessForce *= -1;
-                    manager.UpdateStiffnessForce();
-                }
+            }
+            if (iAnimation.springManager == null)
+            {
+                return;
+            }
+            foreach (var manager in iAnimation.springManager)
+            {
+                manager.stiffnessForce *= -1;
+                manager.UpdateStiffnessForce();
             }
         }
 
@@ -307,8 +307,8 @@ namespace ArtificialIntelligence
             if (iBalance.dampenAngularForce > 0f)
             {
                 // Scales angular velocity down each step; if deltaTime * dampenAngularForce
-                // exceeds 1 the factor turns negative and the spin reverses.
-                iBalance.chestRb.angularVelocity *= 1-(Time.deltaTime * iBalance.dampenAngularForce);
+                // exceeds 1 the factor stops at 0 and the spin stops.
+                iBalance.chestRb.angularVelocity *= Mathf.Clamp01(1-(Time.deltaTime * iBalance.dampenAngularForce));
             }
         }
 

@@ -180,7 +180,7 @@ namespace Person
         {
             if (!gunPos.hasGun)
             {
-                ChangeJointLimit(iAnimation.elbowJoints, iAnimation.elbowNormalMin, iAnimation.elbownNormalMax);
+                ChangeJointLimit(iAnimation.elbowJoints, flip ? iAnimation.elbowFlipMin : iAnimation.elbowNormalMin, flip ? iAnimation.elbowFlipMax : iAnimation.elbownNormalMax);
             }
 
             if (!flip)
@@ -308,17 +308,15 @@ namespace Person
                     n.x = 1;
                 }
                 trans.localScale = n;
+            }
 
-                if (iAnimation.springManager != null)
+            if (iAnimation.springManager != null)
+            {
+                foreach (SpringManager springItem in iAnimation.springManager)
                 {
-                    foreach (SpringManager springItem in iAnimation.springManager)
-                    {
-                        // The sign is flipped once for each transform in transformToFlip, because
-                        // this loop is nested inside that one. An even count of transforms leaves
-                        // the spring stiffness unchanged.
-                        springItem.stiffnessForce = springItem.stiffnessForce * -1;
-                        springItem.UpdateStiffnessForce();
-                    }
+                    // The sign is flipped once a flip, whatever the count of transforms.
+                    springItem.stiffnessForce = springItem.stiffnessForce * -1;
+                    springItem.UpdateStiffnessForce();
                 }
             }
         }
@@ -427,10 +425,9 @@ namespace Person
 
                 if (iBalance.dampenAngularForce > 0)
                 {
-                    // This is per-step damping. If deltaTime * dampenAngularForce goes above 1,
-                    // the factor turns negative and reverses the spin. DjetPack sets 250, so at a
-                    // 0.02 s fixed step the factor is -4.
-                    iBalance.chestRb.angularVelocity *= (1 - (Time.deltaTime * iBalance.dampenAngularForce));
+                    // This is per-step damping. The factor stops at 0 when deltaTime * dampenAngularForce
+                    // goes above 1 (DjetPack sets 250), so the spin is stopped, not reversed.
+                    iBalance.chestRb.angularVelocity *= Mathf.Clamp01(1 - (Time.deltaTime * iBalance.dampenAngularForce));
                 }
             }
         }

@@ -4,6 +4,7 @@ using System.Reflection;
 using ArtificialIntelligence;
 using Managers;
 using Person;
+using Photon.Pun;
 using Ragdoll.Boosts;
 using Ragdoll.HealthSystem;
 using Ragdoll.Offers;
@@ -258,5 +259,194 @@ public class FightRuleTests
         go.SetActive(true);
         Engine.Run(0.75f);
         Assert.Equal(stoppedAt, crab.endAnim.enabled);
+    }
+
+    // ---- Fighters, guns, boosts and shields (review) ----
+
+    // The jetpack's strong damping stops the chest's spin; it never turns it round or makes it grow.
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void TheJetpackDampsTheSpinWithoutReversingIt(bool hero)
+    {
+        Duel();
+        if (hero) Hero.DjetPack(); else Bot.DjetPack();
+        var chest = hero ? Hero.iBalance.chestRb : Bot.iBalance.chestRb;
+        chest.angularVelocity = 10;
+        Engine.Run(0.02f);
+        Assert.InRange(chest.angularVelocity, 0f, 10f);
+    }
+
+    // On the first launch the boosts' save keeps every configured value, and later launches load them.
+    [Fact]
+    public void TheFirstBoostSaveKeepsTheShieldAndAmebaValues()
+    {
+        BoostData Wake(BoostData data)
+        {
+            var go = new GameObject("Boost");
+            go.SetActive(false);
+            var boost = go.AddComponent<Boost>();
+            Call("Set", boost, "upgradableData", data);
+            Call("Set", boost, "trigger", go.AddComponent<CircleCollider2D>());
+            go.SetActive(true);
+            return (BoostData)typeof(Boost).GetField("upgradableData", All).GetValue(boost);
+        }
+        var data = (BoostData)Call("Boosts");
+        data.BasicShield = new BoostData.Basic { hp = 50, absorb = 40, workTime = 5 };
+        data.firstAidHp = 30;
+        data.amebaDamage = 70;
+        foreach (var got in new[] { Wake(data), Wake(null) })
+        {
+            Assert.Equal(50f, got.BasicShield.hp);
+            Assert.Equal(30f, got.firstAidHp);
+            Assert.Equal(70f, got.amebaDamage);
+            Assert.Equal(1f, got.jetWorkTime);
+        }
+    }
+
+    // A fighter who cannot take the gun leaves its aim line off.
+    [Fact]
+    public void ARefusedGunKeepsItsAimOff()
+    {
+        var asset = Call("Asset", Call("BulletPrefab", 10f, 1, "Bullet"), GunObject.type.noCooldown);
+        Player hero = null;
+        GunController gun = null;
+        Engine.Build(() =>
+        {
+            Call("Controls");
+            hero = (Player)Call("MakePlayer", "Hero", 0f, 8, SpecialType.none, false);
+            gun = (GunController)Call("MakeGun", asset, new Vector2(1, 0.5f), "Pistol", false);
+        });
+        Engine.Step();
+        hero.gunPos.enabled = false;
+        gun.gameObject.SendMessage("OnTriggerEnter2D", hero.GetComponent<Collider2D>());
+        Engine.Run(0.1f);
+        Assert.False(gun.GetComponent<AimController>().enabled);
+        Assert.False(gun.GetComponentInChildren<LineRenderer>().enabled);
+    }
+
+    // Online, when two fighters' pickups of one gun arrive one after the other, the first keeps it.
+    [Fact]
+    public void TheFirstOfTwoPickupsOnlineKeepsTheGun()
+    {
+        var asset = Call("Asset", Call("BulletPrefab", 10f, 1, "Bullet"), GunObject.type.noCooldown);
+        PhotonNetwork.ConnectUsingSettings();
+        Engine.Step();
+        PhotonNetwork.CreateRoom("duel");
+        Engine.Step();
+        Engine.AddResource("Hero", ((Player)Call("MakePlayer", "Hero", 0f, 8, SpecialType.none, true)).gameObject);
+        Engine.AddResource("Rival", ((Player)Call("MakePlayer", "Rival", 2f, 9, SpecialType.none, true)).gameObject);
+        GunController gun = null;
+        Engine.Build(() =>
+        {
+            Call("Controls");
+            gun = (GunController)Call("MakeGun", asset, new Vector2(1, 0.5f), "Pistol", false);
+        });
+        var hero = PhotonNetwork.Instantiate("Hero", Vector3.zero, Quaternion.identity).GetComponent<Player>();
+        var rival = PhotonNetwork.Instantiate("Rival", new Vector3(2, 0), Quaternion.identity).GetComponent<Player>();
+        Engine.Step();
+
+        gun.pView.RPC("CollisionControlNetwork", RpcTarget.All, hero.photonView.ViewID);
+        gun.pView.RPC("CollisionControlNetwork", RpcTarget.All, rival.photonView.ViewID);
+        Engine.Step();
+
+        Assert.True(hero.gunPos.hasGun);
+        Assert.False(rival.gunPos.hasGun);
+        Assert.Same(hero.gunPos, gun.gp);
+        NoErrors();
+    }
+
+    // A second client that gets the master's drop places the gun where the master did.
+    class OtherClient : MonoBehaviour
+    {
+        internal GunSpawner spawner;
+        [PunRPC] void SelectGun(int rand) => Pass(rand);
+        [PunRPC] void SelectGun(int rand, Vector2 place) => Pass(rand, place);
+        void Pass(params object[] args) => typeof(GunSpawner).GetMethod("SelectGun", All).Invoke(spawner, args);
+    }
+
+    [Fact]
+    public void EveryClientDropsTheGunAtTheMastersSpot()
+    {
+        var prefab = ((GunController)Call("MakeGun", Call("Asset", Call("BulletPrefab", 10f, 1, "Bullet"), GunObject.type.noCooldown), default(Vector2), "Pistol", true)).gameObject;
+        Call("Pool", prefab, 0);
+        PhotonNetwork.ConnectUsingSettings();
+        Engine.Step();
+        PhotonNetwork.CreateRoom("duel");
+        Engine.Step();
+        Engine.Build(() =>
+        {
+            GunSpawner Spawner(GameObject go, bool master)
+            {
+                var spawner = go.AddComponent<GunSpawner>();
+                spawner.type = GunSpawner.SpawnType.Bound;
+                spawner.boundingBox = new Vector2(20, 0);
+                spawner.waitForMessage = !master;
+                spawner.startDelay = 0.1f;
+                spawner.dropDeltaTime = 100;
+                spawner.items = new[] { new Lobby.DropItem { gun = prefab, dropChance = 1 } };
+                return spawner;
+            }
+            var view = new GameObject("Spawner").AddComponent<PhotonView>();
+            Spawner(view.gameObject, true);
+            view.gameObject.AddComponent<OtherClient>().spawner = Spawner(new GameObject("Spawner2"), false);
+        });
+        Engine.Run(0.5f);
+        var guns = Object.FindObjectsOfType<GunController>();
+        Assert.Equal(2, guns.Length);
+        Assert.Equal(guns[0].transform.position, guns[1].transform.position);
+        NoErrors();
+    }
+
+    // A second pickup of the thorn shield reaches as far as the first.
+    [Fact]
+    public void TheThornShieldsReachDoesNotGrowWithEachPickup()
+    {
+        Duel();
+        var data = (BoostData)Call("Boosts");
+        data.SpinesShield = new BoostData.Spines { hp = 50, absorb = 50, workTime = 1, damage = 7, distance = 2 };
+        var shield = typeof(FightJobTests).GetMethod("MakeShield", All).MakeGenericMethod(typeof(SpinesShield)).Invoke(level, new object[] { Hero });
+        var capsule = ((Component)shield).GetComponent<CapsuleCollider2D>();
+        var sizes = new List<Vector2>();
+        for (int i = 0; i < 2; i++)
+        {
+            Hero.SetShield(data, UpgradesData.Instance.GetUpgradeData(ShieldType.thorns, true), ((Component)shield).gameObject, ShieldType.thorns);
+            sizes.Add(capsule.size);
+        }
+        Assert.Equal(sizes[0], sizes[1]);
+        NoErrors();
+    }
+
+    // A touch on the left side shows the floating joystick and a lifted finger hides it, in frames with no physics step too.
+    [Fact]
+    public void TheLeftJoystickFollowsTouchesInEveryFrame()
+    {
+        Engine.SetScreen(800, 600);
+        LeftJoystickTouchContoller touch = null;
+        Engine.Build(() =>
+        {
+            new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+            var mm = new GameObject("Match").AddComponent<MultiplayerManager>();
+            mm.enabled = false;
+            mm.inputBlocker = new GameObject("Blocker");
+            mm.inputBlocker.SetActive(false);
+            var stick = (LeftJoystick)Call("Stick", "Left");
+            stick.joystickStaysInFixedPosition = false;
+            touch = new GameObject("Touch").AddComponent<LeftJoystickTouchContoller>();
+            touch.leftJoystickBackgroundImage = stick.GetComponent<UnityEngine.UI.Image>();
+            touch.maxHeight = 1;
+        });
+        var touches = typeof(Input).GetField("touchList", All);
+        void Finger(TouchPhase phase) => touches.SetValue(null, new List<Touch> { new Touch { fingerId = 3, position = new Vector2(100, 100), phase = phase } });
+        var shown = new List<bool>();
+        // Frames 1 and 7 run no fixed step (1/60 s frames, 0.02 s steps).
+        for (int frame = 1; frame <= 7; frame++)
+        {
+            Finger(frame == 1 ? TouchPhase.Began : frame == 7 ? TouchPhase.Ended : TouchPhase.Stationary);
+            Engine.Step();
+            shown.Add(touch.leftJoystickBackgroundImage.enabled);
+        }
+        Assert.Equal(new[] { true, true, true, true, true, true, false }, shown);
+        NoErrors();
     }
 }

@@ -746,6 +746,23 @@ public class ServiceJobTests
         Assert.Equal(new[] { 0, 1, 2, 0, 1, 1, 0 }, seen);
     }
 
+    // Loop after loop, the animation keeps one coroutine running; the cycles do not pile up.
+    [Fact]
+    public void SpriteAnimationLoopsWithoutNesting()
+    {
+        Engine.Reset();
+        SpriteAnimation anim = null;
+        Engine.Build(() =>
+        {
+            anim = new GameObject("Hole", typeof(SpriteRenderer)).AddComponent<SpriteAnimation>();
+            anim.sprites = new[] { MakeSprite(), MakeSprite() };
+            anim.frameTime = 0.1f;
+        });
+        Engine.Run(2f);
+        var running = (System.Collections.IList)typeof(Engine).GetField("coroutines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        Assert.Equal(1, running.Count);
+    }
+
     [Theory]
     [InlineData(4f, 2f, new[] { 2f, 3f, 1f })]
     [InlineData(-2.5f, -1f, new[] { 1.75f, -0.25f, 0.75f })]

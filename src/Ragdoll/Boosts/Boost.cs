@@ -250,6 +250,8 @@ namespace Ragdoll.Boosts
                     boostEndCallbackHashed.Invoke();
                 }
                 isBoostExist = false;
+                // A finished boost is not ended a second time by the next one.
+                current = null;
             }
         }
 

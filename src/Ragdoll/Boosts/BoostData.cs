@@ -117,7 +117,7 @@ namespace Ragdoll.Boosts
                 float b = data.gravity;
                 float c = data.jetWorkTime;
 
-                data = ScriptableObject.CreateInstance<BoostData>();
+                data = Object.Instantiate(data);
                 data.name = saveFileName;
 
                 data.antigravityWorkTime = a;

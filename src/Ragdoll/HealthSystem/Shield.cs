@@ -60,8 +60,8 @@ namespace Ragdoll.HealthSystem
             float test = workTime * witcherBonus;
 
             float i = test;
-            // Counts down by fixed steps. If the count lands exactly on 0, or workTime is not
-            // positive, the loop exits without zeroing shieldHealth or playing the end effect.
+            // Counts down by fixed steps; the shield ends when the count reaches 0. If workTime is
+            // not positive, the loop exits without zeroing shieldHealth or playing the end effect.
             while (true)
             {
                 if (i > 0)
@@ -72,7 +72,7 @@ namespace Ragdoll.HealthSystem
                 else
                     yield break;
 
-                if (i < 0)
+                if (i <= 0)
                 {
                     health.shieldHealth = 0;
 

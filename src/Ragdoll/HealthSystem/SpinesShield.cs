@@ -17,6 +17,7 @@ namespace Ragdoll.HealthSystem
         [SerializeField] private CapsuleCollider2D capsule;
 
         private float distance;
+        private Vector2 baseSize;
 
         private void OnValidate()
         {
@@ -86,9 +87,11 @@ namespace Ragdoll.HealthSystem
         {
             damage = data.SpinesShield.damage + upgradeData.Damage;
 
-            // Both capsule axes grow by distance, so upgrades extend the reach.
+            // Both capsule axes grow by distance from the capsule's own size, so upgrades extend
+            // the reach and a second activation does not add to the first.
             distance = data.SpinesShield.distance + upgradeData.Distance;
-            capsule.size = new Vector2(capsule.size.x + distance, capsule.size.y + distance);
+            if (baseSize == Vector2.zero) baseSize = capsule.size;
+            capsule.size = new Vector2(baseSize.x + distance, baseSize.y + distance);
 
             base.ActivateShield(data, upgradeData, health, workTime);
 
