@@ -421,7 +421,6 @@ public class FightRuleTests
     [Fact]
     public void TheLeftJoystickFollowsTouchesInEveryFrame()
     {
-        Engine.SetScreen(800, 600);
         LeftJoystickTouchContoller touch = null;
         Engine.Build(() =>
         {
