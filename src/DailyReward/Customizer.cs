@@ -289,9 +289,9 @@ namespace DailyReward
 
             var claimedCount = mainComponent.data.nextGiftID;
 
-            // Returns early when the count is 1 or less, or when it reaches the last two gift
-            // slots. In those cases no cards are greyed.
-            if (claimedCount <= 1 || claimedCount >= mainComponent.gifts.Count - 1)
+            // Returns early when the count is 1 or less, or past the gift list. In those cases no
+            // cards are greyed.
+            if (claimedCount <= 1 || claimedCount >= mainComponent.gifts.Count)
             {
                 return;
             }
@@ -338,6 +338,16 @@ namespace DailyReward
             anim.gameObject.SetActive(true);
             yield return new WaitForSeconds(1.32F);
             anim.gameObject.SetActive(false);
+            coroutine = null;
+        }
+
+        /// <summary>
+        /// Deactivation stops a running flash, so it ends here and the next selection plays again.
+        /// </summary>
+        private void OnDisable()
+        {
+            if (coroutine == null) { return; }
+            foreach (var day in days) { day.ClaimedSelectedAnimator.gameObject.SetActive(false); }
             coroutine = null;
         }
     }

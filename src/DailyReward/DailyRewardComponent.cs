@@ -138,7 +138,7 @@ namespace DailyReward
             {//Claimed
                 DisableButton();
                 int nextGiftId = data.nextGiftID;
-                if (nextGiftId < gifts.Count - 1 && nextGiftId > 1)
+                if (nextGiftId < gifts.Count && nextGiftId > 1)
                 {
                     customizer.CustomizeSelectedClaimedDay(data.nextGiftID - 1, gifts[nextGiftId - 1].icon, gifts[nextGiftId - 1].GetDailyRewardType());
                 }

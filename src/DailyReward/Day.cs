@@ -61,5 +61,15 @@ namespace DailyReward
             ClaimedSelectedAnimator.gameObject.SetActive(false);
             routine = null;
         }
+
+        /// <summary>
+        /// Deactivation stops the flash, so it ends here and the next StartRoutine plays it again.
+        /// </summary>
+        private void OnDisable()
+        {
+            if (routine == null) { return; }
+            ClaimedSelectedAnimator.gameObject.SetActive(false);
+            routine = null;
+        }
     }
 }

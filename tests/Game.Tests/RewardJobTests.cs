@@ -296,6 +296,50 @@ public class RewardJobTests
         Assert.Equal(next, SavedDay().nextGiftID);
     }
 
+    // At the last slots too, every claimed day before the last claimed one is greyed when the calendar opens.
+    [Theory]
+    [InlineData(30)]
+    [InlineData(1)]
+    public void EveryEarlierClaimedDayIsGreyedWhenTheCalendarOpens(double hoursAgo)
+    {
+        SavedDay(6, hoursAgo);
+        Launch();
+
+        for (int i = 0; i < 5; i++)
+        {
+            Assert.Equal(Color.gray, calendar.days[i].rewardNormalIcon.color);
+            Assert.False(calendar.days[i].dayNormal.gameObject.activeSelf);
+        }
+    }
+
+    // Closing the calendar during a claimed day's flash (1.32 s) ends the flash; the next one plays again.
+    [Fact]
+    public void AFlashCutShortByClosingTheCalendarEndsAndPlaysAgain()
+    {
+        Launch();
+        Engine.Run(1.5f);
+        var day = calendar.days[1];
+        var flash = day.ClaimedSelectedAnimator.gameObject;
+        Click(daily.button);
+        day.StartRoutine();
+        calendar.gameObject.SetActive(false);
+        day.gameObject.SetActive(false);
+        Engine.Step();
+        Assert.False(flash.activeSelf);
+
+        calendar.gameObject.SetActive(true);
+        day.gameObject.SetActive(true);
+        day.StartRoutine();
+        Assert.True(flash.activeSelf);
+        Engine.Run(1.5f);
+        Assert.False(flash.activeSelf);
+        var next = calendar.days[2].ClaimedSelectedAnimator.gameObject;
+        next.SetActive(false);
+        Click(daily.adsButton);
+        Engine.Run(0.2f);
+        Assert.True(next.activeSelf);
+    }
+
     // ---- J7: the roulette spin and claim ----
 
     [Theory]
@@ -322,6 +366,39 @@ public class RewardJobTests
         Assert.Equal(1, SavedWheel().currentUsedTimeID);
         var p = prizes.Split(';')[0].Split(',');
         Assert.True(File.Exists(PathsAndNames.RewardFolderWithType((GroupType)int.Parse(p[0])) + p[3] + " " + (RewardType)int.Parse(p[1])));
+    }
+
+    // A second tap on the banner's button after the claim pays nothing more.
+    [Theory]
+    [InlineData(false, "400")]
+    [InlineData(true, "700")]
+    public void ASecondTapOnTheClaimedBannerPaysNothing(bool doubled, string points)
+    {
+        SavedDay(1, 1);
+        Launch();
+
+        Spin(doubled);
+        Click((Button)typeof(Roulette).GetField(doubled ? "claimXTwoButton" : "claimButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(roulette));
+        Engine.Run(1f);
+
+        Assert.Equal(points, Result("Points"));
+    }
+
+    // The tutorial's energy step gives the top energy prize plus one at each spin; the table's prize keeps its count.
+    [Fact]
+    public void TheTutorialEnergyPrizeLeavesTheTablesCountAsItIs()
+    {
+        table = Energy2 + ";" + NoCoins;
+        SavedDay(1, 1);
+        Launch();
+        PlayerGlobalSettings.Instance.CustomMenu = 3;
+
+        roulette.table.AwakeTable(roulette);
+        Engine.Run(0.1f);
+
+        Assert.Equal(3, roulette.table.pickedItem.count);
+        Assert.Equal(3, roulette.table.PickItem().count);
+        Assert.Equal(2, roulette.table.groups[0].itemsInGroup[0].count);
     }
 
     // After each spin the wheel waits the next of the roulette times (0.5, 1, 1.5 minutes), then its button shows again.
@@ -460,5 +537,25 @@ public class RewardJobTests
         Engine.Run(0.1f);
         Assert.Equal(item.Chance(), item.rangeTo - item.rangeFrom, 3);
         Assert.Equal(ads, mods.AddShowedAdsChanceToRare(GroupType.souls));
+    }
+
+    // Each launch's premium check counts one entry a day in the game week (days 1 to 7 after its start) and in the game
+    // month, across a new year too; the day is driven through the manager's launch date.
+    [Theory]
+    [InlineData("2026-06-10", "2026-06-12", 3, 2)]
+    [InlineData("2026-06-10", "2026-06-17", 1, 7)]
+    [InlineData("2026-12-29", "2027-01-02", 1, 4)]
+    public void PremiumStreaksCountOneEntryADay(string start, string today, int launches, int day)
+    {
+        var mods = RouletteModManager.instance;
+        var data = (PremiumAccountData)typeof(RouletteModManager).GetField("premiumAccountData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(mods);
+        data.firstDayOfGameWeek = data.firstDayOfGameMonth = DateTime.Parse(start, CultureInfo.InvariantCulture);
+        Set(mods, "currentDate", DateTime.Parse(today, CultureInfo.InvariantCulture));
+        for (int i = 0; i < launches; i++)
+            typeof(RouletteModManager).GetMethod("OnCheckPremium", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(mods, null);
+
+        Assert.Equal((1, 1), (data.timesPlayerEnteringTheGameInWeek, data.timesPlayerEnteringTheGameInMonth));
+        Assert.Equal((day, day), (data.lastDayNumberOfEnteringGameWeek, data.lastDayNumberOfEnteringGameMonth));
+        Assert.Equal(0f, mods.PremiumChance());
     }
 }

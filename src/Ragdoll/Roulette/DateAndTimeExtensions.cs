@@ -6,11 +6,11 @@ namespace Ragdoll.Roulette
     internal static class DateAndTimeExtensions
     {
         /// <summary>
-        /// Difference in day-of-year, so it is only right when both dates fall in the same year.
+        /// Whole days between the two dates, also across a new year.
         /// </summary>
         internal static int DayNumberInGameWeek(this DateTime dt, DateTime firstDayOfGameWeek)
         {
-            return (dt.DayOfYear - firstDayOfGameWeek.DayOfYear);
+            return (dt.Date - firstDayOfGameWeek.Date).Days;
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace Ragdoll.Roulette
 
         internal static int DayIndexOfGameMonth(this DateTime date, DateTime firstDayMonth)
         {
-            return (date.DayOfYear - firstDayMonth.DayOfYear);
+            return (date.Date - firstDayMonth.Date).Days;
         }
         /// <summary>
         /// True when the date is one of the 30 days after the given start; the start day itself

@@ -524,6 +524,9 @@ namespace Ragdoll.Roulette
                 transitions.ActivateSlidePlane(isActivate: false);
             }
 
+            // The banner's prize is claimed: a second tap while it closes pays nothing.
+            claimButton.onClick.RemoveAllListeners();
+            claimXTwoButton.onClick.RemoveAllListeners();
             CloseBanner(prizeBanner);
         }
 

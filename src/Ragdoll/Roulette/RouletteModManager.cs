@@ -68,9 +68,9 @@ namespace Ragdoll.Roulette
             if (premiumAccountData.WonOneDayTime < 1)
             {
                 int dawn = ds.DayNumberInGameWeek(premiumAccountData.firstDayOfGameWeek);
-                // The combined bounds only admit day numbers 1 to 6.
-                if (dawn <= 7 && dawn >= 1 && premiumAccountData.lastDayNumberOfEnteringGameWeek != dawn && ds.IsDayContainsInThisWeek(premiumAccountData.firstDayOfGameWeek) && dawn <= 6 && dawn >= 0)
-                { premiumAccountData.timesPlayerEnteringTheGameInWeek++; }
+                // The combined bounds admit day numbers 1 to 7.
+                if (dawn <= 7 && dawn >= 1 && premiumAccountData.lastDayNumberOfEnteringGameWeek != dawn && ds.IsDayContainsInThisWeek(premiumAccountData.firstDayOfGameWeek) && dawn <= 7 && dawn >= 0)
+                { premiumAccountData.timesPlayerEnteringTheGameInWeek++; premiumAccountData.lastDayNumberOfEnteringGameWeek = dawn; }
                 // Saved even when the counter did not change; the save result replaces the local
                 // reference.
                 premiumAccountData = SaveAndLoad.SavePremiumMod(premiumAccountData);
@@ -80,7 +80,7 @@ namespace Ragdoll.Roulette
                 int dayNumberGameMonthly = ds.DayIndexOfGameMonth(premiumAccountData.firstDayOfGameMonth);
                 // Only a new day index inside the current game month increments the monthly count.
                 if (premiumAccountData.lastDayNumberOfEnteringGameMonth != dayNumberGameMonthly && ds.IsDayExistInGameMonth(premiumAccountData.firstDayOfGameMonth))
-                { premiumAccountData.timesPlayerEnteringTheGameInMonth++; }
+                { premiumAccountData.timesPlayerEnteringTheGameInMonth++; premiumAccountData.lastDayNumberOfEnteringGameMonth = dayNumberGameMonthly; }
                 premiumAccountData = SaveAndLoad.SavePremiumMod(premiumAccountData);
             }
         }

@@ -160,8 +160,8 @@ namespace Ragdoll.Roulette
             ValidateTable();
             Item itemReturn;
             // CustomMenu 1 always gives top coins and 3 always gives top energy; any other value
-            // draws by weight. The energy branch raises the shared item's count by one on every
-            // call.
+            // draws by weight. The energy branch gives a copy with one more than the top count, so
+            // the table's item keeps its count.
             if (PlayerGlobalSettings.Instance.CustomMenu == 1)
             {
                 Group coins = groups.Find(a => a.groupType == GroupType.coins);
@@ -172,7 +172,7 @@ namespace Ragdoll.Roulette
             {
                 Group energy = groups.Find(a => a.groupType == GroupType.energy);
                 float maxEnergy = energy.itemsInGroup.Max(a => a.count);
-                Item item = energy.itemsInGroup.Find(a => a.count >= maxEnergy);
+                Item item = new Item(energy.itemsInGroup.Find(a => a.count >= maxEnergy));
                 item.count += 1;
                 return item;
             }
