@@ -274,7 +274,7 @@ public class Launcher : MonoBehaviourPunCallbacks
             UpgradesData.Instance.SetOtherMultiUpgrades(JsonConvert.DeserializeObject<UpgradesList>(json));
         }
 
-        photonView.RPC("SetReceived", RpcTarget.AllBuffered);
+        SetReceived();
     }
 
     [PunRPC]
@@ -303,7 +303,7 @@ public class Launcher : MonoBehaviourPunCallbacks
     {
         if (PhotonNetwork.IsConnected)
         {
-            if (PhotonNetwork.CountOfPlayersInRooms < MaxPlayersPerRoom)
+            if (PhotonNetwork.PlayerList.Length < MaxPlayersPerRoom)
             {
                 timeToLoadSingle += Time.deltaTime;
             }

@@ -148,10 +148,10 @@ public class SpecialsCon : MonoBehaviour
         if (levelBounds == null)
             levelBounds = GameObject.FindGameObjectWithTag("levelBounds").GetComponent<PolygonCollider2D>();
 
-        float minX = 0f;
-        float minY = 0f;
-        float maxX = 0f;
-        float maxY = 0f;
+        float minX = float.MaxValue;
+        float minY = float.MaxValue;
+        float maxX = float.MinValue;
+        float maxY = float.MinValue;
 
         foreach (Vector2 point in levelBounds.points)
         {

@@ -57,7 +57,7 @@ public class WayPointPhysicsMover : MonoBehaviour
             {
                 photonView.RPC("SetRandomWP", RpcTarget.All, rnd);
             }
-            else
+            else if (!PhotonNetwork.IsConnected)
             {
                 SetRandomWP(rnd);
             }
@@ -75,7 +75,7 @@ public class WayPointPhysicsMover : MonoBehaviour
             {
                 photonView.RPC("SetRandomReverse", RpcTarget.All, rnd);
             }
-            else
+            else if (!PhotonNetwork.IsConnected)
             {
                 SetRandomReverse(rnd);
             }

@@ -65,7 +65,7 @@ public class WaypointMover : MonoBehaviour
             {
                 photonView.RPC("SetRandomWP", RpcTarget.All, rnd);
             }
-            else
+            else if (!PhotonNetwork.IsConnected)
             {
                 SetRandomWP(rnd);
             }
@@ -83,7 +83,7 @@ public class WaypointMover : MonoBehaviour
             {
                 photonView.RPC("SetRandomReverse", RpcTarget.All, rnd);
             }
-            else
+            else if (!PhotonNetwork.IsConnected)
             {
                 SetRandomReverse(rnd);
             }
@@ -178,8 +178,7 @@ public class WaypointMover : MonoBehaviour
 
     /// <summary>
     /// Both paths step moveSpeed * fixedDeltaTime per tick. For example, speed 5 with a 0.02 s step
-    /// moves 0.1 units. MoveTowards never passes the target. The Rigidbody2D path always takes the
-    /// full step.
+    /// moves 0.1 units. MoveTowards never passes the target, on either path.
     /// </summary>
     void Movement()
     {
@@ -195,7 +194,7 @@ public class WaypointMover : MonoBehaviour
         else
         {
             //Move the platform in the direction of the current waypoint
-            Vector2 targetVelocity = (myWaypoints[_myWaypointIndex].position - _transform.position).normalized * moveSpeed * Time.fixedDeltaTime;
+            Vector2 targetVelocity = Vector2.MoveTowards(rb.position, myWaypoints[_myWaypointIndex].position, moveSpeed * Time.fixedDeltaTime) - rb.position;
             rb.MovePosition(rb.position + targetVelocity);
         }
 

@@ -167,6 +167,23 @@ public class LevelObjectJobTests : System.IDisposable
         NoExceptions();
     }
 
+    // A fast platform with a Rigidbody2D (0.32 a step, past the 0.1 window) stops on B, not around it, and comes back.
+    [Fact]
+    public void AFastBodyPlatformReachesItsWaypointAndComesBack()
+    {
+        GameObject platform = null;
+        Engine.Build(() =>
+        {
+            Platform(out platform);
+            platform.AddComponent<Rigidbody2D>();
+            Object.FindObjectOfType<WaypointMover>().moveSpeed = 16;
+        });
+        Messenger.Broadcast("startSpawn");
+        Engine.Run(1.5f);
+        Assert.Equal(Vector3.zero, platform.transform.position);
+        NoExceptions();
+    }
+
     // ---- a button under the platform's mover: a body on it switches it on, 0.1 s after it leaves it is off ----
 
     [Theory]
@@ -214,6 +231,29 @@ public class LevelObjectJobTests : System.IDisposable
         float x = platform.transform.position.x;
         Engine.Run(0.3f);
         Assert.Equal(pressed && !whilePressed, platform.transform.position.x > x);
+        NoExceptions();
+    }
+
+    // ---- Rick's teleport spots lie inside the level bounds, a level wholly off the origin too ----
+
+    [Fact]
+    public void RickTeleportSpotsLieInsideTheLevelBounds()
+    {
+        GlobalController.instance.gameSettings.specials = new SpecialSetup();
+        SpecialsCon rick = null;
+        Engine.Build(() =>
+        {
+            var bounds = Make<PolygonCollider2D>("Bounds", new Vector2(100, 100), 2);
+            bounds.tag = "levelBounds";
+            bounds.points = new[] { Vector2.zero, new Vector2(60, 0), new Vector2(60, 60), new Vector2(0, 60) };
+            rick = Make<Health>("Rick", new Vector2(130, 130)).gameObject.AddComponent<SpecialsCon>();
+            rick.specialType = SpecialType.Rick;
+        });
+        Engine.Run(1f);
+        var spots = (System.Collections.Generic.List<Vector2>)typeof(SpecialsCon).GetField("rickPositions",
+            System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(rick);
+        Assert.Equal(7, spots.Count);
+        Assert.All(spots, p => Assert.True(p.x >= 105 && p.x <= 155 && p.y >= 110 && p.y <= 155, p.ToString()));
         NoExceptions();
     }
 
