@@ -168,7 +168,14 @@ public class FightRuleTests
         hero.gunPos.enabled = canTake;
 
         gun.gameObject.SendMessage("OnTriggerEnter2D", hero.GetComponent<Collider2D>());
-        Engine.Run(1f);
+        Engine.Run(0.1f);
+        // A refused toucher leaves the aim line off.
+        if (!canTake)
+        {
+            Assert.False(gun.GetComponent<AimController>().enabled);
+            Assert.False(gun.GetComponentInChildren<LineRenderer>().enabled);
+        }
+        Engine.Run(0.9f);
 
         Assert.Equal(canTake, hero.gunPos.hasGun);
         Assert.Equal(!canTake, gun.notTakenEffect.isPlaying);
@@ -302,27 +309,6 @@ public class FightRuleTests
             Assert.Equal(70f, got.amebaDamage);
             Assert.Equal(1f, got.jetWorkTime);
         }
-    }
-
-    // A fighter who cannot take the gun leaves its aim line off.
-    [Fact]
-    public void ARefusedGunKeepsItsAimOff()
-    {
-        var asset = Call("Asset", Call("BulletPrefab", 10f, 1, "Bullet"), GunObject.type.noCooldown);
-        Player hero = null;
-        GunController gun = null;
-        Engine.Build(() =>
-        {
-            Call("Controls");
-            hero = (Player)Call("MakePlayer", "Hero", 0f, 8, SpecialType.none, false);
-            gun = (GunController)Call("MakeGun", asset, new Vector2(1, 0.5f), "Pistol", false);
-        });
-        Engine.Step();
-        hero.gunPos.enabled = false;
-        gun.gameObject.SendMessage("OnTriggerEnter2D", hero.GetComponent<Collider2D>());
-        Engine.Run(0.1f);
-        Assert.False(gun.GetComponent<AimController>().enabled);
-        Assert.False(gun.GetComponentInChildren<LineRenderer>().enabled);
     }
 
     // Online, when two fighters' pickups of one gun arrive one after the other, the first keeps it.
