@@ -394,46 +394,46 @@ public class CollisionEffectsController : MonoBehaviour
 
         // The effect comes from the pool and is only shown at the end, after its position,
         // rotation and parent are set.
-        GameObject tmp_GO = ObjectPooler.instance.GetPooledObject(go);
+        GameObject effect = ObjectPooler.instance.GetPooledObject(go);
 
         if (atPosition == false)
         {
-            tmp_GO.transform.position = other.GetContact(0).point;
+            effect.transform.position = other.GetContact(0).point;
         }
         else
         {
-            tmp_GO.transform.position = transform.position;
+            effect.transform.position = transform.position;
         }
 
         // Rotation uses the contact normal, so it is skipped when the effect is placed at this
         // object's position.
         if (rotate && !atPosition)
         {
-            RotateTextureSheet rus = tmp_GO.GetComponent<RotateTextureSheet>();
+            RotateTextureSheet rotTex = effect.GetComponent<RotateTextureSheet>();
             if (!flip)
             {
-                tmp_GO.transform.forward = other.GetContact(0).normal;
-                if (rus != null)
+                effect.transform.forward = other.GetContact(0).normal;
+                if (rotTex != null)
                 {
-                    rus.normal = other.GetContact(0).normal;
+                    rotTex.normal = other.GetContact(0).normal;
                 }
             }
             else
             {
-                tmp_GO.transform.forward = -other.GetContact(0).normal;
-                if (rus != null)
+                effect.transform.forward = -other.GetContact(0).normal;
+                if (rotTex != null)
                 {
-                    rus.normal = -other.GetContact(0).normal;
+                    rotTex.normal = -other.GetContact(0).normal;
                 }
             }
         }
 
         if (makeChild && other != null)
         {
-            tmp_GO.transform.parent = other.transform;
+            effect.transform.parent = other.transform;
         }
 
-        tmp_GO.SetActive(true);
+        effect.SetActive(true);
     }
 
     internal bool CheckBody(GameObject go)

@@ -28,21 +28,21 @@ public class EmoteIcon : MonoBehaviour
 
 	private IEnumerator Scale()
 	{
-		float percent2 = 0f;
-		while (percent2 < 1f)
+		float percent = 0f;
+		while (percent < 1f)
 		{
 			// Lerp clamps, so overshooting past 1 on the last frame still ends at exactly full
 			// scale.
-			percent2 += Time.deltaTime / animTime;
-			base.transform.localScale = Vector3.Lerp(Vector3.zero, Vector3.one, percent2);
+			percent += Time.deltaTime / animTime;
+			base.transform.localScale = Vector3.Lerp(Vector3.zero, Vector3.one, percent);
 			yield return null;
 		}
 		yield return new WaitForSeconds(emoteLiveTime);
-		percent2 = 0f;
-		while (percent2 < 1f)
+		percent = 0f;
+		while (percent < 1f)
 		{
-			percent2 += Time.deltaTime / animTime;
-			base.transform.localScale = Vector3.Lerp(Vector3.one, Vector3.zero, percent2);
+			percent += Time.deltaTime / animTime;
+			base.transform.localScale = Vector3.Lerp(Vector3.one, Vector3.zero, percent);
 			yield return null;
 		}
 		base.gameObject.SetActive(value: false);

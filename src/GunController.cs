@@ -174,19 +174,19 @@ public class GunController : MonoBehaviour
 
         // A mask test. OR-ing in the other object's layer bit leaves the mask unchanged only when
         // that layer is already in the mask.
-        bool a = (GlobalController.instance.gameSettings.layerMask.walkableLayer.value == (GlobalController.instance.gameSettings.layerMask.walkableLayer | (1 << other.gameObject.layer)));
-        bool b = gameObject.layer == other.gameObject.layer;
-        if (a || b)
+        bool onWalkable = (GlobalController.instance.gameSettings.layerMask.walkableLayer.value == (GlobalController.instance.gameSettings.layerMask.walkableLayer | (1 << other.gameObject.layer)));
+        bool sameLayer = gameObject.layer == other.gameObject.layer;
+        if (onWalkable || sameLayer)
         {
             EventManager.OnSpawnGun(this);
         }
 
-        bool c = GlobalController.instance.gameSettings.layerMask.bodyLayerMask == (GlobalController.instance.gameSettings.layerMask.bodyLayerMask | (1 << other.gameObject.layer));
-        bool d = (gp != null);
-        bool e = !canBeTaken;
+        bool isBody = GlobalController.instance.gameSettings.layerMask.bodyLayerMask == (GlobalController.instance.gameSettings.layerMask.bodyLayerMask | (1 << other.gameObject.layer));
+        bool hasHolder = (gp != null);
+        bool cannotBeTaken = !canBeTaken;
         // Only bodies may take the gun, and only when it has no holder and is not on a post-drop
         // or fade-out cooldown.
-        if (!c || d || e)
+        if (!isBody || hasHolder || cannotBeTaken)
         {
             return;
         }

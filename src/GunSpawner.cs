@@ -137,15 +137,15 @@ public class GunSpawner : MonoBehaviour
     private IEnumerator SpawnGun(GameObject gunObj, Vector2 position)
     {
         yield return new WaitForSeconds(effectSpawnDelay);
-        GameObject obj = ObjectPooler.instance.GetPooledObject(gunObj, position, Quaternion.identity);
+        GameObject gun = ObjectPooler.instance.GetPooledObject(gunObj, position, Quaternion.identity);
         // An empty pool skips the drop.
-        if (obj == null)
+        if (gun == null)
         {
             yield break;
         }
         else
         {
-            obj.SetActive(true);
+            gun.SetActive(true);
         }
     }
     private void StartSpawn()

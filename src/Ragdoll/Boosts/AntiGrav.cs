@@ -223,26 +223,26 @@ namespace Ragdoll.Boosts
             if (GlobalController.instance.gameSettings.layerMask.bodyLayerMask.value != (GlobalController.instance.gameSettings.layerMask.bodyLayerMask | (1 << other.gameObject.layer)))
                 return;
 
-            Ragdoll.Targets.Target temp = null;
+            Ragdoll.Targets.Target target = null;
 
             if (other.gameObject.transform.parent != null)
             {
-                temp = other.gameObject.GetComponentInParent<Ragdoll.Targets.Target>();
+                target = other.gameObject.GetComponentInParent<Ragdoll.Targets.Target>();
             }
             else
             {
-                temp = other.gameObject.GetComponent<Ragdoll.Targets.Target>();
+                target = other.gameObject.GetComponent<Ragdoll.Targets.Target>();
             }
 
-            if (temp != null)
+            if (target != null)
             {
-                if (temp.type == Targets.TargetType.Bot)
+                if (target.type == Targets.TargetType.Bot)
                 {
-                    temp.bot.GravityPack();
+                    target.bot.GravityPack();
                 }
                 else
                 {
-                    temp.player.GravityPack();
+                    target.player.GravityPack();
                 }
             }
         }
@@ -252,26 +252,26 @@ namespace Ragdoll.Boosts
             if (GlobalController.instance.gameSettings.layerMask.bodyLayerMask.value != (GlobalController.instance.gameSettings.layerMask.bodyLayerMask | (1 << other.gameObject.layer)))
                 return;
 
-            Ragdoll.Targets.Target temp = null;
+            Ragdoll.Targets.Target target = null;
 
             if (other.gameObject.transform.parent != null)
             {
-                temp = other.gameObject.GetComponentInParent<Ragdoll.Targets.Target>();
+                target = other.gameObject.GetComponentInParent<Ragdoll.Targets.Target>();
             }
             else
             {
-                temp = other.gameObject.GetComponent<Ragdoll.Targets.Target>();
+                target = other.gameObject.GetComponent<Ragdoll.Targets.Target>();
             }
 
-            if (temp != null)
+            if (target != null)
             {
-                if (temp.type == Targets.TargetType.Bot)
+                if (target.type == Targets.TargetType.Bot)
                 {
-                    temp.bot.GravityPackEnd();
+                    target.bot.GravityPackEnd();
                 }
                 else
                 {
-                    temp.player.GravityPackEnd();
+                    target.player.GravityPackEnd();
                 }
             }
         }

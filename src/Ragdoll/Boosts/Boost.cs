@@ -49,10 +49,10 @@ namespace Ragdoll.Boosts
         private void OnTriggerEnter2D(Collider2D other)
         {
 
-            bool check1 = GlobalController.instance.gameSettings.layerMask.walkableLayer.value == (GlobalController.instance.gameSettings.layerMask.walkableLayer | (1 << other.gameObject.layer));
-            bool check2 = gameObject.layer == other.gameObject.layer;
+            bool onWalkable = GlobalController.instance.gameSettings.layerMask.walkableLayer.value == (GlobalController.instance.gameSettings.layerMask.walkableLayer | (1 << other.gameObject.layer));
+            bool sameLayer = gameObject.layer == other.gameObject.layer;
 
-            if (check1 || check2)
+            if (onWalkable || sameLayer)
             {
                 EventManager.OnSpawnBoost(this);
             }

@@ -113,16 +113,16 @@ namespace Ragdoll.Boosts
             {
                 var saveFileName = BoostPath.GetFileName();
 
-                float a = data.antigravityWorkTime;
-                float b = data.gravity;
-                float c = data.jetWorkTime;
+                float antigravityWorkTime = data.antigravityWorkTime;
+                float gravity = data.gravity;
+                float jetWorkTime = data.jetWorkTime;
 
                 data = Object.Instantiate(data);
                 data.name = saveFileName;
 
-                data.antigravityWorkTime = a;
-                data.gravity = b;
-                data.jetWorkTime = c;
+                data.antigravityWorkTime = antigravityWorkTime;
+                data.gravity = gravity;
+                data.jetWorkTime = jetWorkTime;
 
                 LoadManager.SaveBinary(data, saveFileName, BoostPath.GetPath());
 

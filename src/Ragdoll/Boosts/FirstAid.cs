@@ -73,10 +73,10 @@ namespace Ragdoll.Boosts
         [PunRPC]
         void SetHealthNetwork(int id)
         {
-            var old = PhotonView.Find(id).GetComponent<Health>();
+            var health = PhotonView.Find(id).GetComponent<Health>();
 
             var upgradData = UpgradesData.Instance.GetUpgradeData(type, GlobalController.instance.IsLocal(id));
-            old.AddHealth(bdata.firstAidHp + upgradData.HitPointAid);
+            health.AddHealth(bdata.firstAidHp + upgradData.HitPointAid);
             gameObject.SetActive(false);
         }
     }

@@ -55,18 +55,18 @@ namespace Ragdoll.Guns.Laser
         [PunRPC]
         private void ShootMethod()
         {
-            CollisionEffectsController log = ObjectPooler.instance.GetPooledBullet(bulletPrefab).Item1;
-            log.transform.position = shootPoint.position;
-            log.transform.parent = shootPoint;
-            log.transform.right = (Vector2)shootPoint.up.normalized;
-            log.noTarget = true;
-            log.gameObject.SetActive(true);
-            log.rb.velocity = (Vector2)shootPoint.up.normalized * 0;
-            line = log.GetComponent<LaserLine>();
+            CollisionEffectsController laser = ObjectPooler.instance.GetPooledBullet(bulletPrefab).Item1;
+            laser.transform.position = shootPoint.position;
+            laser.transform.parent = shootPoint;
+            laser.transform.right = (Vector2)shootPoint.up.normalized;
+            laser.noTarget = true;
+            laser.gameObject.SetActive(true);
+            laser.rb.velocity = (Vector2)shootPoint.up.normalized * 0;
+            line = laser.GetComponent<LaserLine>();
             line.turret = this;
             line.timeShooting = timeShooting;
             line.lineForce = lineForce;
-            line.DrawLaser(log.gameObject.layer);
+            line.DrawLaser(laser.gameObject.layer);
         }
     }
 }
