@@ -180,19 +180,19 @@ public class Bomb : MonoBehaviour
         }
         else if (Photon.Pun.PhotonNetwork.IsMasterClient)
         {
-            Photon.Pun.PhotonView photonID = damageScript.ThisPhotonView();
+            Photon.Pun.PhotonView targetView = damageScript.ThisPhotonView();
 
             if (hdm != null)
             {
                 Photon.Pun.PhotonView lastShootView = (lastShootTarget == null) ? null : Photon.Pun.PhotonView.Get(lastShootTarget.gameObject);
                 // A ViewID of -2 is sent when there is no shooter view.
-                int lastShootPV = (lastShootView == null) ? -2 : lastShootView.ViewID;
+                int lastShootViewID = (lastShootView == null) ? -2 : lastShootView.ViewID;
                 // Only the master client sends these RPCs, so each hit is broadcast once instead
                 // of once per client.
-                hdm.photonView.RPC("UpdateDamageAmountNetwork", Photon.Pun.RpcTarget.All, lastShootPV, photonID.ViewID,
+                hdm.photonView.RPC("UpdateDamageAmountNetwork", Photon.Pun.RpcTarget.All, lastShootViewID, targetView.ViewID,
                                         effectsList.damage);
             }
-            photonID.RPC("TakeDamageNetwork", Photon.Pun.RpcTarget.All, effectsList.damage, null, null, effectsList.deathForce, -1);
+            targetView.RPC("TakeDamageNetwork", Photon.Pun.RpcTarget.All, effectsList.damage, null, null, effectsList.deathForce, -1);
         }
     }
 

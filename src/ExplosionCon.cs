@@ -129,18 +129,18 @@ public class ExplosionCon : CollisionEffectsController
         }
         else if (PhotonNetwork.IsMasterClient)
         {
-            PhotonView typeDmg = damageScript.ThisPhotonView();
+            PhotonView targetView = damageScript.ThisPhotonView();
             if (CheckBody(hitObj.gameObject) && hdm != null)
             {
                 PhotonView attacker = shootedUnit == null ? null : PhotonView.Get(shootedUnit.gameObject);
                 // -2 marks "no attacker" in the network damage record, since a null view has no
                 // ViewID.
                 int _attacker = attacker == null ? -2 : attacker.ViewID;
-                hdm.photonView.RPC("UpdateDamageAmountNetwork", RpcTarget.All, new object[] { _attacker, typeDmg.ViewID, effectsList.damage + extraDamage });
+                hdm.photonView.RPC("UpdateDamageAmountNetwork", RpcTarget.All, new object[] { _attacker, targetView.ViewID, effectsList.damage + extraDamage });
             }
             // TakeDamageNetwork is sent to all clients, including the master, so every copy
             // applies the same damage.
-            typeDmg.RPC("TakeDamageNetwork", RpcTarget.All, new object[] { effectsList.damage + extraDamage, null, null, effectsList.deathForce, -1 });
+            targetView.RPC("TakeDamageNetwork", RpcTarget.All, new object[] { effectsList.damage + extraDamage, null, null, effectsList.deathForce, -1 });
         }
     }
 

@@ -35,11 +35,11 @@ public class NonBulletCon : CollisionEffectsController
                 other.rigidbody.AddForceAtPosition(-(other.GetContact(0).normal + Random.insideUnitCircle / 2) * nonBulletImpactForce, other.GetContact(0).point, ForceMode2D.Impulse);
             return;
         }
-        PhotonView photonViewExplosion = PhotonView.Get(other.gameObject);
+        PhotonView hitView = PhotonView.Get(other.gameObject);
         // Only the master decides the random direction, so every client applies the same impulse.
-        if (PhotonNetwork.IsMasterClient && photonViewExplosion != null && photonView != null)
+        if (PhotonNetwork.IsMasterClient && hitView != null && photonView != null)
         {
-            photonView.RPC("NonBulletForceNetwork", RpcTarget.All, photonViewExplosion.ViewID, other.GetContact(0).normal + Random.insideUnitCircle / 2, other.GetContact(0).point);
+            photonView.RPC("NonBulletForceNetwork", RpcTarget.All, hitView.ViewID, other.GetContact(0).normal + Random.insideUnitCircle / 2, other.GetContact(0).point);
         }
     }
     [PunRPC]

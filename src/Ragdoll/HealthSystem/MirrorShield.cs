@@ -27,9 +27,9 @@ namespace Ragdoll.HealthSystem
             // the lightning and spine shields.
             if (mask.value == (mask | (1 << other.gameObject.layer)) && other.rigidbody != null)
             {
-                var health = other.gameObject.GetComponent<CollisionEffectsController>();
-                if (health != null)
-                    Attack(other, health);
+                var bullet = other.gameObject.GetComponent<CollisionEffectsController>();
+                if (bullet != null)
+                    Attack(other, bullet);
             }
         }
 
