@@ -329,7 +329,7 @@ public class GunController : MonoBehaviour
         {
             if (gp.player.alive &&
                 time >= asset.fireRate + upgrades.Rate &&
-                ((PlayerGlobalSettings.Instance.ControlsType != 3 && gp.joystick != Vector2.zero) || (PlayerGlobalSettings.Instance.ControlsType == 3 && gp.inputManager.FirePressed() && gp.player.current.type == CharacterType.Player)))
+                ((PlayerGlobalSettings.Instance.ControlsType != (int)InputType.joyAndButs && gp.joystick != Vector2.zero) || (PlayerGlobalSettings.Instance.ControlsType == (int)InputType.joyAndButs && gp.inputManager.FirePressed() && gp.player.current.type == CharacterType.Player)))
             {
                 if (canShoot && gp.gunRB == rb && gp.enabled)
                 {

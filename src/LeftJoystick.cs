@@ -91,7 +91,7 @@ public class LeftJoystick : MonoBehaviour, IDragHandler, IPointerUpHandler, IPoi
 
     public virtual void OnPointerDown(PointerEventData ped)
     {
-        if (PlayerGlobalSettings.Instance.ControlsType != 1)
+        if (PlayerGlobalSettings.Instance.ControlsType != (int)InputType.floatJoysticks)
         {
             bgImage.color = highlightColor;
             joystickKnobImage.color = highlightColor;
@@ -105,7 +105,7 @@ public class LeftJoystick : MonoBehaviour, IDragHandler, IPointerUpHandler, IPoi
         joystickKnobImage.rectTransform.anchoredPosition = Vector3.zero;
         bgImage.rectTransform.anchoredPosition = bgImageStartPosition;
 
-        if (PlayerGlobalSettings.Instance.ControlsType != 1)
+        if (PlayerGlobalSettings.Instance.ControlsType != (int)InputType.floatJoysticks)
         {
             bgImage.color = startColor;
             joystickKnobImage.color = startColor;

@@ -110,14 +110,14 @@ namespace Ragdoll.Shields
         }
         private Quaternion RotationToTarget(Collider2D other)
         {
-            // 57.29578 converts radians to degrees, e.g. atan2(1, 1) = 0.785 rad gives 45 degrees.
-            return Quaternion.AngleAxis(Mathf.Atan2(Heading(other).y, Heading(other).x) * 57.29578f, Vector3.forward);
+            // Rad2Deg converts radians to degrees, e.g. atan2(1, 1) = 0.785 rad gives 45 degrees.
+            return Quaternion.AngleAxis(Mathf.Atan2(Heading(other).y, Heading(other).x) * Mathf.Rad2Deg, Vector3.forward);
         }
         private Quaternion InverseRotationToTarget(Collider2D other)
         {
             // Same angle about the opposite axis, so the hit effect is turned the other way from
             // RotationToTarget.
-            return Quaternion.AngleAxis(Mathf.Atan2(Heading(other).y, Heading(other).x) * 57.29578f, -Vector3.forward);
+            return Quaternion.AngleAxis(Mathf.Atan2(Heading(other).y, Heading(other).x) * Mathf.Rad2Deg, -Vector3.forward);
         }
         internal void PlayHit()
         {
