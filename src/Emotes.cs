@@ -249,8 +249,7 @@ public class Emotes : MonoBehaviour
 	{
 		if (PhotonNetwork.IsConnected)
 		{
-			Player[] array = UnityEngine.Object.FindObjectsOfType<Player>();
-			foreach (Player player in array)
+			foreach (Player player in UnityEngine.Object.FindObjectsOfType<Player>())
 			{
 				// The master's player gets the left icon and any other player the right, matching
 				// CallEmoteRPC.

@@ -57,9 +57,7 @@ namespace Ragdoll.HealthSystem
             // Scales the duration by the bonus. workTime 10 with a multiplier of 1.5 lasts 15 s.
             float witcherBonus = new WitcherBonusMultiplicator().HeraltBonus(health);
 
-            float test = workTime * witcherBonus;
-
-            float i = test;
+            float i = workTime * witcherBonus;
             // Counts down by fixed steps; the shield ends when the count reaches 0. If workTime is
             // not positive, the loop exits without zeroing shieldHealth or playing the end effect.
             while (true)
