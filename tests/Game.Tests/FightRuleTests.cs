@@ -268,7 +268,7 @@ public class FightRuleTests
         Assert.Equal(stoppedAt, crab.endAnim.enabled);
     }
 
-    // ---- Fighters, guns, boosts and shields (review) ----
+    // ---- Fighters, guns, boosts and shields ----
 
     // The jetpack's strong damping stops the chest's spin; it never turns it round or makes it grow.
     [Theory]
