@@ -646,9 +646,9 @@ public class GunPosition : MonoBehaviour, IPunObservable
         {
             if (gunRB.transform.localScale.x != -1)
             {
-                Vector2 tempV2 = gunRB.transform.localScale;
-                tempV2.x = -1;
-                gunRB.transform.localScale = tempV2;
+                Vector2 scale = gunRB.transform.localScale;
+                scale.x = -1;
+                gunRB.transform.localScale = scale;
             }
         }
         else if (joystick.x > 0 || !flip)
@@ -656,9 +656,9 @@ public class GunPosition : MonoBehaviour, IPunObservable
 
             if (gunRB.transform.localScale.x != 1)
             {
-                Vector2 tempV2 = gunRB.transform.localScale;
-                tempV2.x = 1;
-                gunRB.transform.localScale = tempV2;
+                Vector2 scale = gunRB.transform.localScale;
+                scale.x = 1;
+                gunRB.transform.localScale = scale;
             }
         }
         // Example: joystick (0.5, 1), joystickMod (2, 0.5), default y 0.3 gives an anchor of (1,

@@ -298,16 +298,16 @@ namespace Person
         {
             foreach (Transform trans in iAnimation.transformToFlip)
             {
-                Vector3 n = trans.localScale;
+                Vector3 scale = trans.localScale;
                 if (flip)
                 {
-                    n.x = -1;
+                    scale.x = -1;
                 }
                 else
                 {
-                    n.x = 1;
+                    scale.x = 1;
                 }
-                trans.localScale = n;
+                trans.localScale = scale;
             }
 
             if (iAnimation.springManager != null)

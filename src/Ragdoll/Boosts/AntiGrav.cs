@@ -154,10 +154,10 @@ namespace Ragdoll.Boosts
                                           UpgradesData.Instance.GetUpgradeData(BonusType.antiGrav, true) :
                                           UpgradesData.Instance.GetUpgradeData(BonusType.antiGrav, false);
 
-            float boost = data.antigravityWorkTime * hardworker + upgradData.Time;
+            float workTime = data.antigravityWorkTime * hardworker + upgradData.Time;
             isWorking = true;
 
-            for (float delta = boost; delta > 0f; delta -= Time.fixedDeltaTime)
+            for (float delta = workTime; delta > 0f; delta -= Time.fixedDeltaTime)
             {
                 rb.velocity = Vector2.zero;
                 rb.bodyType = RigidbodyType2D.Kinematic;
