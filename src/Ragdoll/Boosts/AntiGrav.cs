@@ -154,10 +154,10 @@ namespace Ragdoll.Boosts
                                           UpgradesData.Instance.GetUpgradeData(BonusType.antiGrav, true) :
                                           UpgradesData.Instance.GetUpgradeData(BonusType.antiGrav, false);
 
-            float boost = data.antigravityWorkTime * hardworker + upgradData.Time;
+            float workTime = data.antigravityWorkTime * hardworker + upgradData.Time;
             isWorking = true;
 
-            for (float delta = boost; delta > 0f; delta -= Time.fixedDeltaTime)
+            for (float delta = workTime; delta > 0f; delta -= Time.fixedDeltaTime)
             {
                 rb.velocity = Vector2.zero;
                 rb.bodyType = RigidbodyType2D.Kinematic;
@@ -223,26 +223,26 @@ namespace Ragdoll.Boosts
             if (GlobalController.instance.gameSettings.layerMask.bodyLayerMask.value != (GlobalController.instance.gameSettings.layerMask.bodyLayerMask | (1 << other.gameObject.layer)))
                 return;
 
-            Ragdoll.Targets.Target temp = null;
+            Ragdoll.Targets.Target target = null;
 
             if (other.gameObject.transform.parent != null)
             {
-                temp = other.gameObject.GetComponentInParent<Ragdoll.Targets.Target>();
+                target = other.gameObject.GetComponentInParent<Ragdoll.Targets.Target>();
             }
             else
             {
-                temp = other.gameObject.GetComponent<Ragdoll.Targets.Target>();
+                target = other.gameObject.GetComponent<Ragdoll.Targets.Target>();
             }
 
-            if (temp != null)
+            if (target != null)
             {
-                if (temp.type == Targets.TargetType.Bot)
+                if (target.type == Targets.TargetType.Bot)
                 {
-                    temp.bot.GravityPack();
+                    target.bot.GravityPack();
                 }
                 else
                 {
-                    temp.player.GravityPack();
+                    target.player.GravityPack();
                 }
             }
         }
@@ -252,26 +252,26 @@ namespace Ragdoll.Boosts
             if (GlobalController.instance.gameSettings.layerMask.bodyLayerMask.value != (GlobalController.instance.gameSettings.layerMask.bodyLayerMask | (1 << other.gameObject.layer)))
                 return;
 
-            Ragdoll.Targets.Target temp = null;
+            Ragdoll.Targets.Target target = null;
 
             if (other.gameObject.transform.parent != null)
             {
-                temp = other.gameObject.GetComponentInParent<Ragdoll.Targets.Target>();
+                target = other.gameObject.GetComponentInParent<Ragdoll.Targets.Target>();
             }
             else
             {
-                temp = other.gameObject.GetComponent<Ragdoll.Targets.Target>();
+                target = other.gameObject.GetComponent<Ragdoll.Targets.Target>();
             }
 
-            if (temp != null)
+            if (target != null)
             {
-                if (temp.type == Targets.TargetType.Bot)
+                if (target.type == Targets.TargetType.Bot)
                 {
-                    temp.bot.GravityPackEnd();
+                    target.bot.GravityPackEnd();
                 }
                 else
                 {
-                    temp.player.GravityPackEnd();
+                    target.player.GravityPackEnd();
                 }
             }
         }
