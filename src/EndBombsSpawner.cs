@@ -36,22 +36,22 @@ public class EndBombsSpawner : MonoBehaviour
 	{
 		// Uniform within a box centred on spawnStart; a width of 4 gives x within spawnStart.x ±
 		// 2.
-		float num = spawnStart.x + Random.Range((0f - spawnSize.x) / 2f, spawnSize.x / 2f);
-		float num2 = spawnStart.y + Random.Range((0f - spawnSize.y) / 2f, spawnSize.y / 2f);
-		float num3 = Random.Range(0f - maxXForce, maxXForce);
+		float posX = spawnStart.x + Random.Range((0f - spawnSize.x) / 2f, spawnSize.x / 2f);
+		float posY = spawnStart.y + Random.Range((0f - spawnSize.y) / 2f, spawnSize.y / 2f);
+		float force = Random.Range(0f - maxXForce, maxXForce);
 		// Integer overload with an exclusive max, giving whole degrees from -359 to 358.
-		float num4 = Random.Range(-359, 359);
+		float rotZ = Random.Range(-359, 359);
 		if (PhotonNetwork.IsConnected)
 		{
 			// Only the master rolls and broadcasts, so every client spawns with the same values.
 			if (PhotonNetwork.IsMasterClient)
 			{
-				photonView.RPC("SpawnObject", RpcTarget.All, num, num2, num4, num3);
+				photonView.RPC("SpawnObject", RpcTarget.All, posX, posY, rotZ, force);
 			}
 		}
 		else
 		{
-			SpawnObject(num, num2, num4, num3);
+			SpawnObject(posX, posY, rotZ, force);
 		}
 	}
 
