@@ -18,23 +18,22 @@ public class RotateTextureSheet : MonoBehaviour
 	private void OnEnable()
 	{
 		// Vector3.Angle is unsigned, 0 to 180; the x check below spreads it over 0 to 360.
-		float num = Vector3.Angle(normal, Vector2.up);
+		float angle = Vector3.Angle(normal, Vector2.up);
 		if (type != rotType.type1)
 		{
-			num = 0f - num;
+			angle = 0f - angle;
 		}
 		if (normal.x > 0f)
 		{
-			num = 360f - num;
+			angle = 360f - angle;
 		}
-		ParticleSystem[] array = systemWithSheet;
-		foreach (ParticleSystem particleSystem in array)
+		foreach (ParticleSystem particleSystem in systemWithSheet)
 		{
 			if (particleSystem != null)
 			{
 				ParticleSystem.MainModule main = particleSystem.main;
 				// startRotation is in radians.
-				main.startRotation = num * ((float)Mathf.PI / 180f);
+				main.startRotation = angle * (Mathf.PI / 180f);
 			}
 		}
 	}
