@@ -224,7 +224,7 @@ public class WaypointMover : MonoBehaviour
             if (_myWaypointIndex >= myWaypoints.Count)
             {
                 //restart from the beginning once we hit the end of all wayponts if we are on the move back mode
-                if ((int)mode == (int)MoveMode.moveBackOnStart)
+                if (mode == MoveMode.moveBackOnStart)
                     _myWaypointIndex = 0;
                 else if (mode == MoveMode.thereAndBack)
                 {
