@@ -249,13 +249,13 @@ public class ObjectPooler : MonoBehaviour
   {
     return ExpandPool(go.name);
   }
-  private GameObject ExpandPool(string go)
+  private GameObject ExpandPool(string goName)
   {
     for (int i = 0; i < itemsToPool.Count; i++)
-      if (itemsToPool[i].pooledObject != null && (itemsToPool[i].pooledObject).name == go && itemsToPool[i].willGrow)
+      if (itemsToPool[i].pooledObject != null && (itemsToPool[i].pooledObject).name == goName && itemsToPool[i].willGrow)
       {
         CreateNewObjectToExpand(i);
-        return ObjectFromPool(go);
+        return ObjectFromPool(goName);
       }
     return null;
   }
@@ -270,11 +270,11 @@ public class ObjectPooler : MonoBehaviour
   }
 
   private GameObject ObjectFromPool(GameObject go) => ObjectFromPool(go.name);
-  private GameObject ObjectFromPool(string go)
+  private GameObject ObjectFromPool(string goName)
   {
     for (int i = 0; i < pooledObjects.Count; i++)
     {
-      if (!pooledObjects[i].activeInHierarchy && pooledObjects[i].name == BuildString(go))
+      if (!pooledObjects[i].activeInHierarchy && pooledObjects[i].name == BuildString(goName))
       {
         if (pooledObjects[i].transform.parent != null)
           pooledObjects[i].transform.SetParent(null);
@@ -301,10 +301,10 @@ public class ObjectPooler : MonoBehaviour
 
     return sb.ToString();
   }
-  private string BuildString(string go)
+  private string BuildString(string goName)
   {
     sb.Length = 0;
-    sb.Append(go);
+    sb.Append(goName);
     sb.Append("(Clone)");
 
     return sb.ToString();
