@@ -680,10 +680,10 @@ public class ResultsHandler : BaseViewPresenter, IOnEventCallback
 
     private void CheckWinCount()
     {
-        // The names say five, but the threshold below is 2 round wins. With both players at 1
-        // point, the next round win ends the match.
-        bool you5 = false;
-        bool other5 = false;
+        // The match is won at 2 round wins. With both players at 1 point, the next round win ends
+        // the match.
+        bool youWon = false;
+        bool otherWon = false;
 
         foreach (KeyValuePair<int, int> kvp in PlayerGlobalSettings.Instance.matchData)
         {
@@ -691,33 +691,33 @@ public class ResultsHandler : BaseViewPresenter, IOnEventCallback
             {
                 if (kvp.Key == PhotonNetwork.LocalPlayer.ActorNumber && kvp.Value >= 2)
                 {
-                    you5 = true;
+                    youWon = true;
                 }
                 else if (kvp.Key != PhotonNetwork.LocalPlayer.ActorNumber && kvp.Value >= 2)
                 {
-                    other5 = true;
+                    otherWon = true;
                 }
             }
             else
             {
                 if (kvp.Key == 1 && kvp.Value >= 2)
                 {
-                    you5 = true;
+                    youWon = true;
                 }
                 else if (kvp.Key != 1 && kvp.Value >= 2)
                 {
-                    other5 = true;
+                    otherWon = true;
                 }
             }
         }
 
-        if (you5)
+        if (youWon)
         {
             YouWinReal(false);
             isLastRound = true;
             SDKManager.Instance.AdShowRequest_Unity(ADSort.IMAGE, 1);
         }
-        else if (other5)
+        else if (otherWon)
         {
             YouLoseReal(false);
             isLastRound = true;
@@ -1128,8 +1128,7 @@ public class ResultsHandler : BaseViewPresenter, IOnEventCallback
             achievements.GetNewAchievements(); //first because showingachievements check after
             if (!achievements.showingAchievemets)
             {
-                CustomOffer offer = CustomOffer.instance;
-                offer?.ShowRentAndRate();
+                CustomOffer.instance?.ShowRentAndRate();
             }
         }
     }
