@@ -134,10 +134,10 @@ public class CameraGroupSetup : MonoBehaviour
     IEnumerator AddTargetWeight(int index, float weight)
     {
         var percent = 0f;
-        var speed = 0.5f;
+        var duration = 0.5f;
         while (percent < 1)
         {
-            percent += Time.deltaTime / speed;
+            percent += Time.deltaTime / duration;
             group.m_Targets[index].weight = Mathf.Lerp(0, weight, percent);
             // newTargets keeps the ramped weight too, since the distance check rebuilds m_Targets
             // from it.
