@@ -67,10 +67,10 @@ namespace Ragdoll.Roulette
             System.DateTime ds = currentDate;
             if (premiumAccountData.WonOneDayTime < 1)
             {
-                int dawn = ds.DayNumberInGameWeek(premiumAccountData.firstDayOfGameWeek);
+                int dayNumberGameWeekly = ds.DayNumberInGameWeek(premiumAccountData.firstDayOfGameWeek);
                 // The combined bounds admit day numbers 1 to 7.
-                if (dawn <= 7 && dawn >= 1 && premiumAccountData.lastDayNumberOfEnteringGameWeek != dawn && ds.IsDayContainsInThisWeek(premiumAccountData.firstDayOfGameWeek) && dawn <= 7 && dawn >= 0)
-                { premiumAccountData.timesPlayerEnteringTheGameInWeek++; premiumAccountData.lastDayNumberOfEnteringGameWeek = dawn; }
+                if (dayNumberGameWeekly <= 7 && dayNumberGameWeekly >= 1 && premiumAccountData.lastDayNumberOfEnteringGameWeek != dayNumberGameWeekly && ds.IsDayContainsInThisWeek(premiumAccountData.firstDayOfGameWeek) && dayNumberGameWeekly <= 7 && dayNumberGameWeekly >= 0)
+                { premiumAccountData.timesPlayerEnteringTheGameInWeek++; premiumAccountData.lastDayNumberOfEnteringGameWeek = dayNumberGameWeekly; }
                 // Saved even when the counter did not change; the save result replaces the local
                 // reference.
                 premiumAccountData = SaveAndLoad.SavePremiumMod(premiumAccountData);
@@ -194,8 +194,8 @@ namespace Ragdoll.Roulette
         internal float SkinChance()
         {
             float value = 0;
-            int index = currentDate.DayOfYear - skinData.DateOfTheLastCharacterPurchase.DayOfYear;
-            for (int i = 1; i <= index; i++)
+            int daysSincePurchase = currentDate.DayOfYear - skinData.DateOfTheLastCharacterPurchase.DayOfYear;
+            for (int i = 1; i <= daysSincePurchase; i++)
             {
                 if (i % 5 == 0) { value += 2f; }
             }
@@ -209,8 +209,8 @@ namespace Ragdoll.Roulette
         internal float EliteChance()
         {
             float value = 0;
-            int index = currentDate.DayOfYear - eliteGiftsData.LastOnlinePlayDate.DayOfYear;
-            for (int i = 1; i <= index; i++)
+            int daysSinceOnlinePlay = currentDate.DayOfYear - eliteGiftsData.LastOnlinePlayDate.DayOfYear;
+            for (int i = 1; i <= daysSinceOnlinePlay; i++)
             {
                 if (i % 14 == 0) { value += 4f; }
             }

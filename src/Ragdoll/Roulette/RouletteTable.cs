@@ -69,19 +69,19 @@ namespace Ragdoll.Roulette
                 float fromI = 0;
                 foreach (Item item in group.itemsInGroup)
                 {
-                    float xp = 0;
+                    float bonus = 0;
                     if (RouletteModManager.instance != null)
                     {
-                        if (item.groupType == GroupType.premium && item.count == 1 && RouletteModManager.instance.GetOnePAWonTime()) { xp += RouletteModManager.instance.PremiumChance(); }
-                        else if (item.groupType == GroupType.premium && item.count == 3 && RouletteModManager.instance.GetThreePAWonTime()) { xp += RouletteModManager.instance.PremiumChance(); }
-                        else if (item.groupType == GroupType.energy) { xp += RouletteModManager.instance.EnergyChance(); }
-                        else if (item.groupType == GroupType.epickSkinsAndLevelPacks) { xp += RouletteModManager.instance.EliteChance(); }
-                        else if (item.groupType == GroupType.skins) { xp += RouletteModManager.instance.SkinChance(); }
+                        if (item.groupType == GroupType.premium && item.count == 1 && RouletteModManager.instance.GetOnePAWonTime()) { bonus += RouletteModManager.instance.PremiumChance(); }
+                        else if (item.groupType == GroupType.premium && item.count == 3 && RouletteModManager.instance.GetThreePAWonTime()) { bonus += RouletteModManager.instance.PremiumChance(); }
+                        else if (item.groupType == GroupType.energy) { bonus += RouletteModManager.instance.EnergyChance(); }
+                        else if (item.groupType == GroupType.epickSkinsAndLevelPacks) { bonus += RouletteModManager.instance.EliteChance(); }
+                        else if (item.groupType == GroupType.skins) { bonus += RouletteModManager.instance.SkinChance(); }
 
-                        if (item.itemType == ItemType.rare) { xp += RouletteModManager.instance.AddShowedAdsChanceToRare(item.groupType); }
+                        if (item.itemType == ItemType.rare) { bonus += RouletteModManager.instance.AddShowedAdsChanceToRare(item.groupType); }
                     }
                     item.rangeFrom = fromI;
-                    fromI = item.rangeTo = fromI + (item.Chance() + xp);
+                    fromI = item.rangeTo = fromI + (item.Chance() + bonus);
                 }
                 group.rangeFrom = fromG;
                 fromG = group.rangeTo = fromG + group.Chance();
@@ -99,7 +99,7 @@ namespace Ragdoll.Roulette
         float totalChanceHelperG;
         void InitializeAllGroups()
         {
-            foreach (Group item in groups) { item.GroupAssetInitialization(); }
+            foreach (Group group in groups) { group.GroupAssetInitialization(); }
         }
 
         internal void AwakeTable(MonoBehaviour mono) { mono.StartCoroutine(TableRun()); }
