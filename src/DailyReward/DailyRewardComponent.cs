@@ -222,9 +222,7 @@ namespace DailyReward
 
         private void GetNextGiftForVidio()
         {
-            System.Action action = () => CallbackNext();
-
-            AdsModel.Instance?.ShowVideoForReward(action);
+            AdsModel.Instance?.ShowVideoForReward(() => CallbackNext());
         }
 
         private void CallbackDouble()
@@ -241,9 +239,7 @@ namespace DailyReward
                 return;
             }
 
-            System.Action action = () => CallbackDouble();
-
-            AdsModel.Instance?.ShowVideoForReward(action);
+            AdsModel.Instance?.ShowVideoForReward(() => CallbackDouble());
         }
 
         /// <summary>

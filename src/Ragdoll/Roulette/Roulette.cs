@@ -454,8 +454,7 @@ namespace Ragdoll.Roulette
             StartCoroutine(SpineIE());
             if (PlayerGlobalSettings.Instance.CustomMenu == 1 || PlayerGlobalSettings.Instance.CustomMenu == 3)
             {
-                var manager = FindObjectOfType<CustomMenu.CustomMenuManager>();
-                manager.Turn(false);
+                FindObjectOfType<CustomMenu.CustomMenuManager>().Turn(false);
             }
 
             PlayFabStats.instance?.IncrementLocalStat(StatName.roulette, 1);
@@ -566,8 +565,7 @@ namespace Ragdoll.Roulette
                         }
                         else
                         {
-                            int dCount = item.count * 2;
-                            handler.AddCoinsAnimation(dCount);
+                            handler.AddCoinsAnimation(item.count * 2);
                         }
                     }
                     else
@@ -581,8 +579,7 @@ namespace Ragdoll.Roulette
                         else
                         {
                             AudioManager.instance.PlayOneShotUiMixer(AudioManager.instance.audioFiles.addCoins);
-                            int dCount = item.count * 2;
-                            PlayerGlobalSettings.Instance.Points += dCount;
+                            PlayerGlobalSettings.Instance.Points += item.count * 2;
                             PlayerGlobalSettings.Instance.SaveToDefaultPath();
                         }
                     }
@@ -600,8 +597,7 @@ namespace Ragdoll.Roulette
                         }
                         else
                         {
-                            int dCount = item.count * 2;
-                            energyHandler.AddEnergyRouletteAndDaily(dCount);
+                            energyHandler.AddEnergyRouletteAndDaily(item.count * 2);
                         }
                     }
                     else
@@ -615,8 +611,7 @@ namespace Ragdoll.Roulette
                         else
                         {
                             AudioManager.instance?.PlayOneShotUiMixer(AudioManager.instance?.audioFiles?.addEnergy);
-                            int dCount = item.count * 2;
-                            PlayerGlobalSettings.Instance.Energy += dCount;
+                            PlayerGlobalSettings.Instance.Energy += item.count * 2;
                             PlayerGlobalSettings.Instance.SaveToDefaultPath();
                         }
                     }
@@ -631,8 +626,7 @@ namespace Ragdoll.Roulette
                         }
                         else
                         {
-                            int dCount = item.count * 2;
-                            soulsHandler.AddSoulsAnimation(dCount);
+                            soulsHandler.AddSoulsAnimation(item.count * 2);
                         }
                     }
                     else
@@ -646,8 +640,7 @@ namespace Ragdoll.Roulette
                         else
                         {
                             AudioManager.instance.PlayOneShotUiMixer(AudioManager.instance.audioFiles.addSouls);
-                            int dCount = item.count * 2;
-                            PlayerGlobalSettings.Instance.Souls += dCount;
+                            PlayerGlobalSettings.Instance.Souls += item.count * 2;
                             PlayerGlobalSettings.Instance.SaveToDefaultPath();
                         }
                     }
