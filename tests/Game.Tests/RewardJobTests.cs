@@ -212,7 +212,7 @@ public class RewardJobTests
         };
     }
 
-    // ---- J6: the daily reward calendar ----
+    // ---- The daily reward calendar ----
 
     [Theory]
     [InlineData(0, "x100", "Points", "200", 1)]
@@ -340,7 +340,7 @@ public class RewardJobTests
         Assert.True(next.activeSelf);
     }
 
-    // ---- J7: the roulette spin and claim ----
+    // ---- The roulette spin and claim ----
 
     [Theory]
     [InlineData(Coins300, false, 3, "300 coins recieved!", "Points", "400")]
@@ -508,7 +508,7 @@ public class RewardJobTests
         }
     }
 
-    // ---- J8: the odds modifiers ----
+    // ---- The odds modifiers ----
 
     // Losses (10 per 5), ads (1 each, rare prizes) and days without online play widen a prize's share of the wheel; the
     // win of that prize takes its bonus back.
