@@ -42,9 +42,8 @@ public class SAnimatedProperty<T> : SAnimatedProperty
 
 	public static SAnimatedProperty<T> Create(float duration, float delay, SLayoutProperty<T> layoutProperty, SLayoutAnimation anim)
 	{
-		SAnimatedProperty<T> sAnimatedProperty = null;
 		// The pool is static and per T, so it is shared by all animations of that type.
-		sAnimatedProperty = ((_reusePool.Count <= 0) ? new SAnimatedProperty<T>() : _reusePool.Pop());
+		SAnimatedProperty<T> sAnimatedProperty = ((_reusePool.Count <= 0) ? new SAnimatedProperty<T>() : _reusePool.Pop());
 		sAnimatedProperty.duration = duration;
 		sAnimatedProperty.delay = delay;
 		sAnimatedProperty.animation = anim;
