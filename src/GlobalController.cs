@@ -59,8 +59,8 @@ public class GlobalController : MonoBehaviour
         // where vsync is ignored.
         QualitySettings.vSyncCount = 1;
         Application.targetFrameRate = 60;
-        // -1 is Unity's SleepTimeout.NeverSleep, which keeps the screen awake.
-        Screen.sleepTimeout = -1;
+        // SleepTimeout.NeverSleep keeps the screen awake.
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
     }
 
     /// <summary>
