@@ -72,7 +72,7 @@ public class Screenshot : MonoBehaviour
 		if (hud != null)
 		{
 			// Result canvases are hidden so they stay out of the capture.
-			hud.SetCanvases(b: false);
+			hud.SetCanvases(false);
 		}
 		// CaptureScreenshotAsTexture needs the frame fully rendered.
 		yield return new WaitForEndOfFrame();
@@ -90,7 +90,7 @@ public class Screenshot : MonoBehaviour
 		}
 		if (hud != null)
 		{
-			hud.SetCanvases(b: true);
+			hud.SetCanvases(true);
 		}
 	}
 
