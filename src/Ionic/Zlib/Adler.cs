@@ -26,52 +26,52 @@ namespace Ionic.Zlib
                 // Unrolled by 16 bytes; the remainder of the block is handled by the loop below.
                 while (blockLength >= 16)
                 {
-                    sum1 += (uint)buf[index++];
+                    sum1 += buf[index++];
                     sum2 += sum1;
 
-                    sum1 += (uint)buf[index++];
+                    sum1 += buf[index++];
                     sum2 += sum1;
 
-                    sum1 += (uint)buf[index++];
+                    sum1 += buf[index++];
                     sum2 += sum1;
 
-                    sum1 += (uint)buf[index++];
+                    sum1 += buf[index++];
                     sum2 += sum1;
 
-                    sum1 += (uint)buf[index++];
+                    sum1 += buf[index++];
                     sum2 += sum1;
 
-                    sum1 += (uint)buf[index++];
+                    sum1 += buf[index++];
                     sum2 += sum1;
 
-                    sum1 += (uint)buf[index++];
+                    sum1 += buf[index++];
                     sum2 += sum1;
 
-                    sum1 += (uint)buf[index++];
+                    sum1 += buf[index++];
                     sum2 += sum1;
 
-                    sum1 += (uint)buf[index++];
+                    sum1 += buf[index++];
                     sum2 += sum1;
 
-                    sum1 += (uint)buf[index++];
+                    sum1 += buf[index++];
                     sum2 += sum1;
 
-                    sum1 += (uint)buf[index++];
+                    sum1 += buf[index++];
                     sum2 += sum1;
 
-                    sum1 += (uint)buf[index++];
+                    sum1 += buf[index++];
                     sum2 += sum1;
 
-                    sum1 += (uint)buf[index++];
+                    sum1 += buf[index++];
                     sum2 += sum1;
 
-                    sum1 += (uint)buf[index++];
+                    sum1 += buf[index++];
                     sum2 += sum1;
 
-                    sum1 += (uint)buf[index++];
+                    sum1 += buf[index++];
                     sum2 += sum1;
 
-                    sum1 += (uint)buf[index++];
+                    sum1 += buf[index++];
                     sum2 += sum1;
                     blockLength -= 16;
                 }
@@ -79,7 +79,7 @@ namespace Ionic.Zlib
                 {
                     do
                     {
-                        sum1 += (uint)buf[index++];
+                        sum1 += buf[index++];
                         sum2 += sum1;
                     }
                     while (--blockLength != 0);
