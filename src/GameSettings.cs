@@ -41,15 +41,15 @@ public class GameSettings : MonoBehaviour {//menu and in game
     /// <summary>
     /// The argument is ignored; the restore button is always hidden.
     /// </summary>
-    private void ShowRestoreButton(bool b)
+    private void ShowRestoreButton(bool show)
     {
         restoreButton.SetActive(false);
     }
 
-    internal void EnableInputAnim(bool b)
+    internal void EnableInputAnim(bool enable)
     {
         foreach (InputSelectButton ins in inputButtons)
-            ins.anim.enabled = b;
+            ins.anim.enabled = enable;
     }
 
     private void OpenInfo()
@@ -141,14 +141,14 @@ public class GameSettings : MonoBehaviour {//menu and in game
         but.AddListener(action);
     }
 
-    void SetSetting(SettingButton but, bool b)
+    void SetSetting(SettingButton but, bool isOn)
     {
-        but.IsOn = b;
+        but.IsOn = isOn;
         SetButton(but);
         if (but.type == SettingType.music)
         {
             // IsOn true means "off" for music, so a true state turns music off.
-            if (b)
+            if (isOn)
                 AudioManager.instance.TurnOffMusic();
             else
             {
@@ -159,7 +159,7 @@ public class GameSettings : MonoBehaviour {//menu and in game
         }
         else if (but.type == SettingType.sound)
         {
-            if (!b)
+            if (!isOn)
                 AudioManager.instance.TurnSoundOn();
         }
         else if (but.type == SettingType.vibration && PlayerGlobalSettings.Instance.Sound)
