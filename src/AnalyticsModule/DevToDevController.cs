@@ -61,10 +61,9 @@ namespace AnalyticsModule
         /// <summary>
         /// Each call adds exactly one to the named counter.
         /// </summary>
-        private void IncrementProfileStat(string value)
+        private void IncrementProfileStat(string statName)
         {
-            int val = 1;
-            Analytics.ActiveUser.Increment(value, val);
+            Analytics.ActiveUser.Increment(statName, 1);
         }
         internal void IncrementPvpPlays()
         {
