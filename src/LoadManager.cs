@@ -178,7 +178,7 @@ internal static class LoadManager
     }
     #endregion
 
-    #region Serializable
+    #region Encryption
 
     internal static string Encrypt(string json)
     {
@@ -201,9 +201,9 @@ internal static class LoadManager
         }
     }
 
-    internal static string Decrypt(string md5String)
+    internal static string Decrypt(string encrypted)
     {
-        byte[] ba = Convert.FromBase64String(md5String);
+        byte[] ba = Convert.FromBase64String(encrypted);
 
         using (var md5 = new MD5CryptoServiceProvider()) {
             byte[] keyHash = md5.ComputeHash(UTF8Encoding.UTF8.GetBytes(hash));
