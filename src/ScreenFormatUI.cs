@@ -9,13 +9,13 @@ public class ScreenFormatUI : MonoBehaviour
 		// For example, 1920x1080 gives 1.778, which is wide. From 4:3 up to below 16:9 is tablet,
 		// and from 16:9 up to below 2.333 is wide. Everything else, including under 4:3 and
 		// portrait, is ultra-wide.
-		float num = (float)Screen.width / (float)Screen.height;
-		if (num >= 1.3333334f && num < 1.7777778f)
+		float aspect = (float)Screen.width / Screen.height;
+		if (aspect >= 1.3333334f && aspect < 1.7777778f)
 		{
 			SetTablet();
 			return;
 		}
-		if (num >= 1.7777778f && num < 2.3333333f)
+		if (aspect >= 1.7777778f && aspect < 2.3333333f)
 		{
 			SetWide();
 			return;
@@ -25,8 +25,7 @@ public class ScreenFormatUI : MonoBehaviour
 
 	private void SetTablet()
 	{
-		ObjectsHolder[] array = objects;
-		foreach (ObjectsHolder objectsHolder in array)
+		foreach (ObjectsHolder objectsHolder in objects)
 		{
 			if (objectsHolder.tablet != null)
 			{
@@ -45,8 +44,7 @@ public class ScreenFormatUI : MonoBehaviour
 
 	private void SetWide()
 	{
-		ObjectsHolder[] array = objects;
-		foreach (ObjectsHolder objectsHolder in array)
+		foreach (ObjectsHolder objectsHolder in objects)
 		{
 			if (objectsHolder.tablet != null)
 			{
@@ -65,8 +63,7 @@ public class ScreenFormatUI : MonoBehaviour
 
 	private void SetUltraWide()
 	{
-		ObjectsHolder[] array = objects;
-		foreach (ObjectsHolder objectsHolder in array)
+		foreach (ObjectsHolder objectsHolder in objects)
 		{
 			if (objectsHolder.tablet != null)
 			{

@@ -25,10 +25,9 @@ public class SelectorEnabler : MonoBehaviour
 
 	public void Activate()
 	{
-		GameObject[] array = objects;
-		foreach (GameObject gameObject in array)
+		foreach (GameObject go in objects)
 		{
-			gameObject.SetActive(value: true);
+			go.SetActive(value: true);
 		}
 		selector.analyticsLoaded = true;
 		Chartboost.cacheInterstitial(CBLocation.Default);
