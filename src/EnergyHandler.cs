@@ -79,7 +79,7 @@ public class EnergyHandler : MonoBehaviour
 		TimeSpan timeSpan = now - PlayerGlobalSettings.Instance.TimeEnergy;
 		// At most one point per call, with 0.3 minutes of tolerance: at 5 minutes, 4.7 elapsed is
 		// enough.
-		if (PlayerGlobalSettings.Instance.Energy < 5 && timeSpan.TotalMinutes >= (double)(minutesToAddEnergy - 0.3f))
+		if (PlayerGlobalSettings.Instance.Energy < 5 && timeSpan.TotalMinutes >= minutesToAddEnergy - 0.3f)
 		{
 			PlayerGlobalSettings.Instance.Energy++;
 			UpdateCurrentEnergy();
@@ -114,7 +114,7 @@ public class EnergyHandler : MonoBehaviour
 			// Catch-up for time away: 17 minutes at 5 per point adds 3 points and carries 2
 			// minutes. The loop ends when the remainder is under one interval or TimeEnergy
 			// becomes MaxValue.
-			for (TimeSpan timeSpan = dt - PlayerGlobalSettings.Instance.TimeEnergy; timeSpan.TotalMinutes >= (double)minutesToAddEnergy; timeSpan = dt - PlayerGlobalSettings.Instance.TimeEnergy)
+			for (TimeSpan timeSpan = dt - PlayerGlobalSettings.Instance.TimeEnergy; timeSpan.TotalMinutes >= minutesToAddEnergy; timeSpan = dt - PlayerGlobalSettings.Instance.TimeEnergy)
 			{
 				UpdateEnergy(dt, playSound: false);
 			}
@@ -131,8 +131,7 @@ public class EnergyHandler : MonoBehaviour
 	{
 		if (currentEnergy.Length != 0)
 		{
-			Text[] array = currentEnergy;
-			foreach (Text text in array)
+			foreach (Text text in currentEnergy)
 			{
 				text.text = PlayerGlobalSettings.Instance.Energy.ToString();
 			}
@@ -174,8 +173,7 @@ public class EnergyHandler : MonoBehaviour
 		{
 			// Shows only the minutes and seconds components, so an interval of an hour or more
 			// loses its hours.
-			string text = ((!(timeSpan.TotalSeconds > 0.0)) ? "00:00" : $"{timeSpan.Minutes:D2}:{timeSpan.Seconds:D2}");
-			timeToEnergy.text = text;
+			timeToEnergy.text = (!(timeSpan.TotalSeconds > 0.0)) ? "00:00" : $"{timeSpan.Minutes:D2}:{timeSpan.Seconds:D2}";
 		}
 	}
 
