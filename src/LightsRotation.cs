@@ -58,25 +58,21 @@ public class LightsRotation : MonoBehaviour
 
     void ChangeScale()
     {
-        float temp = Random.Range(0.5f, 1f);
-        transform.localScale = Vector3.one * temp;
+        transform.localScale = Vector3.one * Random.Range(0.5f, 1f);
     }
 
     void ChangePos()
     {
-        float temp = Random.Range(-2f, 2f);
-        posX = startPosX + temp;
+        posX = startPosX + Random.Range(-2f, 2f);
     }
 
     void ChangeDelay()
     {
-        float temp = Random.Range(0f, 1f);
-        delay = Time.time + startDelay + temp;
+        delay = Time.time + startDelay + Random.Range(0f, 1f);
     }
 
     void ChangeColor()
     {
-        float temp = Random.Range(0.3f, 0.8f);
-        rend.color = new Color(1f, 1f, 1f, temp);
+        rend.color = new Color(1f, 1f, 1f, Random.Range(0.3f, 0.8f));
     }
 }

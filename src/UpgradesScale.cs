@@ -12,13 +12,13 @@ public class UpgradesScale : MonoBehaviour
     /// </summary>
     void Start()
     {
-        float aspect = (float)Screen.width / (float)Screen.height;
+        float aspect = (float)Screen.width / Screen.height;
 
         if (aspect >= 4 / 3f && aspect < 16 / 9f)
         {
-            Vector2 vec2 = grid.cellSize;
-            vec2.y = tabletHeight;
-            grid.cellSize = vec2;
+            Vector2 size = grid.cellSize;
+            size.y = tabletHeight;
+            grid.cellSize = size;
         }
     }
     
