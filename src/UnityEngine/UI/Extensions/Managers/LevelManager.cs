@@ -71,9 +71,8 @@ namespace UnityEngine.UI.Extensions.Managers
         {
             // A fresh host object is made for each load because InnerLoad destroys its own object
             // when finished.
-            var o = new GameObject("LevelManager");
-            var c = o.AddComponent<LevelManager>();
-            c.StartCoroutine(c.InnerLoad(index));
+            var manager = new GameObject("LevelManager").AddComponent<LevelManager>();
+            manager.StartCoroutine(manager.InnerLoad(index));
         }
 
         /// <summary>
@@ -82,9 +81,8 @@ namespace UnityEngine.UI.Extensions.Managers
         /// </summary>
         internal static void LoadGameWithFader(int index, bool canBackspace = false)
         {
-            var o = new GameObject("LevelManager");
-            var c = o.AddComponent<LevelManager>();
-            c.StartCoroutine(c.InnerLoad(index, canBackspace));
+            var manager = new GameObject("LevelManager").AddComponent<LevelManager>();
+            manager.StartCoroutine(manager.InnerLoad(index, canBackspace));
         }
 
        private IEnumerator InnerLoad(int index, bool canBackspace = true)
@@ -117,12 +115,12 @@ namespace UnityEngine.UI.Extensions.Managers
         // вызываться должен первым
         private void OnLevelFinishedLoading(Scene scene, LoadSceneMode mode)
         {
-            var m = FindObjectOfType<AvatarManager>();
+            var avatarManager = FindObjectOfType<AvatarManager>();
             // Levels 2 and 5 are skipped; every other id is passed to the AvatarManager on each
             // scene load.
             if (id != 2)
                 if (id != 5)
-                    m.SetLevelID(id);
+                    avatarManager.SetLevelID(id);
         }
     }
 }
