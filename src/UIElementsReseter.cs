@@ -73,7 +73,7 @@ public class UIElementsReseter : MonoBehaviour
             {
                 if (element != null)
                 {
-                    SetElementRT(element.UI, GetSpriteForCurrent(element));
+                    SetElementRT(element.UI, GetElementForCurrent(element));
                 }
             }
         }
@@ -97,9 +97,9 @@ public class UIElementsReseter : MonoBehaviour
 
     /// <summary>
     /// Uses the same aspect buckets as UIScaler: tab for 4:3 up to 16:9, wide up to 7:3, and
-    /// ultraWide otherwise. It returns a layout, not a sprite.
+    /// ultraWide otherwise.
     /// </summary>
-    Element GetSpriteForCurrent(UIElement element)
+    Element GetElementForCurrent(UIElement element)
     {
         if (GetAspect() >= 4 / 3f && GetAspect() < 16 / 9f)
         {
