@@ -171,9 +171,9 @@ namespace ArtificialIntelligence
                 {
                     return;
                 }
-                foreach (var hingeJoint2D2 in iAnimation.elbowJoints)
+                foreach (var hingeJoint2D in iAnimation.elbowJoints)
                 {
-                    hingeJoint2D2.useLimits = true;
+                    hingeJoint2D.useLimits = true;
                 }
             }
         }
@@ -332,9 +332,9 @@ namespace ArtificialIntelligence
             else
             {
                 iBalance.uprightForce = iBalance.downUpRightForce;
-                foreach (var springJoint2D2 in iMove.legsSJ)
+                foreach (var springJoint2D in iMove.legsSJ)
                 {
-                    springJoint2D2.frequency = iBalance.downSpringFreq;
+                    springJoint2D.frequency = iBalance.downSpringFreq;
                 }
             }
             // Applied after the branch above, so standing force overrides both mid-air and falling
@@ -945,9 +945,9 @@ namespace ArtificialIntelligence
                 return;
             }
             // If the bot sits exactly on the waypoint, magnitude is zero and the direction is NaN.
-            var vector3 = path[pathIndex] - transform.position;
-            var magnitude = vector3.magnitude;
-            var normalized = vector3 / magnitude;
+            var toPoint = path[pathIndex] - transform.position;
+            var magnitude = toPoint.magnitude;
+            var normalized = toPoint / magnitude;
             MovementSide(normalized, path[pathIndex]);
             if (!botDebug.showPathGizmos)
             {
@@ -958,21 +958,21 @@ namespace ArtificialIntelligence
 
         private void MovementSide(Vector2 direction, Vector2 point)
         {
-            var direction2 = direction;
+            var moveDirection = direction;
             // Without a boost, movement is horizontal only; the vertical part of the direction is
             // used for jump decisions.
             if (!isDjetBoost && !isGravityBoost)
             {
-                direction2 = new Vector2(direction.x, 0f);
+                moveDirection = new Vector2(direction.x, 0f);
             }
-            iBalance.chestRb.AddForce(direction2*iMove.horSpeed);
-            WalkAnimationHandler(direction2);
-            var raycastPoint = false;
-            raycastObjects.Check(out raycastPoint, direction2.x);
+            iBalance.chestRb.AddForce(moveDirection*iMove.horSpeed);
+            WalkAnimationHandler(moveDirection);
+            var obstacleAhead = false;
+            raycastObjects.Check(out obstacleAhead, moveDirection.x);
             // Jumps when the next point is steep enough up (y >= y_directionCheck) or an obstacle
             // is found ahead, but never while already jumping. The jetpack flies instead of
             // jumping.
-            if ((direction.y < iMove.y_directionCheck || isJumping) && (!raycastPoint || isJumping))
+            if ((direction.y < iMove.y_directionCheck || isJumping) && (!obstacleAhead || isJumping))
             {
                 return;
             }
