@@ -271,7 +271,7 @@ namespace ArtificialIntelligence
             }
             // Ray length equals desiredHeight, so the ground counts as hit only within standing
             // height below the body origin.
-            groundHit = Physics2D.Raycast(transform.position, Vector2.down, iBalance.desiredHeight, (int) GlobalController.instance.gameSettings.layerMask.walkableLayer);
+            groundHit = Physics2D.Raycast(transform.position, Vector2.down, iBalance.desiredHeight, GlobalController.instance.gameSettings.layerMask.walkableLayer);
             iBalance.isGroundHit = groundHit;
             if (!iBalance.maintainHeight || !groundHit)
             {
@@ -301,8 +301,8 @@ namespace ArtificialIntelligence
             {
                 // Equal and opposite forces above and below the pivot form a torque that rights
                 // the chest; the extra upward force on the top point also lifts the chest.
-                iBalance.chestRb.AddForceAtPosition(new Vector3(0.0f, iBalance.uprightForce + iBalance.additionalUpwardForce, 0.0f), (Vector3) ((Vector2) transform.TransformPoint(new Vector3(0.0f, iBalance.uprightOffset, 0.0f))), ForceMode2D.Force);
-                iBalance.chestRb.AddForceAtPosition(new Vector3(0.0f, -iBalance.uprightForce, 0.0f), (Vector3) ((Vector2) transform.TransformPoint(new Vector3(0.0f, -iBalance.uprightOffset, 0.0f))), ForceMode2D.Force);
+                iBalance.chestRb.AddForceAtPosition(new Vector3(0.0f, iBalance.uprightForce + iBalance.additionalUpwardForce, 0.0f), transform.TransformPoint(new Vector3(0.0f, iBalance.uprightOffset, 0.0f)), ForceMode2D.Force);
+                iBalance.chestRb.AddForceAtPosition(new Vector3(0.0f, -iBalance.uprightForce, 0.0f), transform.TransformPoint(new Vector3(0.0f, -iBalance.uprightOffset, 0.0f)), ForceMode2D.Force);
             }
             if (iBalance.dampenAngularForce > 0f)
             {
@@ -879,10 +879,9 @@ namespace ArtificialIntelligence
             {
                 return;
             }
-            Action failure = FindPathFailure;
             // The command object handles the request and reports back through OnPathFound or
             // failure.
-            new PathFindCommand(this, targetPosition, OnPathFound, failure);
+            new PathFindCommand(this, targetPosition, OnPathFound, FindPathFailure);
         }
 
         private void FindPathFailure()
@@ -997,10 +996,9 @@ namespace ArtificialIntelligence
 
         public IEnumerator JumpTimer(Vector2 direction)
         {
-            Vector2 horDir = new Vector2(direction.x * iMove.horSpeed, iMove.jumpForce);
             // Sets velocity directly, replacing the current motion with horizontal speed from
             // direction and a fixed upward jumpForce.
-            iBalance.chestRb.velocity = horDir;
+            iBalance.chestRb.velocity = new Vector2(direction.x * iMove.horSpeed, iMove.jumpForce);
             // isJumping is set every step during the window so ground contact in CheckForPlatform
             // cannot clear it early.
             for (var sec = 0f; sec < minPathUpdateTime; sec += Time.deltaTime)
@@ -1080,8 +1078,7 @@ namespace ArtificialIntelligence
             {
                 // A name missing from the table gives the default 0, leaving that body without
                 // gravity.
-                var storedGravity = gravityHash.FirstOrDefault(a => a.Key == rb.name).Value;
-                rb.gravityScale = storedGravity;
+                rb.gravityScale = gravityHash.FirstOrDefault(a => a.Key == rb.name).Value;
             }
         }
 
