@@ -16,19 +16,19 @@ static class BotSkinManager
     /// </summary>
     static List<CharacterObject> DataSet()
     {
-        List<CharacterObject> l = new List<CharacterObject>();
+        List<CharacterObject> characters = new List<CharacterObject>();
         string path = PathManager.GetCharacterPath();
 
-        foreach (HeroType type in (HeroType[])Enum.GetValues(typeof(HeroType)))
+        foreach (HeroType type in Enum.GetValues(typeof(HeroType)))
         {
             string name = type.ToString();
 
-            CharacterObject cs = ScriptableObject.CreateInstance<CharacterObject>();
-            cs.characterType = type;
-            l.Add(LoadManager.Load(cs, name, path));
-            cs.hideFlags = HideFlags.HideAndDontSave;
+            CharacterObject character = ScriptableObject.CreateInstance<CharacterObject>();
+            character.characterType = type;
+            characters.Add(LoadManager.Load(character, name, path));
+            character.hideFlags = HideFlags.HideAndDontSave;
         }
-        return l;
+        return characters;
     }
 
     /// <summary>
@@ -37,20 +37,20 @@ static class BotSkinManager
     /// </summary>
     internal static void SetRandomBotObject()
     {
-        List<CharacterObject> l = new List<CharacterObject>();
-        l.Clear();
-        l.AddRange(DataSet());
+        List<CharacterObject> characters = new List<CharacterObject>();
+        characters.Clear();
+        characters.AddRange(DataSet());
 
-        int size = l.Count;
+        int size = characters.Count;
         // The int overload of Random.Range excludes the max, so the index is always in range for a
         // non-empty list.
         int randomBot = UnityEngine.Random.Range(0, size);
 
-        BotOjbect cs = ScriptableObject.CreateInstance<BotOjbect>();
-        cs.currentBot = l[randomBot];
+        BotOjbect botObject = ScriptableObject.CreateInstance<BotOjbect>();
+        botObject.currentBot = characters[randomBot];
 
-        LoadManager.Save(cs, "Bot", PathManager.GetBotPath());
-        cs.hideFlags = HideFlags.HideAndDontSave;
+        LoadManager.Save(botObject, "Bot", PathManager.GetBotPath());
+        botObject.hideFlags = HideFlags.HideAndDontSave;
     }
 
     /// <summary>
