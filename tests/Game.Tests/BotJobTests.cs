@@ -300,7 +300,7 @@ public class BotJobTests : IDisposable
         Assert.True(bot.iBalance.chestRb.velocity.x > 0);
     }
 
-    // gaps/A §6 S3: the player takes what the bot was heading for; the bot gives it up.
+    // The player takes what the bot was heading for; the bot gives it up.
     [Theory]
     [InlineData("FirstAid")]
     [InlineData("Gun")]
