@@ -171,9 +171,9 @@ namespace ArtificialIntelligence
                 {
                     return;
                 }
-                foreach (var hingeJoint2D2 in iAnimation.elbowJoints)
+                foreach (var hingeJoint2D in iAnimation.elbowJoints)
                 {
-                    hingeJoint2D2.useLimits = true;
+                    hingeJoint2D.useLimits = true;
                 }
             }
         }
@@ -271,7 +271,7 @@ namespace ArtificialIntelligence
             }
             // Ray length equals desiredHeight, so the ground counts as hit only within standing
             // height below the body origin.
-            groundHit = Physics2D.Raycast(transform.position, Vector2.down, iBalance.desiredHeight, (int) GlobalController.instance.gameSettings.layerMask.walkableLayer);
+            groundHit = Physics2D.Raycast(transform.position, Vector2.down, iBalance.desiredHeight, GlobalController.instance.gameSettings.layerMask.walkableLayer);
             iBalance.isGroundHit = groundHit;
             if (!iBalance.maintainHeight || !groundHit)
             {
@@ -301,8 +301,8 @@ namespace ArtificialIntelligence
             {
                 // Equal and opposite forces above and below the pivot form a torque that rights
                 // the chest; the extra upward force on the top point also lifts the chest.
-                iBalance.chestRb.AddForceAtPosition(new Vector3(0.0f, iBalance.uprightForce + iBalance.additionalUpwardForce, 0.0f), (Vector3) ((Vector2) transform.TransformPoint(new Vector3(0.0f, iBalance.uprightOffset, 0.0f))), ForceMode2D.Force);
-                iBalance.chestRb.AddForceAtPosition(new Vector3(0.0f, -iBalance.uprightForce, 0.0f), (Vector3) ((Vector2) transform.TransformPoint(new Vector3(0.0f, -iBalance.uprightOffset, 0.0f))), ForceMode2D.Force);
+                iBalance.chestRb.AddForceAtPosition(new Vector3(0.0f, iBalance.uprightForce + iBalance.additionalUpwardForce, 0.0f), transform.TransformPoint(new Vector3(0.0f, iBalance.uprightOffset, 0.0f)), ForceMode2D.Force);
+                iBalance.chestRb.AddForceAtPosition(new Vector3(0.0f, -iBalance.uprightForce, 0.0f), transform.TransformPoint(new Vector3(0.0f, -iBalance.uprightOffset, 0.0f)), ForceMode2D.Force);
             }
             if (iBalance.dampenAngularForce > 0f)
             {
@@ -332,9 +332,9 @@ namespace ArtificialIntelligence
             else
             {
                 iBalance.uprightForce = iBalance.downUpRightForce;
-                foreach (var springJoint2D2 in iMove.legsSJ)
+                foreach (var springJoint2D in iMove.legsSJ)
                 {
-                    springJoint2D2.frequency = iBalance.downSpringFreq;
+                    springJoint2D.frequency = iBalance.downSpringFreq;
                 }
             }
             // Applied after the branch above, so standing force overrides both mid-air and falling
@@ -879,10 +879,9 @@ namespace ArtificialIntelligence
             {
                 return;
             }
-            Action failure = FindPathFailure;
             // The command object handles the request and reports back through OnPathFound or
             // failure.
-            new PathFindCommand(this, targetPosition, OnPathFound, failure);
+            new PathFindCommand(this, targetPosition, OnPathFound, FindPathFailure);
         }
 
         private void FindPathFailure()
@@ -945,9 +944,9 @@ namespace ArtificialIntelligence
                 return;
             }
             // If the bot sits exactly on the waypoint, magnitude is zero and the direction is NaN.
-            var vector3 = path[pathIndex] - transform.position;
-            var magnitude = vector3.magnitude;
-            var normalized = vector3 / magnitude;
+            var toPoint = path[pathIndex] - transform.position;
+            var magnitude = toPoint.magnitude;
+            var normalized = toPoint / magnitude;
             MovementSide(normalized, path[pathIndex]);
             if (!botDebug.showPathGizmos)
             {
@@ -958,21 +957,21 @@ namespace ArtificialIntelligence
 
         private void MovementSide(Vector2 direction, Vector2 point)
         {
-            var direction2 = direction;
+            var moveDirection = direction;
             // Without a boost, movement is horizontal only; the vertical part of the direction is
             // used for jump decisions.
             if (!isDjetBoost && !isGravityBoost)
             {
-                direction2 = new Vector2(direction.x, 0f);
+                moveDirection = new Vector2(direction.x, 0f);
             }
-            iBalance.chestRb.AddForce(direction2*iMove.horSpeed);
-            WalkAnimationHandler(direction2);
-            var raycastPoint = false;
-            raycastObjects.Check(out raycastPoint, direction2.x);
+            iBalance.chestRb.AddForce(moveDirection*iMove.horSpeed);
+            WalkAnimationHandler(moveDirection);
+            var obstacleAhead = false;
+            raycastObjects.Check(out obstacleAhead, moveDirection.x);
             // Jumps when the next point is steep enough up (y >= y_directionCheck) or an obstacle
             // is found ahead, but never while already jumping. The jetpack flies instead of
             // jumping.
-            if ((direction.y < iMove.y_directionCheck || isJumping) && (!raycastPoint || isJumping))
+            if ((direction.y < iMove.y_directionCheck || isJumping) && (!obstacleAhead || isJumping))
             {
                 return;
             }
@@ -997,10 +996,9 @@ namespace ArtificialIntelligence
 
         public IEnumerator JumpTimer(Vector2 direction)
         {
-            Vector2 horDir = new Vector2(direction.x * iMove.horSpeed, iMove.jumpForce);
             // Sets velocity directly, replacing the current motion with horizontal speed from
             // direction and a fixed upward jumpForce.
-            iBalance.chestRb.velocity = horDir;
+            iBalance.chestRb.velocity = new Vector2(direction.x * iMove.horSpeed, iMove.jumpForce);
             // isJumping is set every step during the window so ground contact in CheckForPlatform
             // cannot clear it early.
             for (var sec = 0f; sec < minPathUpdateTime; sec += Time.deltaTime)
@@ -1080,8 +1078,7 @@ namespace ArtificialIntelligence
             {
                 // A name missing from the table gives the default 0, leaving that body without
                 // gravity.
-                var storedGravity = gravityHash.FirstOrDefault(a => a.Key == rb.name).Value;
-                rb.gravityScale = storedGravity;
+                rb.gravityScale = gravityHash.FirstOrDefault(a => a.Key == rb.name).Value;
             }
         }
 
