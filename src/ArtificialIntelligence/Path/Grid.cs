@@ -77,9 +77,9 @@ namespace ArtificialIntelligence.Path
             {
                 regenerateGrid = false;
                 nodeDiameter = nodeRadius * 2;
-                //get row count
-                gridSizeX = Mathf.RoundToInt(gridWorldSize.x / nodeDiameter);
                 //get column count
+                gridSizeX = Mathf.RoundToInt(gridWorldSize.x / nodeDiameter);
+                //get row count
                 gridSizeY = Mathf.RoundToInt(gridWorldSize.y / nodeDiameter);
                 //fill walkable regions
                 foreach (var region in walkableRegions)
@@ -127,9 +127,9 @@ namespace ArtificialIntelligence.Path
             if (StaticSettings.IsThisGameThisBot)
             {
                 nodeDiameter = nodeRadius * 2;
-                //get row count
-                gridSizeX = Mathf.RoundToInt(gridWorldSize.x / nodeDiameter);
                 //get column count
+                gridSizeX = Mathf.RoundToInt(gridWorldSize.x / nodeDiameter);
+                //get row count
                 gridSizeY = Mathf.RoundToInt(gridWorldSize.y / nodeDiameter);
                 //fill walkable regions
                 foreach (var region in walkableRegions)
@@ -439,9 +439,9 @@ namespace ArtificialIntelligence.Path
             {
                 //for helper
                 nodeDiameter = nodeRadius * 2;
-                //get row count
-                gridSizeX = Mathf.RoundToInt(gridWorldSize.x / nodeDiameter);
                 //get column count
+                gridSizeX = Mathf.RoundToInt(gridWorldSize.x / nodeDiameter);
+                //get row count
                 gridSizeY = Mathf.RoundToInt(gridWorldSize.y / nodeDiameter);
                 //new helpers
                 gridHelpers = new GridHelper[gridSizeX, gridSizeY];
