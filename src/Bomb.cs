@@ -60,7 +60,7 @@ public class Bomb : MonoBehaviour
     /// </summary>
     void GetEffect(GameObject go, Collision2D other, bool rotate, bool flip, bool makeChild, bool atPosition)
     {
-        if (!(go != null))
+        if (go == null)
         {
             return;
         }

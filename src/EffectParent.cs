@@ -7,7 +7,7 @@ public class EffectParent : MonoBehaviour
 	/// </summary>
 	public void OnParticleSystemStopped()
 	{
-		gameObject.SetActive(value: false);
+		gameObject.SetActive(false);
 		// Detached so it no longer follows or gets hidden with its former parent.
 		base.transform.parent = null;
 	}

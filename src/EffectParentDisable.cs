@@ -13,16 +13,16 @@ public class EffectParentDisable : MonoBehaviour
 			// With no target assigned, the whole parent object is hidden instead of this one.
 			if (disableTarget == null)
 			{
-				base.transform.parent.gameObject.SetActive(value: false);
+				base.transform.parent.gameObject.SetActive(false);
 			}
 			else
 			{
-				disableTarget.SetActive(value: false);
+				disableTarget.SetActive(false);
 			}
 		}
 		else
 		{
-			gameObject.SetActive(value: false);
+			gameObject.SetActive(false);
 		}
 	}
 }

@@ -45,7 +45,7 @@ public class EmoteIcon : MonoBehaviour
 			base.transform.localScale = Vector3.Lerp(Vector3.one, Vector3.zero, percent);
 			yield return null;
 		}
-		base.gameObject.SetActive(value: false);
+		base.gameObject.SetActive(false);
 		base.enabled = false;
 	}
 

@@ -219,10 +219,10 @@ public class Emotes : MonoBehaviour
 			}
 			// Deactivating before reactivating fires EmoteIcon's OnDisable and OnEnable,
 			// restarting the animation even while an emote is still shown.
-			emoteLeft.SetActive(value: false);
+			emoteLeft.SetActive(false);
 			iconLeft.enabled = false;
 			leftRend.sprite = buttons[i].icon;
-			emoteLeft.SetActive(value: true);
+			emoteLeft.SetActive(true);
 			iconLeft.enabled = true;
 			break;
 		}
@@ -236,10 +236,10 @@ public class Emotes : MonoBehaviour
 			{
 				continue;
 			}
-			emoteRight.SetActive(value: false);
+			emoteRight.SetActive(false);
 			iconRight.enabled = false;
 			rightRend.sprite = buttons[i].icon;
-			emoteRight.SetActive(value: true);
+			emoteRight.SetActive(true);
 			iconRight.enabled = true;
 			break;
 		}

@@ -60,9 +60,9 @@ public class EndBombsSpawner : MonoBehaviour
 	{
 		// Positions are offsets from this object's position.
 		GameObject pooledObject = ObjectPooler.instance.GetPooledObject(bombPrefab, new Vector3(posX, posY, 0f) + base.transform.position, Quaternion.Euler(0f, 0f, rotZ));
-		if (!(pooledObject == null))
+		if (pooledObject != null)
 		{
-			pooledObject.SetActive(value: true);
+			pooledObject.SetActive(true);
 			pooledObject.GetComponent<Rigidbody2D>().AddForce(new Vector2(force, 0f), ForceMode2D.Impulse);
 			Invoke("Spawn", spawnDelay);
 		}

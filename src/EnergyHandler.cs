@@ -47,26 +47,26 @@ public class EnergyHandler : MonoBehaviour
 	{
 		DateTime now = result.Time.ToLocalTime();
 		UpdateEnergy(now, playSound: true);
-		noInternet.SetActive(value: false);
+		noInternet.SetActive(false);
 	}
 
 	private void OnGetTimeFail(PlayFabError error)
 	{
-		noInternet.SetActive(value: true);
+		noInternet.SetActive(true);
 	}
 
 	private void OnGetTimeEnergySuccess(GetTimeResult result)
 	{
 		// TimeEnergy marks the start of the current refill interval.
 		PlayerGlobalSettings.Instance.TimeEnergy = result.Time.ToLocalTime();
-		noInternet.SetActive(value: false);
+		noInternet.SetActive(false);
 	}
 
 	private void OnGetTimeEnergyFail(PlayFabError error)
 	{
 		// Falls back to the device clock when server time is unavailable.
 		PlayerGlobalSettings.Instance.TimeEnergy = DateTime.Now;
-		noInternet.SetActive(value: true);
+		noInternet.SetActive(true);
 	}
 
 	private void UpdateEnergy(DateTime now, bool playSound)
@@ -140,7 +140,7 @@ public class EnergyHandler : MonoBehaviour
 
 	private void SetTimeToEnergy()
 	{
-		if (!PlayFabClientAPI.IsClientLoggedIn() || !(PlayerGlobalSettings.Instance != null))
+		if (!PlayFabClientAPI.IsClientLoggedIn() || PlayerGlobalSettings.Instance == null)
 		{
 			return;
 		}
@@ -258,7 +258,7 @@ public class EnergyHandler : MonoBehaviour
 		};
 		Action<PlayFabError> onGetTimeFail = delegate
 		{
-			noInternet.SetActive(value: true);
+			noInternet.SetActive(true);
 		};
 		PlayFabClientAPI.GetTime(new GetTimeRequest(), onGetTimeSuccess, onGetTimeFail);
 	}

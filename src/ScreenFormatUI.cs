@@ -29,15 +29,15 @@ public class ScreenFormatUI : MonoBehaviour
 		{
 			if (objectsHolder.tablet != null)
 			{
-				objectsHolder.tablet.SetActive(value: true);
+				objectsHolder.tablet.SetActive(true);
 			}
 			if (objectsHolder.wide != null)
 			{
-				objectsHolder.wide.SetActive(value: false);
+				objectsHolder.wide.SetActive(false);
 			}
 			if (objectsHolder.ultraWide != null)
 			{
-				objectsHolder.ultraWide.SetActive(value: false);
+				objectsHolder.ultraWide.SetActive(false);
 			}
 		}
 	}
@@ -48,15 +48,15 @@ public class ScreenFormatUI : MonoBehaviour
 		{
 			if (objectsHolder.tablet != null)
 			{
-				objectsHolder.tablet.SetActive(value: false);
+				objectsHolder.tablet.SetActive(false);
 			}
 			if (objectsHolder.wide != null)
 			{
-				objectsHolder.wide.SetActive(value: true);
+				objectsHolder.wide.SetActive(true);
 			}
 			if (objectsHolder.ultraWide != null)
 			{
-				objectsHolder.ultraWide.SetActive(value: false);
+				objectsHolder.ultraWide.SetActive(false);
 			}
 		}
 	}
@@ -67,23 +67,23 @@ public class ScreenFormatUI : MonoBehaviour
 		{
 			if (objectsHolder.tablet != null)
 			{
-				objectsHolder.tablet.SetActive(value: false);
+				objectsHolder.tablet.SetActive(false);
 			}
 			// Without an ultra-wide variant, the wide one is shown instead.
 			if (objectsHolder.ultraWide != null)
 			{
 				if (objectsHolder.wide != null)
 				{
-					objectsHolder.wide.SetActive(value: false);
+					objectsHolder.wide.SetActive(false);
 				}
 				if (objectsHolder.ultraWide != null)
 				{
-					objectsHolder.ultraWide.SetActive(value: true);
+					objectsHolder.ultraWide.SetActive(true);
 				}
 			}
 			else if (objectsHolder.wide != null)
 			{
-				objectsHolder.wide.SetActive(value: true);
+				objectsHolder.wide.SetActive(true);
 			}
 		}
 	}

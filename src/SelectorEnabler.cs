@@ -27,7 +27,7 @@ public class SelectorEnabler : MonoBehaviour
 	{
 		foreach (GameObject go in objects)
 		{
-			go.SetActive(value: true);
+			go.SetActive(true);
 		}
 		selector.analyticsLoaded = true;
 		Chartboost.cacheInterstitial(CBLocation.Default);

@@ -391,7 +391,7 @@ namespace Ragdoll.Roulette
         /// </summary>
         IEnumerator SpineIE()
         {
-            prizeBanner.gameObject.SetActive(value: false);
+            prizeBanner.gameObject.SetActive(false);
             yield return new WaitForSeconds(2f);
             Item current = new Item(table.GetItem(PlayerGlobalSettings.Instance.Energy));
             content.SetTrigger(SpineTrigger);
@@ -401,11 +401,11 @@ namespace Ragdoll.Roulette
                 (current == null || current.groupType != GroupType.skins) &&
                 (PlayerGlobalSettings.Instance == null || PlayerGlobalSettings.Instance.CustomMenu > 3))
             {
-                claimXTwoButton.gameObject.SetActive(value: true);
+                claimXTwoButton.gameObject.SetActive(true);
             }
             else
             {
-                claimXTwoButton.gameObject.SetActive(value: false);
+                claimXTwoButton.gameObject.SetActive(false);
             }
             StartCoroutine(SpineWaiter(current));
         }
